@@ -1,0 +1,9 @@
+using System;
+
+namespace FENLEVIA.App.Abstractions.Services
+{
+    public interface ICrash
+    {
+        void LogCrash(Exception e, string subCategory = null);
+    }
+}

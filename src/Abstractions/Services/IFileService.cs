@@ -1,0 +1,7 @@
+namespace FENLEVIA.App.Abstractions.Services
+{
+    public interface IFileService
+    {
+        void Delete(string path);
+    }
+}

@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace FENLEVIA.App.Abstractions.Services
+{
+    public interface IImagePredictionService
+    {
+        Task MakePredictionRequest(string imagePath);
+    }
+}

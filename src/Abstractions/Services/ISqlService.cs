@@ -1,0 +1,9 @@
+using SQLite;
+
+namespace FENLEVIA.App.Abstractions.Services
+{
+    public interface ISqlService
+    {
+        SQLiteConnection GetConnection();
+    }
+}

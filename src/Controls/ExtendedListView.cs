@@ -1,0 +1,27 @@
+using Xamarin.Forms;
+
+namespace FENLEVIA.App.Controls
+{
+    public class ExtendedListView : ListView
+    {
+        public ExtendedListView()
+        {
+
+        }
+
+        /// <summary>
+        /// Passes the caching strategy on to ListView, where it can only be chosen at construction.
+        /// </summary>
+        public ExtendedListView(ListViewCachingStrategy cachingStrategy) : base(cachingStrategy)
+        {
+        }		
+
+        public int BottomPadding { get; set; }
+        public static readonly BindableProperty BottomPaddingProperty = BindableProperty.Create(
+            "BottomPadding",
+            typeof(int),
+            typeof(ExtendedTableView),
+            default(int),
+            BindingMode.TwoWay);
+    }
+}

@@ -1,0 +1,16 @@
+using FENLEVIA.App.Abstractions.Repositories;
+using FENLEVIA.App.Abstractions.Services;
+using FENLEVIA.App.Models.Data;
+
+namespace FENLEVIA.App.Repositories
+{
+    /// <summary>
+    /// Generic operations only, keyed by int.
+    /// </summary>
+    public class DescarteMotivoRepository : Repository<DescarteMotivo, int>, IDescarteMotivoRepository
+    {
+        public DescarteMotivoRepository(ISqlService sqlService) : base(sqlService)
+        {
+        }
+    }
+}

@@ -1,0 +1,82 @@
+using FENLEVIA.App.Abstractions.Repositories;
+using FENLEVIA.App.Abstractions.Services;
+using FENLEVIA.App.Models.Data;
+using FENLEVIA.App.Models.Data.DTO;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+
+namespace FENLEVIA.App.Services
+{
+    /// <summary>
+    /// Custom-column values recorded for one logged activity. Unlike the other per-activity
+    /// services, lookups here also need the activity id.
+    /// </summary>
+    public class AtividadeLancamentoColunaPersonalizadaService : IAtividadeLancamentoColunaPersonalizadaService
+    {
+        private readonly IAtividadeLancamentoColunasPersonalizadasRepository _atividadeLancamentoColunasPersonalizadasRepository;
+
+        public AtividadeLancamentoColunaPersonalizadaService(
+            IAtividadeLancamentoColunasPersonalizadasRepository atividadeLancamentoColunasPersonalizadasRepository
+        )
+        {
+            _atividadeLancamentoColunasPersonalizadasRepository = atividadeLancamentoColunasPersonalizadasRepository;
+        }
+
+        public Task InsertAsync(AtividadeLancamentoColunasPersonalizadas model)
+        {
+            return _atividadeLancamentoColunasPersonalizadasRepository.InsertAsync(model);
+        }
+
+        public Task UpdateAsync(AtividadeLancamentoColunasPersonalizadas model)
+        {
+            return _atividadeLancamentoColunasPersonalizadasRepository.UpdateAsync(model);
+        }
+
+        public Task UpsertAsync(AtividadeLancamentoColunasPersonalizadas model)
+        {
+            return _atividadeLancamentoColunasPersonalizadasRepository.UpsertAsync(model);
+        }
+
+        public Task<AtividadeLancamentoColunasPersonalizadas> GetByIdAsync(string id)
+        {
+            return _atividadeLancamentoColunasPersonalizadasRepository.GetByIdAsync(id);
+        }
+
+        public Task DeleteAsync(AtividadeLancamentoColunasPersonalizadas model)
+        {
+            return _atividadeLancamentoColunasPersonalizadasRepository.DeleteAsync(model);
+        }
+
+        /// <summary>
+        /// The second argument is forwarded unchanged to the repository together with the
+        /// logged-activity id; both select which custom columns come back.
+        /// </summary>
+        public Task<IEnumerable<AtividadeLancamentoColunasPersonalizadasDTO>> GetFullByAtividadeLancamentoAsync(string idAtividadeLancamento, int idAtividadae)
+        {
+            return _atividadeLancamentoColunasPersonalizadasRepository.GetFullByAtividadeLancamentoAsync(idAtividadeLancamento, idAtividadae);
+        }
+
+        /// <summary>
+        /// Removes every custom-column row found for this logged activity and activity pair,
+        /// deleting by row id. With no rows, it does nothing.
+        /// </summary>
+        public Task DeleteByAtividadeLancamento(string idAtividadeLancamento, int idAtividadae)
+        {
+            // Uses the same filter as GetFullByAtividadeLancamentoAsync, so exactly what that
+            // method returns is what gets removed.
+            var result = _atividadeLancamentoColunasPersonalizadasRepository.GetFullByAtividadeLancamentoAsync(idAtividadeLancamento, idAtividadae);
+            if(result.Result.Any())
+            {
+                foreach(var e in result.Result)
+                {
+                    _atividadeLancamentoColunasPersonalizadasRepository.DeleteAsync(e.Id);
+                }
+            }
+
+            // The task returned here is already complete; it does not wrap the per-row delete
+            // calls.
+            return Task.CompletedTask;
+        }
+    }
+}

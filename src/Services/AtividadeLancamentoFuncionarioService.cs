@@ -1,0 +1,79 @@
+using FENLEVIA.App.Abstractions.Repositories;
+using FENLEVIA.App.Abstractions.Services;
+using FENLEVIA.App.Models.Data;
+using FENLEVIA.App.Models.Data.DTO;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+
+namespace FENLEVIA.App.Services
+{
+    /// <summary>
+    /// Workers recorded against a logged activity.
+    /// </summary>
+    public class AtividadeLancamentoFuncionarioService : IAtividadeLancamentoFuncionarioService
+    {
+        private readonly IAtividadeLancamentoFuncionarioRepository _atividadeLancamentoFuncionarioRepository;
+
+        public AtividadeLancamentoFuncionarioService(
+            IAtividadeLancamentoFuncionarioRepository atividadeLancamentoFuncionarioRepository
+        )
+        {
+            _atividadeLancamentoFuncionarioRepository = atividadeLancamentoFuncionarioRepository;
+        }
+
+        public Task InsertAsync(AtividadeLancamentoFuncionario model)
+        {
+            return _atividadeLancamentoFuncionarioRepository.InsertAsync(model);
+        }
+
+        public Task UpdateAsync(AtividadeLancamentoFuncionario model)
+        {
+            return _atividadeLancamentoFuncionarioRepository.UpdateAsync(model);
+        }
+
+        public Task UpsertAsync(AtividadeLancamentoFuncionario model)
+        {
+            return _atividadeLancamentoFuncionarioRepository.UpsertAsync(model);
+        }
+
+        public Task<AtividadeLancamentoFuncionario> GetByIdAsync(string id)
+        {
+            return _atividadeLancamentoFuncionarioRepository.GetByIdAsync(id);
+        }
+
+        public Task DeleteAsync(AtividadeLancamentoFuncionario model)
+        {
+            return _atividadeLancamentoFuncionarioRepository.DeleteAsync(model);
+        }
+
+        /// <summary>
+        /// Returns DTO rows for every worker linked to the given logged activity.
+        /// </summary>
+        public Task<IEnumerable<AtividadeLancamentoFuncionarioDTO>> GetFullByAtividadeLancamentoAsync(string idAtividadeLancamento)
+        {
+            return _atividadeLancamentoFuncionarioRepository.GetFullByAtividadeLancamentoAsync(idAtividadeLancamento);
+        }
+
+        /// <summary>
+        /// Removes every worker row linked to the logged activity, one delete per row id. An empty
+        /// lookup result leaves the table as it was.
+        /// </summary>
+        public Task DeleteByAtividadeLancamento(string idAtividadeLancamento)
+        {
+            // The lookup result is read through Result, which blocks the caller until the rows are
+            // loaded.
+            var result = _atividadeLancamentoFuncionarioRepository.GetFullByAtividadeLancamentoAsync(idAtividadeLancamento);
+            if (result.Result.Any())
+            {
+                foreach (var e in result.Result)
+                {
+                    _atividadeLancamentoFuncionarioRepository.DeleteAsync(e.Id);
+                }
+            }
+
+            // Returned as already complete; the per-row delete calls are not part of this task.
+            return Task.CompletedTask;
+        }
+    }
+}

@@ -1,0 +1,55 @@
+using FENLEVIA.App.Abstractions.Repositories;
+using FENLEVIA.App.Abstractions.Services;
+using FENLEVIA.App.Models.Data;
+using System.Linq;
+using System.Threading.Tasks;
+
+namespace FENLEVIA.App.Services
+{
+  /// <summary>
+  /// Thin wrapper over the image repository; every call passes straight through except the delete
+  /// by link id.
+  /// </summary>
+  public class ImageService : IImageService
+  {
+    #region Propriedades
+    private readonly IImageRepository _imageRepository;
+    #endregion Propriedades
+
+    public ImageService(IImageRepository imageRepository) => _imageRepository = imageRepository;
+
+    #region Insert, Update e Delete
+    public Task InsertAsync(MPImage model) => _imageRepository.InsertAsync(model);
+
+    public Task UpdateAsync(MPImage model) => _imageRepository.UpdateAsync(model);
+
+    public Task UpsertAsync(MPImage model) => _imageRepository.UpsertAsync(model);
+
+    public Task<MPImage> GetByIdAsync(string id) => _imageRepository.GetByIdAsync(id);
+
+    public Task DeleteAsync(MPImage model) => _imageRepository.DeleteAsync(model);
+    #endregion Insert, Update e Delete
+
+    #region GetFull
+
+    public Task<System.Collections.Generic.IEnumerable<MPImage>> GetByIdVinculoAsync(string idVinculo) => _imageRepository.GetByIdVinculoAsync(idVinculo);
+
+    /// <summary>
+    /// Reads the linked images by blocking on the repository task, then starts one delete per image
+    /// without awaiting any; the returned task is already completed.
+    /// </summary>
+    public Task DeleteByIdVinculoAsync(string idVinculo)
+    {
+      var images = _imageRepository.GetByIdVinculoAsync(idVinculo);
+
+      if (!images.Result.Any())
+        return Task.CompletedTask;
+      foreach (var image in images.Result)
+        _imageRepository.DeleteAsync(image.Id);
+
+      return Task.CompletedTask;
+    }
+
+    #endregion GetFull
+  }
+}

@@ -1,0 +1,67 @@
+using FENLEVIA.App.Abstractions.Repositories;
+using FENLEVIA.App.Abstractions.Services;
+using FENLEVIA.App.Models.Data;
+using FENLEVIA.App.Models.Response;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
+namespace FENLEVIA.App.Services
+{
+    /// <summary>
+    /// Keeps requisitions on the device and fetches them from the "requisicao/get" API route.
+    /// </summary>
+    public class RequisicaoService : IRequisicaoService
+    {
+        private readonly IRequisicaoRepository _requisicaoRepository;
+        private readonly IApiService _apiService;
+
+        public RequisicaoService(IRequisicaoRepository requisicaoRepository, IApiService apiService)
+        {
+            _requisicaoRepository = requisicaoRepository;
+            _apiService = apiService;
+        }
+
+        public Task InsertAsync(Requisicao model)
+        {
+            return _requisicaoRepository.InsertAsync(model);
+        }
+
+        public Task UpdateAsync(Requisicao model)
+        {
+            return _requisicaoRepository.UpdateAsync(model);
+        }
+
+        public Task UpsertAsync(Requisicao model)
+        {
+            return _requisicaoRepository.UpsertAsync(model);
+        }
+
+        public Task<Requisicao> GetByIdAsync(int id)
+        {
+            return _requisicaoRepository.GetByIdAsync(id);
+        }
+
+        /// <summary>
+        /// Clears the stored requisitions and inserts the given list, so rows left out of the list
+        /// are not kept.
+        /// </summary>
+        public Task Populate(IEnumerable<Requisicao> list)
+        {
+            _requisicaoRepository.DeleteAllAsync();
+            return _requisicaoRepository.InsertAllAsync(list);
+        }
+
+        public Task<IEnumerable<Requisicao>> GetAllAsync()
+        {
+            return _requisicaoRepository.GetAllAsync();
+        }
+
+        /// <summary>
+        /// top and page pass through unchanged; when both are null, paging is up to IApiService.
+        /// </summary>
+        public Task<IEnumerable<Requisicao>> GetListFromApi(int? top = null, int? page = null)
+        {
+            return _apiService.GetListFromApi<Requisicao>("requisicao/get", top, page);
+        }
+    }
+}

@@ -1,0 +1,35 @@
+using FENLEVIA.App.Models.Data;
+using FENLEVIA.App.Models.Data.DTO;
+using System;
+
+namespace FENLEVIA.App.Utilities.Helpers
+{
+	public static class LoteHelper
+	{
+		public static void CalculateMovimento(this LoteDTO lote, decimal movimento)
+		{
+			//Validar regra Produto Programavel
+			if (lote.IdRecipiente != null && lote.IdRecipiente != 0 && lote.ProdutoProgramavel)
+			{
+				// When a container applies and the product is programmable, units per container
+				// are Quantidade / QuantidadeRecipiente rounded to an int, and the container count
+				// is rounded up. Example: 100 / 10 = 10 per container, so 25 units need 3. A ratio
+				// below 0.5 rounds to 0 and divides by zero.
+				lote.QuantidadeMovimentoRecipienteView = String.FormatNumber(Math.Ceiling(movimento / (decimal)Convert.ToInt32(lote.Quantidade / lote.QuantidadeRecipiente)));
+			}
+			else
+			{
+				// Without a container, the movement is shown as entered whenever the lot has a
+				// positive container quantity.
+				lote.QuantidadeMovimentoRecipienteView = lote?.QuantidadeRecipiente > 0 ? String.FormatNumber(movimento) : "0";
+			}
+		}
+
+		public static void CalculateMovimentoRecipiente(this LoteDTO lote, decimal movimentoRecipiente)
+		{
+			// The inverse of CalculateMovimento: containers times units per container, with the
+			// same integer rounding. A zero QuantidadeRecipiente throws.
+			lote.QuantidadeMovimentoView = String.FormatNumber(movimentoRecipiente * (decimal)Convert.ToInt32(lote.Quantidade / lote.QuantidadeRecipiente));
+		}
+	}
+}
