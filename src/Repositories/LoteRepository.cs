@@ -2,7 +2,6 @@ using FENLEVIA.App.Abstractions.Repositories;
 using FENLEVIA.App.Abstractions.Services;
 using FENLEVIA.App.Models.Data;
 using FENLEVIA.App.Models.Data.DTO;
-using FENLEVIA.App.Utilities.Converter;
 using Plugin.Settings;
 using System.Collections.Generic;
 using System.Linq;

@@ -11,6 +11,7 @@ using FENLEVIA.App.Models;
 using FENLEVIA.App.Models.Data;
 using FENLEVIA.App.Models.Data.DTO;
 using FENLEVIA.App.Utilities.Helpers;
+using AtividadeLancamento = FENLEVIA.App.Models.Data.AtividadeLancamento;
 
 namespace FENLEVIA.App.Services
 {

@@ -3,7 +3,6 @@ using FENLEVIA.App.Abstractions.Services;
 using FENLEVIA.App.Enums;
 using FENLEVIA.App.Models.Data;
 using FENLEVIA.App.Models.Data.DTO;
-using FENLEVIA.App.Models.Response;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

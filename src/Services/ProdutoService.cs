@@ -2,7 +2,6 @@ using FENLEVIA.App.Abstractions.Repositories;
 using FENLEVIA.App.Abstractions.Services;
 using FENLEVIA.App.Enums;
 using FENLEVIA.App.Models.Data;
-using FENLEVIA.App.Models.Response;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,7 +1,6 @@
 using FENLEVIA.App.Abstractions.Repositories;
 using FENLEVIA.App.Abstractions.Services;
 using FENLEVIA.App.Models.Data;
-using FENLEVIA.App.Models.Response;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 

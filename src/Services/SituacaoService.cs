@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using FENLEVIA.App.Abstractions.Repositories;
 using FENLEVIA.App.Abstractions.Services;
 using FENLEVIA.App.Models.Data;
-using FENLEVIA.App.Models.Response;
 
 namespace FENLEVIA.App.Services
 {

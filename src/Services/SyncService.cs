@@ -11,6 +11,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
+using ConfigListaExibicao = FENLEVIA.App.Utilities.Helpers.ConfigListaExibicao;
 
 namespace FENLEVIA.App.Services
 {

@@ -1,6 +1,4 @@
 using FENLEVIA.App.Abstractions.Services;
-using FENLEVIA.App.ChildViews;
-using FENLEVIA.App.Config;
 using FENLEVIA.App.Controls;
 using FENLEVIA.App.Models.Data;
 using FENLEVIA.App.Models.Data.DTO;

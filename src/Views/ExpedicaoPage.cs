@@ -13,6 +13,7 @@ using System.Reflection;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using ConfigListaExibicao = FENLEVIA.App.Utilities.Helpers.ConfigListaExibicao;
 
 namespace FENLEVIA.App.Views
 {

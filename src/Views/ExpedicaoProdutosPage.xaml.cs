@@ -18,6 +18,7 @@ using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using ConfigListaExibicao = FENLEVIA.App.Utilities.Helpers.ConfigListaExibicao;
 
 namespace FENLEVIA.App.Views
 {

@@ -151,7 +151,7 @@ namespace FENLEVIA.App.Views
 
             // An empty Id means the entry has not been saved yet. The photo is stored against that
             // Id, so the user is asked to save first.
-            if (String.IsNullOrEmpty(id))
+            if (string.IsNullOrEmpty(id))
             {
                 await DisplayAlert(AppResources.Atencao, AppResources.MensagemSaveAntes, AppResources.Ok);
                 _buttonPhoto = false;
@@ -188,7 +188,7 @@ namespace FENLEVIA.App.Views
 
             _buttonSave = false;
 
-            if (!String.IsNullOrEmpty(Items.LastOrDefault().Historico))
+            if (!string.IsNullOrEmpty(Items.LastOrDefault().Historico))
             {
                 Items.ToList().Add(new LoteHistorico());
             }
@@ -205,7 +205,7 @@ namespace FENLEVIA.App.Views
 
             // Same rule as for photos: the gallery is looked up by Id, so unsaved entries are
             // rejected.
-            if (String.IsNullOrEmpty(item.Id))
+            if (string.IsNullOrEmpty(item.Id))
             {
                 await DisplayAlert(AppResources.Atencao, AppResources.MensagemSaveAntes, AppResources.Ok);
                 _buttonGallery = false;

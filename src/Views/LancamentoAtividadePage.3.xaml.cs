@@ -1,6 +1,5 @@
 using FENLEVIA.App.Abstractions.Repositories;
 using FENLEVIA.App.Abstractions.Services;
-using FENLEVIA.App.Abstractions.Services.Security;
 using FENLEVIA.App.Enums;
 using FENLEVIA.App.Models;
 using FENLEVIA.App.Models.Data;
@@ -20,10 +19,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using FENLEVIA.App.Abstractions;
 using FFImageLoading.Transformations;
-using FENLEVIA.App.Utilities.Validators;
-using FENLEVIA.App.Utilities.Exceptions;
 using Microsoft.AppCenter.Analytics;
-using FENLEVIA.App.ViewModel;
 
 namespace FENLEVIA.App.Views
 {
@@ -78,7 +74,7 @@ namespace FENLEVIA.App.Views
 
                     // On error nothing is refreshed, and the entry keeps whatever state
                     // ReadQrCodeAsync left it in.
-                    if (!String.IsNullOrEmpty(errorMessage))
+                    if (!string.IsNullOrEmpty(errorMessage))
                     {
                         _deviceActionService.Toast(errorMessage, false);
                         ReadingQrCode = false;

@@ -2,17 +2,13 @@ using FFImageLoading;
 using FFImageLoading.Transformations;
 using FFImageLoading.Work;
 using FENLEVIA.App.Abstractions.Services;
-using FENLEVIA.App.Common.Utils;
-using FENLEVIA.App.Constants;
 using FENLEVIA.App.Controls;
-using FENLEVIA.App.Controls.Pickers;
 using FENLEVIA.App.Enums;
 using FENLEVIA.App.Models.Data;
 using FENLEVIA.App.Models.Data.DTO;
 using FENLEVIA.App.Models.ViewModel;
 using FENLEVIA.App.Resources;
 using FENLEVIA.App.Services;
-using FENLEVIA.App.Utilities.Common;
 using FENLEVIA.App.Utilities.Helpers;
 using Plugin.Media.Abstractions;
 using Rg.Plugins.Popup.Extensions;
@@ -24,7 +20,6 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using AtividadeLancamento = FENLEVIA.App.Models.Data.AtividadeLancamento;
-using FENLEVIA.App.Models.Data.Enums;
 
 namespace FENLEVIA.App.Views
 {

@@ -16,36 +16,13 @@ using FENLEVIA.App.Models.Data.DTO;
 using FENLEVIA.App.Utilities.Helpers;
 using FENLEVIA.App.Enums;
 using FENLEVIA.App.Models.ViewModel;
-using FENLEVIA.App.Utilities.Constants;
-using FENLEVIA.App.Utilities.Extensions;
 using FENLEVIA.App.Views.List;
 using Xamarin.Forms.Xaml;
 
 namespace FENLEVIA.App.Views
 {
-   [XamlCompilation(XamlCompilationOptions.Compile)]
    public partial class LancamentoAtividadePage : ContentPage, ICrash
    {
-      private readonly IDeviceActionService _deviceActionService;
-      private readonly ISettings _settings;
-      private readonly IEmpresaService _empresaService;
-      private readonly IFileService _fileService;
-      private readonly IImageService _imageService;
-      private readonly IRequisicaoService _requisicaoService;
-
-      private bool _firstLoad;
-      private bool _dontrefreshscreen;
-      private bool _save;
-      private bool _saveClicked;
-      private bool _buttonPhoto;
-      private bool _buttonCancel;
-      private bool _editing;
-      private bool _horaFinalInformada;
-      private bool _settings_salvarAndamento;
-
-      private ExtendedViewCellTime TimePickerCellHoraFinal { get; set; }
-
-      public AtividadeLancamentoViewModel AtividadeLancamento { get; set; }
 
       #region Events / Actions
 
@@ -53,7 +30,6 @@ namespace FENLEVIA.App.Views
       /// These handlers are async void, so each flag drops repeat taps while its picker is still
       /// open.
       /// </summary>
-      private bool _lote_Tapped;
       private async void TextCellLote_Tapped(object sender, EventArgs e)
       {
          if (_lote_Tapped)
@@ -81,7 +57,6 @@ namespace FENLEVIA.App.Views
          _lote_Tapped = false;
       }
 
-      private bool _produto_Tapped;
       private async void TextCellProduto_Tapped(object sender, EventArgs e)
       {
          if (_produto_Tapped)
@@ -117,7 +92,6 @@ namespace FENLEVIA.App.Views
             await UpdateScreenAsync(ETableSection.Produto, false);
       }
 
-      private bool _requisicao_tapped;
       private async void TextCellRequisicao_Tapped(object sender, EventArgs e)
       {
          if (_requisicao_tapped)
@@ -144,7 +118,6 @@ namespace FENLEVIA.App.Views
          await UpdateScreenAsync(ETableSection.Requisicoes, false);
       }
 
-      private bool _novaEmpresa_Tapped;
       private async void TextCellNovaEmpresa_Tapped(object sender, EventArgs e)
       {
          if (_novaEmpresa_Tapped)
@@ -157,7 +130,7 @@ namespace FENLEVIA.App.Views
          await Utilities.Helpers.List.CallSingleSelectableListAsync(_empresaService,
             async (o, args) =>
             {
-               var empresa = (Empresa)((ListView)o).SelectedItem;
+               var empresa = (Empresa)((Xamarin.Forms.ListView)o).SelectedItem;
                AtividadeLancamento.NovaEmpresa = empresa.Id;
                AtividadeLancamento.NovaEmpresaDescricao = empresa.Descricao;
 

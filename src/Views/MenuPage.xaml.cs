@@ -11,6 +11,7 @@ using System.Threading.Tasks;
 using Unity;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using Menu = FENLEVIA.App.Models.Menu;
 
 namespace FENLEVIA.App.Views
 {

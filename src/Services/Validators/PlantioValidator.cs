@@ -4,8 +4,6 @@ using System.Linq;
 using FENLEVIA.App.Abstractions.Services;
 using FENLEVIA.App.Enums;
 using FENLEVIA.App.Models.ViewModel;
-using FENLEVIA.App.Models.ViewModel.Features;
-using FENLEVIA.App.Services.Comparers;
 using FENLEVIA.App.Specifications;
 using FENLEVIA.App.Specifications.Assertions;
 using FENLEVIA.App.Validation;

@@ -8,7 +8,6 @@ using FENLEVIA.App.Models.ViewModel;
 using FENLEVIA.App.Resources;
 using FENLEVIA.App.Views;
 using FENLEVIA.App.Views.List;
-using FENLEVIA.App.Views.List.Carousel;
 using Plugin.Settings.Abstractions;
 using System;
 using System.Collections.Generic;

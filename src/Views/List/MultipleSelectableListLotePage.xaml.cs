@@ -1,6 +1,5 @@
 using FENLEVIA.App.Abstractions.Services;
 using FENLEVIA.App.Controls;
-using FENLEVIA.App.Controls.PopupPages;
 using FENLEVIA.App.Models;
 using FENLEVIA.App.Models.Data;
 using FENLEVIA.App.Models.Data.DTO;
@@ -17,6 +16,8 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SearchBar = Xamarin.Forms.SearchBar;
+using ConfigListaExibicao = FENLEVIA.App.Utilities.Helpers.ConfigListaExibicao;
+using AtividadeLancamento = FENLEVIA.App.Utilities.Helpers.AtividadeLancamento;
 
 namespace FENLEVIA.App.Views.List
 {

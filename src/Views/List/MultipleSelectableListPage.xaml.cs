@@ -12,6 +12,7 @@ using FENLEVIA.App.Utilities;
 using FENLEVIA.App.Utilities.Helpers;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using ConfigListaExibicao = FENLEVIA.App.Utilities.Helpers.ConfigListaExibicao;
 
 namespace FENLEVIA.App.Views.List
 {

@@ -9,14 +9,10 @@ using FENLEVIA.App.Utilities.Helpers;
 using Plugin.Connectivity;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using FENLEVIA.App.Behaviors;
 using FENLEVIA.App.Models.Data.DTO;
 using FENLEVIA.App.Resources;
-using FENLEVIA.App.Service.Table;
 using FENLEVIA.App.Services;
 using FENLEVIA.App.Utilities;
-using FENLEVIA.App.Views.Editor;
-using FENLEVIA.App.Models.Domain;
 using Constants = FENLEVIA.App.Utilities.Constants;
 using String = FENLEVIA.App.Utilities.String;
 
