@@ -37,6 +37,8 @@ namespace FENLEVIA.App.Enums
         DescarteParcial = 14,
         Transformacao = 15,
         AlteracaoDeEmpresa = 16,
+        CicloProdutivo = 17,
+        SubtraiQTInsumoUsadoLote = 18,
         /// <summary>
         /// A system activity, kept apart from PreenchimentoRecipiente (8), which users choose.
         /// </summary>

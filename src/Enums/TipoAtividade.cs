@@ -6,6 +6,11 @@ namespace FENLEVIA.App.Enums
         /// Implicit values 0 and 1.
         /// </summary>
         DeduzEstoqueDoInsumo,
-        AcresceEstoqueDoInsumo
+        AcresceEstoqueDoInsumo,
+        /// <summary>
+        /// Another name for DeduzEstoqueDoInsumo (same value), used where products are recorded
+        /// with factor -1.
+        /// </summary>
+        SubtraiEstoqueDoInsumo = DeduzEstoqueDoInsumo
     }
 }

@@ -23,7 +23,7 @@ namespace FENLEVIA.App.Repositories
                 SELECT
                     agm.*,
                     f.Descricao AS Mef
-                FROM atividade_grupo_mef AS agm
+                FROM atividades_grupo_mefs AS agm
                 INNER JOIN mefs AS f ON f.Id=agm.IdMef
                 WHERE
                     agm.IdGrupoAtividade = ?", idAtividadeGrupo) as IEnumerable<AtividadeGrupoMefDTO>);

@@ -105,7 +105,7 @@ namespace FENLEVIA.App.Repositories
             return Task.FromResult<OrdemProducaoDTO>(result?.FirstOrDefault());
         }
 
-        public Task<OrdemProducaoDTO> GetByCodigoPedidoZENRADOR(int empresa, string codigo)
+        public Task<OrdemProducaoDTO> GetByCodigoPedidoCVH(int empresa, string codigo)
         {
             var sql = @" SELECT
                     op.IdOC,

@@ -24,7 +24,7 @@ namespace FENLEVIA.App.Repositories
         /// </summary>
         public Task<IEnumerable<PlanejamentoDTO>> GetAllFullAsync()
         {
-            return Task.FromResult(Connection.Query<PlanejamentoDTO>(
+            return Task.FromResult<IEnumerable<PlanejamentoDTO>>(Connection.Query<PlanejamentoDTO>(
                 @"
                 SELECT
                     p.*,
@@ -41,7 +41,7 @@ namespace FENLEVIA.App.Repositories
         /// </summary>
         public Task<IEnumerable<PlanejamentoDTO>> GetAllFullDateTodayAsync()
         {
-            return Task.FromResult(Connection.Query<PlanejamentoDTO>(
+            return Task.FromResult<IEnumerable<PlanejamentoDTO>>(Connection.Query<PlanejamentoDTO>(
                 @"
                 SELECT
                     p.*,
@@ -58,7 +58,7 @@ namespace FENLEVIA.App.Repositories
         /// </summary>
         public Task<IEnumerable<PlanejamentoDTO>> GetAllFullDateBeforeTodayAsync()
         {
-            return Task.FromResult(Connection.Query<PlanejamentoDTO>(
+            return Task.FromResult<IEnumerable<PlanejamentoDTO>>(Connection.Query<PlanejamentoDTO>(
                 @"
                 SELECT
                     p.*,

@@ -24,7 +24,7 @@ namespace FENLEVIA.App.Repositories
         /// </summary>
         public Task<IEnumerable<ProdutoComercial>> GetByProdutoId(int idProduto)
         {
-            return Task.FromResult(Connection.Query<ProdutoComercial>(
+            return Task.FromResult<IEnumerable<ProdutoComercial>>(Connection.Query<ProdutoComercial>(
                 $@"
                 SELECT pc.*
                 FROM produtos_comercial pc

@@ -20,7 +20,7 @@ namespace FENLEVIA.App.Repositories
         /// </summary>
         public Task<IEnumerable<ProdutoComposicaoDTO>> GetFullByProdutoAsync(int idProduto)
         {
-            return Task.FromResult(Connection.Query<ProdutoComposicaoDTO>(
+            return Task.FromResult<IEnumerable<ProdutoComposicaoDTO>>(Connection.Query<ProdutoComposicaoDTO>(
                 $@"
                 SELECT pc.*,
                     p.Descricao AS Produto,

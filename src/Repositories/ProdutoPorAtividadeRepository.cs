@@ -23,7 +23,7 @@ namespace FENLEVIA.App.Repositories
         /// </summary>
         public Task<IEnumerable<ProdutoPorAtividadeDTO>> GetByprodutoAtividade(int idProdutoPrincipal, Enums.AtividadePadrao tipoAtividade, int? idestagio)
         {
-            return Task.FromResult(Connection.Query<ProdutoPorAtividadeDTO>(
+            return Task.FromResult<IEnumerable<ProdutoPorAtividadeDTO>>(Connection.Query<ProdutoPorAtividadeDTO>(
                 $@"SELECT
                 ppa.*,
                 p.Descricao AS ProdutoDescricao,
@@ -40,7 +40,7 @@ namespace FENLEVIA.App.Repositories
         /// </summary>
         public Task<IEnumerable<ProdutoPorAtividadeDTO>> GetByprodutoAtividade(Enums.AtividadePadrao tipoAtividade, int? idestagio)
         {
-            return Task.FromResult(Connection.Query<ProdutoPorAtividadeDTO>(
+            return Task.FromResult<IEnumerable<ProdutoPorAtividadeDTO>>(Connection.Query<ProdutoPorAtividadeDTO>(
                 $@"SELECT
                 ppa.*
                 FROM produtos_poratividade AS ppa

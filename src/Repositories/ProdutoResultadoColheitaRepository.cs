@@ -42,7 +42,7 @@ namespace FENLEVIA.App.Repositories
             if (!string.IsNullOrEmpty(sqlWhere))
                 sqlWhere += " ) ";
 
-            return Task.FromResult(Connection.Query<ProdutoResultadoColheitaDTO>(
+            return Task.FromResult<IEnumerable<ProdutoResultadoColheitaDTO>>(Connection.Query<ProdutoResultadoColheitaDTO>(
                 $@"
                 SELECT pr.*
                 FROM produtos_resultado_colheita pr
@@ -51,7 +51,7 @@ namespace FENLEVIA.App.Repositories
 
         public Task<IEnumerable<ProdutoResultadoColheitaDTO>> GetFullByProdutoAsync(int idProduto)
         {
-            return Task.FromResult(Connection.Query<ProdutoResultadoColheitaDTO>(
+            return Task.FromResult<IEnumerable<ProdutoResultadoColheitaDTO>>(Connection.Query<ProdutoResultadoColheitaDTO>(
                 $@"
                 SELECT pr.*
                 FROM produtos_resultado_colheita pr

@@ -16,7 +16,7 @@ namespace FENLEVIA.App.Repositories
         /// </summary>
         public Task<IEnumerable<AlvoAvaliacao>> GetAllByAlvoAsync(int idAlvo)
         {
-            return Task.FromResult(Connection.Query<AlvoAvaliacao>(
+            return Task.FromResult<IEnumerable<AlvoAvaliacao>>(Connection.Query<AlvoAvaliacao>(
                 $@"
                 SELECT
                     a.*

@@ -16,7 +16,7 @@ namespace FENLEVIA.App.Repositories
         /// </summary>
         public Task<IEnumerable<Atividade>> GetAllByAtividadePadraoAsync(Enums.AtividadePadrao atividadePadrao)
         {
-            return Task.FromResult(Connection.Query<Atividade>(
+            return Task.FromResult<IEnumerable<Atividade>>(Connection.Query<Atividade>(
                 $@"
                 SELECT
                     a.*

@@ -18,7 +18,7 @@ namespace FENLEVIA.App.Repositories
         /// </summary>
         public Task<IEnumerable<AtividadeFuncionarioDTO>> GetAllByAtividadeAsync(int idAtividade)
         {
-            return Task.FromResult(Connection.Query<AtividadeFuncionarioDTO>(
+            return Task.FromResult<IEnumerable<AtividadeFuncionarioDTO>>(Connection.Query<AtividadeFuncionarioDTO>(
                 $@"
                 SELECT
                     af.*,

@@ -2,6 +2,7 @@ using FENLEVIA.App.Abstractions.Repositories;
 using FENLEVIA.App.Abstractions.Services;
 using FENLEVIA.App.Models.Data;
 using FENLEVIA.App.Models.Data.DTO;
+using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
@@ -43,6 +44,16 @@ namespace FENLEVIA.App.Services
         public Task<AtividadeGrupoMef> GetByIdAsync(string id)
         {
             return _atividadeGrupoMefRepository.GetByIdAsync(id);
+        }
+
+        public Task DeleteAsync(AtividadeGrupoMef model)
+        {
+            throw new NotImplementedException();
+        }
+
+        public Task DeleteOldAsync(IEnumerable<AtividadeGrupoMef> localList, IEnumerable<AtividadeGrupoMef> list)
+        {
+            throw new NotImplementedException();
         }
 
         /// <summary>

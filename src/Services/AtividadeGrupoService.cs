@@ -2,6 +2,7 @@ using FENLEVIA.App.Abstractions.Repositories;
 using FENLEVIA.App.Abstractions.Services;
 using FENLEVIA.App.Models.Data;
 using FENLEVIA.App.Models.Data.DTO;
+using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
@@ -49,6 +50,16 @@ namespace FENLEVIA.App.Services
         public Task<AtividadeGrupo> GetByIdAsync(string id)
         {
             return _atividadeGrupoRepository.GetByIdAsync(id);
+        }
+
+        public Task DeleteAsync(AtividadeGrupo model)
+        {
+            throw new NotImplementedException();
+        }
+
+        public Task DeleteOldAsync(IEnumerable<AtividadeGrupo> localList, IEnumerable<AtividadeGrupo> list)
+        {
+            throw new NotImplementedException();
         }
 
         /// <summary>

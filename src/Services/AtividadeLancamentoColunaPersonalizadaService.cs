@@ -2,6 +2,7 @@ using FENLEVIA.App.Abstractions.Repositories;
 using FENLEVIA.App.Abstractions.Services;
 using FENLEVIA.App.Models.Data;
 using FENLEVIA.App.Models.Data.DTO;
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -46,6 +47,17 @@ namespace FENLEVIA.App.Services
         public Task DeleteAsync(AtividadeLancamentoColunasPersonalizadas model)
         {
             return _atividadeLancamentoColunasPersonalizadasRepository.DeleteAsync(model);
+        }
+
+        public Task DeleteOldAsync(IEnumerable<AtividadeLancamentoColunasPersonalizadas> localList, IEnumerable<AtividadeLancamentoColunasPersonalizadas> list)
+        {
+            throw new NotImplementedException();
+        }
+
+        public Task Populate(IEnumerable<AtividadeLancamentoColunasPersonalizadas> list)
+        {
+            _atividadeLancamentoColunasPersonalizadasRepository.DeleteAllAsync();
+            return _atividadeLancamentoColunasPersonalizadasRepository.InsertAllAsync(list);
         }
 
         /// <summary>

@@ -2,6 +2,7 @@ using FENLEVIA.App.Abstractions.Repositories;
 using FENLEVIA.App.Abstractions.Services;
 using FENLEVIA.App.Models.Data;
 using FENLEVIA.App.Models.Data.DTO;
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -45,6 +46,17 @@ namespace FENLEVIA.App.Services
         public Task DeleteAsync(AtividadeLancamentoFuncionario model)
         {
             return _atividadeLancamentoFuncionarioRepository.DeleteAsync(model);
+        }
+
+        public Task DeleteOldAsync(IEnumerable<AtividadeLancamentoFuncionario> localList, IEnumerable<AtividadeLancamentoFuncionario> list)
+        {
+            throw new NotImplementedException();
+        }
+
+        public Task Populate(IEnumerable<AtividadeLancamentoFuncionario> list)
+        {
+            _atividadeLancamentoFuncionarioRepository.DeleteAllAsync();
+            return _atividadeLancamentoFuncionarioRepository.InsertAllAsync(list);
         }
 
         /// <summary>

@@ -3,6 +3,7 @@ using FENLEVIA.App.Abstractions.Services;
 using FENLEVIA.App.Models.Data;
 using FENLEVIA.App.Models.Data.DTO;
 using System;
+using System.Collections.Generic;
 using System.Threading.Tasks;
 
 namespace FENLEVIA.App.Services
@@ -45,6 +46,17 @@ namespace FENLEVIA.App.Services
         public Task DeleteAsync(AtividadeLancamentoLocalizacao model)
         {
             return _atividadeLancamentoLocalizacaoRepository.DeleteAsync(model);
+        }
+
+        public Task DeleteOldAsync(IEnumerable<AtividadeLancamentoLocalizacao> localList, IEnumerable<AtividadeLancamentoLocalizacao> list)
+        {
+            throw new NotImplementedException();
+        }
+
+        public Task Populate(IEnumerable<AtividadeLancamentoLocalizacao> list)
+        {
+            _atividadeLancamentoLocalizacaoRepository.DeleteAllAsync();
+            return _atividadeLancamentoLocalizacaoRepository.InsertAllAsync(list);
         }
 
         /// <summary>

@@ -52,6 +52,17 @@ namespace FENLEVIA.App.Services
             return _atividadeLancamentoLoteRepository.DeleteAsync(model);
         }
 
+        public Task DeleteOldAsync(IEnumerable<AtividadeLancamentoLote> localList, IEnumerable<AtividadeLancamentoLote> list)
+        {
+            throw new NotImplementedException();
+        }
+
+        public Task Populate(IEnumerable<AtividadeLancamentoLote> list)
+        {
+            _atividadeLancamentoLoteRepository.DeleteAllAsync();
+            return _atividadeLancamentoLoteRepository.InsertAllAsync(list);
+        }
+
         /// <summary>
         /// Awaits the repository lookup and passes its result through unchanged.
         /// </summary>

@@ -2,6 +2,7 @@ using FENLEVIA.App.Abstractions.Repositories;
 using FENLEVIA.App.Abstractions.Services;
 using FENLEVIA.App.Models.Data;
 using FENLEVIA.App.Models.Data.DTO;
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -45,6 +46,17 @@ namespace FENLEVIA.App.Services
         public Task DeleteAsync(AtividadeLancamentoMef model)
         {
             return _atividadeLancamentoMefRepository.DeleteAsync(model);
+        }
+
+        public Task DeleteOldAsync(IEnumerable<AtividadeLancamentoMef> localList, IEnumerable<AtividadeLancamentoMef> list)
+        {
+            throw new NotImplementedException();
+        }
+
+        public Task Populate(IEnumerable<AtividadeLancamentoMef> list)
+        {
+            _atividadeLancamentoMefRepository.DeleteAllAsync();
+            return _atividadeLancamentoMefRepository.InsertAllAsync(list);
         }
 
         /// <summary>

@@ -2,6 +2,7 @@ using FENLEVIA.App.Abstractions.Repositories;
 using FENLEVIA.App.Abstractions.Services;
 using FENLEVIA.App.Models.Data;
 using FENLEVIA.App.Models.Data.DTO;
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -45,6 +46,17 @@ namespace FENLEVIA.App.Services
         public Task DeleteAsync(AtividadeLancamentoProduto model)
         {
             return _atividadeLancamentoProdutoRepository.DeleteAsync(model);
+        }
+
+        public Task DeleteOldAsync(IEnumerable<AtividadeLancamentoProduto> localList, IEnumerable<AtividadeLancamentoProduto> list)
+        {
+            throw new NotImplementedException();
+        }
+
+        public Task Populate(IEnumerable<AtividadeLancamentoProduto> list)
+        {
+            _atividadeLancamentoProdutoRepository.DeleteAllAsync();
+            return _atividadeLancamentoProdutoRepository.InsertAllAsync(list);
         }
 
         /// <summary>

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -25,6 +26,11 @@ namespace FENLEVIA.App.Services
             return _atividadeLancamentoQrCodeRepository.InsertAsync(model);
         }
 
+        public Task UpdateAsync(AtividadeLancamentoQrCode model)
+        {
+            return _atividadeLancamentoQrCodeRepository.UpdateAsync(model);
+        }
+
         public Task UpsertAsync(AtividadeLancamentoQrCode model)
         {
             return _atividadeLancamentoQrCodeRepository.UpsertAsync(model);
@@ -38,6 +44,17 @@ namespace FENLEVIA.App.Services
         public Task DeleteAsync(AtividadeLancamentoQrCode model)
         {
             return _atividadeLancamentoQrCodeRepository.DeleteAsync(model);
+        }
+
+        public Task DeleteOldAsync(IEnumerable<AtividadeLancamentoQrCode> localList, IEnumerable<AtividadeLancamentoQrCode> list)
+        {
+            throw new NotImplementedException();
+        }
+
+        public Task Populate(IEnumerable<AtividadeLancamentoQrCode> list)
+        {
+            _atividadeLancamentoQrCodeRepository.DeleteAllAsync();
+            return _atividadeLancamentoQrCodeRepository.InsertAllAsync(list);
         }
 
         public Task<IEnumerable<AtividadeLancamentoQrCode>> GetFullByAtividadeLancamentoAsync(string idAtividadeLancamento)

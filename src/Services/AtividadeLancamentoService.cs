@@ -92,6 +92,17 @@ namespace FENLEVIA.App.Services
             return _atividadeLancamentoRepository.DeleteAsync(model);
         }
 
+        public Task DeleteOldAsync(IEnumerable<AtividadeLancamento> localList, IEnumerable<AtividadeLancamento> list)
+        {
+            throw new NotImplementedException();
+        }
+
+        public Task Populate(IEnumerable<AtividadeLancamento> list)
+        {
+            _atividadeLancamentoRepository.DeleteAllAsync();
+            return _atividadeLancamentoRepository.InsertAllAsync(list);
+        }
+
         #endregion
 
         #region GetAll
@@ -114,29 +125,27 @@ namespace FENLEVIA.App.Services
                 atividadeLancamento.AtividadeLancamentoLocalizacao = await _atividadeLancamentoLocalizacaoService.GetFullByAtividadeLancamentoAsync(id);
 
                 var funcionarios = await _atividadeLancamentoFuncionarioService.GetFullByAtividadeLancamentoAsync(id);
-                // These casts need ToExtendedList to return a List of the same element type; any
-                // other type throws InvalidCastException.
-                atividadeLancamento.AtividadeLancamentoFuncionarios = (List<AtividadeLancamentoFuncionarioDTO>)funcionarios.ToExtendedList();
+                atividadeLancamento.AtividadeLancamentoFuncionarios = funcionarios.ToExtendedList();
 
                 var mefs = await _atividadeLancamentoMefService.GetFullByAtividadeLancamentoAsync(id);
-                atividadeLancamento.AtividadeLancamentoMefs = (List<AtividadeLancamentoMefDTO>)mefs.ToExtendedList();
+                atividadeLancamento.AtividadeLancamentoMefs = mefs.ToExtendedList();
 
                 var atividadeLancamentoColunaPersonalizada = await _atividadeLancamentoColunaPersonalizadaService.GetFullByAtividadeLancamentoAsync(id, atividadeLancamento.IdAtividade);
-                atividadeLancamento.AtividadeLancamentoColunasPersonalizadas = (List<AtividadeLancamentoColunasPersonalizadasDTO>)atividadeLancamentoColunaPersonalizada.ToExtendedList();
+                atividadeLancamento.AtividadeLancamentoColunasPersonalizadas = atividadeLancamentoColunaPersonalizada.ToExtendedList();
 
                 var atividadeLancamentoLote = await _atividadeLancamentoLoteService.GetFullByAtividadeLancamentoAsync(id);
-                atividadeLancamento.AtividadeLancamentoLotes = (List<AtividadeLancamentoLoteDTO>)atividadeLancamentoLote.ToExtendedList();
+                atividadeLancamento.AtividadeLancamentoLotes = atividadeLancamentoLote.ToExtendedList();
 
                 var atividadeLancamentoProduto = await _atividadeLancamentoProdutoService.GetFullByAtividadeLancamentoAsync(id);
-                atividadeLancamento.AtividadeLancamentoProdutos = (List<AtividadeLancamentoProdutoDTO>)atividadeLancamentoProduto.ToExtendedList();
+                atividadeLancamento.AtividadeLancamentoProdutos = atividadeLancamentoProduto.ToExtendedList();
 
                 var image = await _imageService.GetByIdVinculoAsync(id);
-                atividadeLancamento.Images = (List<MPImage>)image.ToExtendedList();
+                atividadeLancamento.Images = image.ToExtendedList();
 
                 atividadeLancamento.Culture = _localizeService.GetCurrentCultureInfo();
                 
                 var atividadeLancamentoQrCodes = await _atividadeLancamentoQrCodeService.GetFullByAtividadeLancamentoAsync(id);
-                atividadeLancamento.AtividadeLancamentoQrCodes = (List<AtividadeLancamentoQrCode>)atividadeLancamentoQrCodes.ToExtendedList();
+                atividadeLancamento.AtividadeLancamentoQrCodes = atividadeLancamentoQrCodes.ToExtendedList();
             }
 
             return atividadeLancamento;
@@ -165,27 +174,27 @@ namespace FENLEVIA.App.Services
                 atividadeLancamento.AtividadeLancamentoLocalizacao = await _atividadeLancamentoLocalizacaoService.GetFullByAtividadeLancamentoAsync(atividadeLancamento.Id);
 
                 var funcionarios = await _atividadeLancamentoFuncionarioService.GetFullByAtividadeLancamentoAsync(atividadeLancamento.Id);
-                atividadeLancamento.AtividadeLancamentoFuncionarios = (List<AtividadeLancamentoFuncionarioDTO>)funcionarios.ToExtendedList();
+                atividadeLancamento.AtividadeLancamentoFuncionarios = funcionarios.ToExtendedList();
 
                 var mefs = await _atividadeLancamentoMefService.GetFullByAtividadeLancamentoAsync(atividadeLancamento.Id);
-                atividadeLancamento.AtividadeLancamentoMefs = (List<AtividadeLancamentoMefDTO>)mefs.ToExtendedList();
+                atividadeLancamento.AtividadeLancamentoMefs = mefs.ToExtendedList();
 
                 var atividadeLancamentoColunaPersonalizada = await _atividadeLancamentoColunaPersonalizadaService.GetFullByAtividadeLancamentoAsync(atividadeLancamento.Id, atividadeLancamento.IdAtividade);
-                atividadeLancamento.AtividadeLancamentoColunasPersonalizadas = (List<AtividadeLancamentoColunasPersonalizadasDTO>)atividadeLancamentoColunaPersonalizada.ToExtendedList();
+                atividadeLancamento.AtividadeLancamentoColunasPersonalizadas = atividadeLancamentoColunaPersonalizada.ToExtendedList();
 
                 var atividadeLancamentoLote = await _atividadeLancamentoLoteService.GetFullByAtividadeLancamentoAsync(atividadeLancamento.Id);
-                atividadeLancamento.AtividadeLancamentoLotes = (List<AtividadeLancamentoLoteDTO>)atividadeLancamentoLote.ToExtendedList();
+                atividadeLancamento.AtividadeLancamentoLotes = atividadeLancamentoLote.ToExtendedList();
 
                 var atividadeLancamentoProduto = await _atividadeLancamentoProdutoService.GetFullByAtividadeLancamentoAsync(atividadeLancamento.Id);
-                atividadeLancamento.AtividadeLancamentoProdutos = (List<AtividadeLancamentoProdutoDTO>)atividadeLancamentoProduto.ToExtendedList();
+                atividadeLancamento.AtividadeLancamentoProdutos = atividadeLancamentoProduto.ToExtendedList();
 
                 var image = await _imageService.GetByIdVinculoAsync(atividadeLancamento.Id);
-                atividadeLancamento.Images = (List<MPImage>)image.ToExtendedList();
+                atividadeLancamento.Images = image.ToExtendedList();
 
                 atividadeLancamento.Culture = _localizeService.GetCurrentCultureInfo();
 
                 var atividadeLancamentoQrCodes = await _atividadeLancamentoQrCodeService.GetFullByAtividadeLancamentoAsync(atividadeLancamento.Id);
-                atividadeLancamento.AtividadeLancamentoQrCodes = (List<AtividadeLancamentoQrCode>)atividadeLancamentoQrCodes.ToExtendedList();
+                atividadeLancamento.AtividadeLancamentoQrCodes = atividadeLancamentoQrCodes.ToExtendedList();
             }
 
             return atividadeLancamentoDtos;
@@ -365,22 +374,22 @@ namespace FENLEVIA.App.Services
                 atividadeLancamento.AtividadeLancamentoLocalizacao = await _atividadeLancamentoLocalizacaoService.GetFullByAtividadeLancamentoAsync(atividadeLancamento.Id);
 
                 var funcionarios = await _atividadeLancamentoFuncionarioService.GetFullByAtividadeLancamentoAsync(atividadeLancamento.Id);
-                atividadeLancamento.AtividadeLancamentoFuncionarios = (List<AtividadeLancamentoFuncionarioDTO>)funcionarios.ToExtendedList();
+                atividadeLancamento.AtividadeLancamentoFuncionarios = funcionarios.ToExtendedList();
 
                 var mefs = await _atividadeLancamentoMefService.GetFullByAtividadeLancamentoAsync(atividadeLancamento.Id);
-                atividadeLancamento.AtividadeLancamentoMefs = (List<AtividadeLancamentoMefDTO>)mefs.ToExtendedList();
+                atividadeLancamento.AtividadeLancamentoMefs = mefs.ToExtendedList();
 
                 var atividadeLancamentoColunaPersonalizada = await _atividadeLancamentoColunaPersonalizadaService.GetFullByAtividadeLancamentoAsync(atividadeLancamento.Id, atividadeLancamento.IdAtividade);
-                atividadeLancamento.AtividadeLancamentoColunasPersonalizadas = (List<AtividadeLancamentoColunasPersonalizadasDTO>)atividadeLancamentoColunaPersonalizada.ToExtendedList();
+                atividadeLancamento.AtividadeLancamentoColunasPersonalizadas = atividadeLancamentoColunaPersonalizada.ToExtendedList();
 
                 var atividadeLancamentoLote = await _atividadeLancamentoLoteService.GetFullByAtividadeLancamentoAsync(atividadeLancamento.Id);
-                atividadeLancamento.AtividadeLancamentoLotes = (List<AtividadeLancamentoLoteDTO>)atividadeLancamentoLote.ToExtendedList();
+                atividadeLancamento.AtividadeLancamentoLotes = atividadeLancamentoLote.ToExtendedList();
 
                 var atividadeLancamentoProduto = await _atividadeLancamentoProdutoService.GetFullByAtividadeLancamentoAsync(atividadeLancamento.Id);
-                atividadeLancamento.AtividadeLancamentoProdutos = (List<AtividadeLancamentoProdutoDTO>)atividadeLancamentoProduto.ToExtendedList();
+                atividadeLancamento.AtividadeLancamentoProdutos = atividadeLancamentoProduto.ToExtendedList();
 
                 var atividadeLancamentoQrCodes = await _atividadeLancamentoQrCodeService.GetFullByAtividadeLancamentoAsync(atividadeLancamento.Id);
-                atividadeLancamento.AtividadeLancamentoQrCodes = (List<AtividadeLancamentoQrCode>)atividadeLancamentoQrCodes.ToExtendedList();
+                atividadeLancamento.AtividadeLancamentoQrCodes = atividadeLancamentoQrCodes.ToExtendedList();
             }
 
             return atividades;

@@ -2,6 +2,7 @@ using FENLEVIA.App.Abstractions.Repositories;
 using FENLEVIA.App.Abstractions.Services;
 using FENLEVIA.App.Models.Data;
 using FENLEVIA.App.Models.Data.DTO;
+using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
@@ -39,6 +40,16 @@ namespace FENLEVIA.App.Services
         public Task<AtividadeMef> GetByIdAsync(string id)
         {
             return _atividadeMefRepository.GetByIdAsync(id);
+        }
+
+        public Task DeleteAsync(AtividadeMef model)
+        {
+            throw new NotImplementedException();
+        }
+
+        public Task DeleteOldAsync(IEnumerable<AtividadeMef> localList, IEnumerable<AtividadeMef> list)
+        {
+            throw new NotImplementedException();
         }
 
         /// <summary>

@@ -28,6 +28,14 @@ namespace FENLEVIA.App.Services
     public Task<MPImage> GetByIdAsync(string id) => _imageRepository.GetByIdAsync(id);
 
     public Task DeleteAsync(MPImage model) => _imageRepository.DeleteAsync(model);
+
+    public Task DeleteOldAsync(System.Collections.Generic.IEnumerable<MPImage> localList, System.Collections.Generic.IEnumerable<MPImage> list) => throw new System.NotImplementedException();
+
+    public Task Populate(System.Collections.Generic.IEnumerable<MPImage> list)
+    {
+      _imageRepository.DeleteAllAsync();
+      return _imageRepository.InsertAllAsync(list);
+    }
     #endregion Insert, Update e Delete
 
     #region GetFull

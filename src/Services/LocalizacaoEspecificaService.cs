@@ -1,6 +1,7 @@
 using FENLEVIA.App.Abstractions.Repositories;
 using FENLEVIA.App.Abstractions.Services;
 using FENLEVIA.App.Models.Data;
+using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
@@ -31,6 +32,10 @@ namespace FENLEVIA.App.Services
     public Task UpsertAsync(LocalizacaoEspecifica model) => _localizacaoEspecificaRepository.UpsertAsync(model);
 
     public Task<LocalizacaoEspecifica> GetByIdAsync(int id) => _localizacaoEspecificaRepository.GetByIdAsync(id);
+
+    public Task DeleteAsync(LocalizacaoEspecifica model) => throw new NotImplementedException();
+
+    public Task DeleteOldAsync(IEnumerable<LocalizacaoEspecifica> localList, IEnumerable<LocalizacaoEspecifica> list) => throw new NotImplementedException();
     #endregion Insert, Update e Delete
 
     #region Api

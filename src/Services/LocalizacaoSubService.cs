@@ -1,6 +1,7 @@
 using FENLEVIA.App.Abstractions.Repositories;
 using FENLEVIA.App.Abstractions.Services;
 using FENLEVIA.App.Models.Data;
+using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
@@ -31,6 +32,10 @@ namespace FENLEVIA.App.Services
     public Task UpsertAsync(LocalizacaoSub model) => _localizacaoSubRepository.UpsertAsync(model);
 
     public Task<LocalizacaoSub> GetByIdAsync(int id) => _localizacaoSubRepository.GetByIdAsync(id);
+
+    public Task DeleteAsync(LocalizacaoSub model) => throw new NotImplementedException();
+
+    public Task DeleteOldAsync(IEnumerable<LocalizacaoSub> localList, IEnumerable<LocalizacaoSub> list) => throw new NotImplementedException();
     #endregion Insert, Update e Delete
 
     #region Api

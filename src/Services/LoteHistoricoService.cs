@@ -3,6 +3,7 @@ using FENLEVIA.App.Abstractions.Services;
 using FENLEVIA.App.Controls;
 using FENLEVIA.App.Models;
 using FENLEVIA.App.Models.Data;
+using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
@@ -54,9 +55,17 @@ namespace FENLEVIA.App.Services
     public Task<LoteHistorico> GetByIdAsync(string id) => _loteHistoricoRepository.GetByIdAsync(id);
 
     public Task DeleteAsync(LoteHistorico model) => _loteHistoricoRepository.DeleteAsync(model);
+
+    public Task DeleteOldAsync(IEnumerable<LoteHistorico> localList, IEnumerable<LoteHistorico> list) => throw new NotImplementedException();
     #endregion Insert, Update e Delete
 
     #region Api
+    public Task Populate(IEnumerable<LoteHistorico> list)
+    {
+      _loteHistoricoRepository.DeleteAllAsync();
+      return _loteHistoricoRepository.InsertAllAsync(list);
+    }
+
     public async Task<IEnumerable<LoteHistorico>> GetByIdLoteAsync(int idLote) => await _loteHistoricoRepository.GetByIdLoteAsync(idLote);
 
     /// <summary>

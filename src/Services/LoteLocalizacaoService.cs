@@ -38,6 +38,10 @@ namespace FENLEVIA.App.Services
     public async Task UpsertAsync(LoteLocalizacao model) => await _loteLocalizacaoRepository.UpsertAsync(model);
 
     public async Task<LoteLocalizacao> GetByIdAsync(int id) => await _loteLocalizacaoRepository.GetByIdAsync(id);
+
+    public Task DeleteAsync(LoteLocalizacao model) => throw new NotImplementedException();
+
+    public Task DeleteOldAsync(IEnumerable<LoteLocalizacao> localList, IEnumerable<LoteLocalizacao> list) => throw new NotImplementedException();
     #endregion Insert, Update e Delete
 
     #region Api

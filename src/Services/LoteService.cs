@@ -33,6 +33,10 @@ namespace FENLEVIA.App.Services
     public async Task UpsertAsync(Lote model) => await _loteRepository.UpsertAsync(model);
 
     public async Task<Lote> GetByIdAsync(int id) => await _loteRepository.GetByIdAsync(id);
+
+    public Task DeleteAsync(Lote model) => throw new NotImplementedException();
+
+    public Task DeleteOldAsync(IEnumerable<Lote> localList, IEnumerable<Lote> list) => throw new NotImplementedException();
     #endregion Insert, Update e Delete
 
     #region Api

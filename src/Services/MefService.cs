@@ -1,6 +1,7 @@
 using FENLEVIA.App.Abstractions.Repositories;
 using FENLEVIA.App.Abstractions.Services;
 using FENLEVIA.App.Models.Data;
+using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
@@ -30,6 +31,10 @@ namespace FENLEVIA.App.Services
     public Task UpsertAsync(Mef model) => _mefRepository.UpsertAsync(model);
 
     public Task<Mef> GetByIdAsync(int id) => _mefRepository.GetByIdAsync(id);
+
+    public Task DeleteAsync(Mef model) => throw new NotImplementedException();
+
+    public Task DeleteOldAsync(IEnumerable<Mef> localList, IEnumerable<Mef> list) => throw new NotImplementedException();
     #endregion Insert, Update e Delete
 
     #region Api

@@ -43,6 +43,16 @@ namespace FENLEVIA.App.Services
             return _produtoResultadoColheitaRepository.GetByIdAsync(id);
         }
 
+        public Task DeleteAsync(ProdutoResultadoColheita model)
+        {
+            throw new NotImplementedException();
+        }
+
+        public Task DeleteOldAsync(IEnumerable<ProdutoResultadoColheita> localList, IEnumerable<ProdutoResultadoColheita> list)
+        {
+            throw new NotImplementedException();
+        }
+
         /// <summary>
         /// Replaces the stored table with the given list, so the list should hold every row to
         /// keep.

@@ -45,6 +45,16 @@ namespace FENLEVIA.App.Services
             return _produtoRepository.GetByIdAsync(id);
         }
 
+        public Task DeleteAsync(Produto model)
+        {
+            throw new NotImplementedException();
+        }
+
+        public Task DeleteOldAsync(IEnumerable<Produto> localList, IEnumerable<Produto> list)
+        {
+            throw new NotImplementedException();
+        }
+
         /// <summary>
         /// Replaces the stored products with the given list; inactive products are stored too and
         /// only filtered when read.

@@ -1,6 +1,7 @@
 using FENLEVIA.App.Abstractions.Repositories;
 using FENLEVIA.App.Abstractions.Services;
 using FENLEVIA.App.Models.Data;
+using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
@@ -38,6 +39,16 @@ namespace FENLEVIA.App.Services
         public Task<Requisicao> GetByIdAsync(int id)
         {
             return _requisicaoRepository.GetByIdAsync(id);
+        }
+
+        public Task DeleteAsync(Requisicao model)
+        {
+            throw new NotImplementedException();
+        }
+
+        public Task DeleteOldAsync(IEnumerable<Requisicao> localList, IEnumerable<Requisicao> list)
+        {
+            throw new NotImplementedException();
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 using FENLEVIA.App.Abstractions.Repositories;
 using FENLEVIA.App.Abstractions.Services;
 using FENLEVIA.App.Models.Data;
+using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
@@ -42,6 +43,16 @@ namespace FENLEVIA.App.Services
         public Task<Localizacao> GetByIdAsync(string id)
         {
             return _localizacaoRepository.GetByIdAsync(id);
+        }
+
+        public Task DeleteAsync(Localizacao model)
+        {
+            throw new NotImplementedException();
+        }
+
+        public Task DeleteOldAsync(IEnumerable<Localizacao> localList, IEnumerable<Localizacao> list)
+        {
+            throw new NotImplementedException();
         }
 
         /// <summary>

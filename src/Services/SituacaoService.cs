@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using FENLEVIA.App.Abstractions.Repositories;
@@ -38,6 +39,16 @@ namespace FENLEVIA.App.Services
         public Task<Situacao> GetByIdAsync(int id)
         {
             return _situacaoRepository.GetByIdAsync(id);
+        }
+
+        public Task DeleteAsync(Situacao model)
+        {
+            throw new NotImplementedException();
+        }
+
+        public Task DeleteOldAsync(IEnumerable<Situacao> localList, IEnumerable<Situacao> list)
+        {
+            throw new NotImplementedException();
         }
 
         /// <summary>

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using FENLEVIA.App.Abstractions.Repositories;
@@ -38,6 +39,16 @@ namespace FENLEVIA.App.Services
         public Task<Status> GetByIdAsync(int id)
         {
             return _statusRepository.GetByIdAsync(id);
+        }
+
+        public Task DeleteAsync(Status model)
+        {
+            throw new NotImplementedException();
+        }
+
+        public Task DeleteOldAsync(IEnumerable<Status> localList, IEnumerable<Status> list)
+        {
+            throw new NotImplementedException();
         }
 
         /// <summary>

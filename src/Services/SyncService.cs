@@ -1954,11 +1954,11 @@ namespace FENLEVIA.App.Services
         /// <summary>
         /// Same as the by-id fetch, but the lookup uses the order code.
         /// </summary>
-        public async Task<bool> SyncOrdemProducaoByIdCodigoPedidoZENRADOR(string codigo)
+        public async Task<bool> SyncOrdemProducaoByIdCodigoPedidoCVH(string codigo)
         {
             try
             {
-                var ordens = await _ordemProducaoService.GetListFromApiByIdCodigoPedidoZENRADOR(codigo);
+                var ordens = await _ordemProducaoService.GetListFromApiByIdCodigoPedidoCVH(codigo);
 
                 try
                 {

@@ -486,7 +486,7 @@ namespace FENLEVIA.App.Views
 
                             if (testConnectivityResult)
                             {
-                                _deviceActionService.Toast(AppResources.ConnectivityCompleted, durationShort: false);
+                                _deviceActionService.Toast(AppResources.ConnectivityCompleted, longDuration: true);
                                 // Only a successful test moves on to synchronisation. A failure
                                 // stays on this page with an alert.
                                 await App.NavigatePushAsync(new SincronizePage(true));
@@ -552,7 +552,7 @@ namespace FENLEVIA.App.Views
 
                     if (testConnectivityResult)
                     {
-                        _deviceActionService.Toast(AppResources.ConnectivityCompleted, durationShort: false);
+                        _deviceActionService.Toast(AppResources.ConnectivityCompleted, longDuration: true);
                     }
                     else
                     {

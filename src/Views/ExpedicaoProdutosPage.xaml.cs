@@ -744,7 +744,7 @@ namespace FENLEVIA.App.Views
         {
             // Confirmation needs every row to have its current balance covered by its selected
             // lots. Covering more than the balance passes, and an empty list passes.
-            if (Items.Any(i => i.QuantidadeAtendidaLotesSelecionados < OrdemProducao.QuantidadeSaldoAtual(i)))
+            if (Items.Any(i => i.QuantidadeAtendidaLotesSelecionados() < OrdemProducao.QuantidadeSaldoAtual(i)))
             {
                 _deviceActionService.Toast(AppResources.MensagemExpedicaoParcialAindaPossuiSaldo, false);
                 return false;

@@ -140,7 +140,7 @@ namespace FENLEVIA.App.Views
             }
 
             //botao
-            ButtonConfirm = new ExtendedButton { Text = FontAwesome.Check, FontFamily = FontAwesome.FontAwesomeName, FontSize = 30, };
+            ButtonConfirm = new ExtendedButton { Text = FontAwesome.Check, FontFamily = Constants.FontAwesome, FontSize = 30, };
             ButtonConfirm.Clicked -= ButtonConfirm_Clicked;
             ButtonConfirm.Clicked += ButtonConfirm_Clicked;
 

@@ -109,7 +109,7 @@ namespace FENLEVIA.App.Views
 
             // Resolves only once BindingContext is set below. Items raises no change notification,
             // so the carousel reads it at that point.
-            SetBinding(ItemsSourceProperty, nameof(Items), BindingMode.TwoWay);
+            this.SetBinding(ItemsSourceProperty, nameof(Items), BindingMode.TwoWay);
 
             BindingContext = this;
 

@@ -845,7 +845,7 @@ namespace FENLEVIA.App.Views
                 else
                 if (_syncService.LastSyncFailed == true)
                 {
-                    _deviceActionService.Toast(Resources.AppResources.SincronizacaoFalhaMensagemEntrada, false);
+                    _deviceActionService.Toast(AppResources.SincronizacaoFalhaMensagemEntrada, false);
                 }
                 else if ((_syncService.LastSynced ?? new DateTime(1970, 1, 1)).AddDays(7) <= DateTime.UtcNow)
                 {
@@ -996,7 +996,7 @@ namespace FENLEVIA.App.Views
             // the other services.
             var atividadeLancamentoService = Resolver.Resolve<Abstractions.Services.IAtividadeLancamentoService>();
 
-            await Utilities.Helpers.List.CallAtividadesListAsync(atividadeLancamentoService, _deviceActionService, _settings, fromPlanejamentos: false, originalAtividades: false);
+            await Utilities.Helpers.List.CallAtividadesListAsync(atividadeLancamentoService, _deviceActionService, _settings, planejamentos: false, onlyIsSyncOnline: false);
 
             _lancamentosRealizados_Tapped = false;
         }
@@ -1008,7 +1008,7 @@ namespace FENLEVIA.App.Views
 
             var atividadeLancamentoService = Resolver.Resolve<Abstractions.Services.IAtividadeLancamentoService>();
 
-            await Utilities.Helpers.List.CallAtividadesListAsync(atividadeLancamentoService, _deviceActionService, _settings, fromPlanejamentos: true, originalAtividades: false);
+            await Utilities.Helpers.List.CallAtividadesListAsync(atividadeLancamentoService, _deviceActionService, _settings, planejamentos: true, onlyIsSyncOnline: false);
 
             _lancamentosPlanejamentosRealizados_Tapped = false;
         }
@@ -1167,24 +1167,24 @@ namespace FENLEVIA.App.Views
             {
                 // Connectivity is checked before anything else. The early return skips the reset
                 // at the end, so the busy flag and the loading indicator are cleared right here.
-                await _deviceActionService.ShowLoadingAsync(Resources.AppResources.TestConnectivity, false, false);
+                await _deviceActionService.ShowLoadingAsync(AppResources.TestConnectivity, false, false);
                 var conected = await _syncService.TestServerConnectivity();
                 if (!conected)
                 {
-                    _deviceActionService.Toast(Resources.AppResources.SemConexao, false);
+                    _deviceActionService.Toast(AppResources.SemConexao, false);
                     _listaOrdemProducao_Tapped = false;
                     await _deviceActionService.HideLoadingAsync();
                     return;
                 }
 
-                await _deviceActionService.ShowLoadingAsync(Resources.AppResources.SyncOrdemProducao, false, false);
+                await _deviceActionService.ShowLoadingAsync(AppResources.SyncOrdemProducao, false, false);
                 // When Settings.ExpedicaoSync is set, the order sync is skipped and the list is
                 // built from what GetAllAsync returns locally.
                 if (!Utilities.Helpers.Settings.ExpedicaoSync)
                     await _syncService.SyncOrdemProducao();
 
                 await Task.Delay(250);
-                await _deviceActionService.ShowLoadingAsync(Resources.AppResources.LoadingOrdemProducao, false, false);
+                await _deviceActionService.ShowLoadingAsync(AppResources.LoadingOrdemProducao, false, false);
                 // The company id is converted the same way as for batches, and a null value
                 // becomes 0. Any exception from connectivity, sync or loading is caught below, so
                 // the flag still resets.

@@ -149,6 +149,44 @@ namespace FENLEVIA.App.Views
             await App.MenuNavigateNewPage(new HomePage());
         }
 
+        /// <summary>
+        /// Stores the id of the entry in progress, which the menu, the lists and the sync page read;
+        /// with no id the setting is cleared and no entry counts as in progress.
+        /// </summary>
+        private Task UpdateCurrentLancamentoAtividadeId(string id = null)
+        {
+            _settings.AddOrUpdateValue(Constants.LancamentoAtividadeCurrent, id);
+
+            return Task.FromResult(0);
+        }
+
+        /// <summary>
+        /// Brings back the entry in progress: the draft that SaveAtividadeAsync(true) keeps, when it
+        /// belongs to the entry whose id is stored as current, replaces the new entry and its
+        /// sections are rebuilt as for an edit.
+        /// </summary>
+        private async Task GetCurrentLancamentoAtividade()
+        {
+            var idAtual = _settings.GetValueOrDefault(Constants.LancamentoAtividadeCurrent, (string)null);
+            var rascunho = _settings.GetValueOrDefault(Constants.AtividadeEmAndamento, (string)null);
+
+            if (string.IsNullOrEmpty(idAtual) || string.IsNullOrEmpty(rascunho))
+                return;
+
+            var atividadeLancamento = JsonConvert.DeserializeObject<AtividadeLancamentoViewModel>(rascunho);
+
+            if (atividadeLancamento == null || atividadeLancamento.Id != idAtual)
+                return;
+
+            await _deviceActionService.ShowLoadingAsync(AppResources.LoadingAtividadeLancamento);
+
+            AtividadeLancamento = atividadeLancamento;
+
+            await UpdateScreenAsync(ETableSection.Atividade, false);
+
+            await _deviceActionService.HideLoadingAsync();
+        }
+
         private async Task JustCancelAtividadeAsync()
         {
             var atividadeLancamento = AtividadeLancamento;
@@ -264,7 +302,7 @@ namespace FENLEVIA.App.Views
 
             if (AtividadeLancamento.Atividade.InformarLotes)
             {
-                if (AtividadeLancamento.Atividade.AtividadePadrao != AtividadePadraoEnum.nenhum)
+                if (AtividadeLancamento.Atividade.AtividadePadrao != AtividadePadrao.Normal)
                 {
                     // Sequence 1 expects lots planted after the start date. Lots planted on or
                     // before DataInicial are removed, while lots with no planting date are kept.
@@ -323,7 +361,8 @@ namespace FENLEVIA.App.Views
             if (AtividadeLancamento.Atividade.QRCodeNumeroLoteReservado)
             {
                 // An own-production product without a reserved-lot QR code opens the scanner and
-                // ends this save. The save has to be started again after scanning.
+                // ends this save. QRCodeReservadoLido saves again once every such product has its
+                // code.
                 if (AtividadeLancamento.AtividadeLancamentoProdutos.Any(i => i.Produto.TipoNovo == TipoProduto.ProducaoPropria && string.IsNullOrEmpty(i.QRCodeNumeroLoteReservado)))
                 {
                     await CallScanPageQRCodeReservado();

@@ -123,6 +123,95 @@ namespace FENLEVIA.App.Views
             UpdateLancamentoAtividadeProperty(extendedList);
         }
 
+        /// <summary>
+        /// Loads the lots of the company at the chosen origin locations (all its lots when none is
+        /// chosen) that the activity may act on, or the lots not yet planted for a planting. A lot
+        /// already on the entry keeps its row and values; a new lot gets a row selected as
+        /// selecionarLotes says. Lots no longer found are dropped.
+        /// </summary>
+        private async Task LoadLotesByLocalizacao(bool selecionarLotes)
+        {
+            var lotes = await _loteService.GetFullByLocalizacaoAsync(Convert.ToInt32(_authService.EmpresaId),
+                true,
+                AtividadeLancamento.Atividade.AtividadePadrao == AtividadePadrao.Plantio,
+                string.Join(",", AtividadeLancamento.Localizacoes.Select(i => i.Id)),
+                string.Join(",", AtividadeLancamento.Localizacoessub.Select(i => i.Id)),
+                string.Join(",", AtividadeLancamento.Localizacoesespecifica.Select(i => i.Id)));
+
+            var extendedList = new ExtendedList<AtividadeLancamentoLoteViewModel>();
+
+            foreach (var lote in lotes)
+            {
+                var existingItem = AtividadeLancamento.AtividadeLancamentoLotes.FirstOrDefault(i => i.IdLote == lote.Id);
+
+                extendedList.Add(existingItem ?? new AtividadeLancamentoLoteViewModel
+                {
+                    IdAtividadeLancamento = AtividadeLancamento.Id,
+                    Lote = lote,
+                    IsSelected = selecionarLotes,
+                    QuantidadeLote = lote.Quantidade
+                });
+            }
+
+            UpdateLancamentoAtividadeProperty(extendedList);
+        }
+
+        #region UpdateLancamentoAtividadeProperty
+
+        // Each overload puts the given rows in place of the matching list of the entry. The list
+        // object itself is kept, so the OnAdd handlers that the sections subscribed stay attached;
+        // AddRange raises OnAdd once, and that handler refreshes the section.
+
+        private void UpdateLancamentoAtividadeProperty(ExtendedList<AtividadeLancamentoFuncionarioViewModel> funcionarios)
+        {
+            AtividadeLancamento.AtividadeLancamentoFuncionarios.Clear();
+            AtividadeLancamento.AtividadeLancamentoFuncionarios.AddRange(funcionarios);
+        }
+
+        private void UpdateLancamentoAtividadeProperty(ExtendedList<AtividadeLancamentoMefViewModel> mefs)
+        {
+            AtividadeLancamento.AtividadeLancamentoMefs.Clear();
+            AtividadeLancamento.AtividadeLancamentoMefs.AddRange(mefs);
+        }
+
+        private void UpdateLancamentoAtividadeProperty(ExtendedList<Localizacao> localizacoes)
+        {
+            AtividadeLancamento.Localizacoes.Clear();
+            AtividadeLancamento.Localizacoes.AddRange(localizacoes);
+        }
+
+        private void UpdateLancamentoAtividadeProperty(ExtendedList<LocalizacaoSub> localizacoesSub)
+        {
+            AtividadeLancamento.Localizacoessub.Clear();
+            AtividadeLancamento.Localizacoessub.AddRange(localizacoesSub);
+        }
+
+        private void UpdateLancamentoAtividadeProperty(ExtendedList<LocalizacaoEspecifica> localizacoesEspecifica)
+        {
+            AtividadeLancamento.Localizacoesespecifica.Clear();
+            AtividadeLancamento.Localizacoesespecifica.AddRange(localizacoesEspecifica);
+        }
+
+        private void UpdateLancamentoAtividadeProperty(ExtendedList<AtividadeLancamentoProdutoViewModel> produtos)
+        {
+            AtividadeLancamento.AtividadeLancamentoProdutos.Clear();
+            AtividadeLancamento.AtividadeLancamentoProdutos.AddRange(produtos);
+        }
+
+        private void UpdateLancamentoAtividadeProperty(ExtendedList<AtividadeLancamentoLoteViewModel> lotes)
+        {
+            AtividadeLancamento.AtividadeLancamentoLotes.Clear();
+            AtividadeLancamento.AtividadeLancamentoLotes.AddRange(lotes);
+        }
+
+        private void UpdateLancamentoAtividadeProperty(ExtendedList<Requisicao> requisicoes)
+        {
+            AtividadeLancamento.Requisicoes.Clear();
+            AtividadeLancamento.Requisicoes.AddRange(requisicoes);
+        }
+
+        #endregion
+
         private async Task HideAsync(ETableSection e)
         {
             // Nothing is hidden until an activity has been applied once through UpdateScreenAsync,
@@ -467,15 +556,9 @@ namespace FENLEVIA.App.Views
 
                 if (produto != null)
                 {
-                    var scan = new ScanPage(codigo =>
-                            {
-                                // The scan result arrives in a callback; the product section is
-                                // redrawn on the main thread because the table is UI state.
-                                produto.QRCodeNumeroLoteReservado = codigo;
-                                // The returned task is not awaited, so the callback returns before
-                                // the redraw finishes.
-                                Device.InvokeOnMainThreadAsync(async () => await UpdateScreenAsync(ETableSection.Produto, false));
-                            },
+                    // The scan result arrives in a callback; QRCodeReservadoLido closes the scanner
+                    // and shows its alerts, so it runs on the main thread.
+                    var scan = new ScanPage(codigo => Device.BeginInvokeOnMainThread(() => QRCodeReservadoLido(produto, codigo)),
                         true, null,
                         $"{AppResources.CameraInstructionBottom} do lote reservado, PRODUTO: {produto.DescricaoProduto}");
 
@@ -491,157 +574,12 @@ namespace FENLEVIA.App.Views
         }
 
         /// <summary>
-        /// Refreshes one section's data and recreates its UI. Every case then falls through to
-        /// Data, which resizes the list sections and commits the table in one batch.
+        /// Refreshes one section after its data changed: UpdateScreenPropsEvent shows it and the
+        /// sections that depend on it, rebuilds the display texts and saves the draft.
         /// </summary>
         public async Task UpdateScreenAsync(ETableSection e, bool auxChangedAtividade = false)
         {
-            switch (e)
-            {
-                case ETableSection.Atividade:
-                    var atividadeExplicacaoViewModel = _atividadeLancamentoExplicacao.ToExplicacaoVM(AtividadeLancamento.QRCodeNumeroLote, AtividadeLancamento.Atividade);
-                    // If the explanation belongs to a different activity, an empty view model is
-                    // used for the checks below, so Id is 0 and the reserved-batch prompt is
-                    // skipped.
-                    var atividadeViewModel = atividadeExplicacaoViewModel.Id == AtividadeLancamento.Atividade.Id ?
-                        atividadeExplicacaoViewModel : new AtividadeViewModel();
-
-                    if (auxChangedAtividade && atividadeViewModel.Id != 0)
-                    {
-                        // The pending product is looked up before the property update, so the
-                        // prompt reflects products that already existed on the entry.
-                        var produto = AtividadeLancamento.AtividadeLancamentoProdutos.FirstOrDefault(i => i.Produto.TipoNovo == TipoProduto.ProducaoPropria
-                                                                                                          && string.IsNullOrEmpty(i.QRCodeNumeroLoteReservado));
-                        UpdateLancamentoAtividadeProperty(atividadeExplicacaoViewModel);
-
-                        if (produto != null)
-                        {
-                            // This guard keeps a second confirmation page from opening when the
-                            // activity changes again while one is already shown.
-                            if (!UserDialogs.IsShowingConfirmPage)
-                            {
-                                await UserDialogs.ConfirmPageAsync(async () => await CallScanPageQRCodeReservado(), () =>
-                                {
-                                    // On decline, the pending own-production product is removed
-                                    // only for activities that collect reserved balance; for other
-                                    // activities it stays without a batch code.
-                                    if (AtividadeLancamento.Atividade.IsColetaSaldoReservado())
-                                    {
-                                        AtividadeLancamento.AtividadeLancamentoProdutos.Remove(AtividadeLancamento.AtividadeLancamentoProdutos.FirstOrDefault(i =>
-                                            i.Produto.TipoNovo == TipoProduto.ProducaoPropria
-                                            && string.IsNullOrEmpty(i.QRCodeNumeroLoteReservado)));
-                                    }
-
-                                    UpdateLancamentoAtividadeProperty(atividadeExplicacaoViewModel);
-                                });
-                            }
-                        }
-                    }
-                    else
-                    {
-                        UpdateLancamentoAtividadeProperty(atividadeExplicacaoViewModel);
-                    }
-
-                    // From this point HideAsync is allowed to remove sections.
-                    _firstAtividade = false;
-                    // Collection, discard, movement and the third-party entry activity, matched by
-                    // its exact name, show the table in data style; all others use form style.
-                    Table.Intent = atividadeViewModel.Tipo == TipoAtividade.Coleta || atividadeViewModel.Tipo == TipoAtividade.Descarte || 
-                                   atividadeViewModel.Tipo == TipoAtividade.Movimentacao || AtividadeLancamento.Atividade.Nome.Equals("ENTRADA DE EMPRESA TERCEIRIZADA") ? 
-                        TableIntent.Data : TableIntent.Form;
-                    goto case ETableSection.Data;
-                case ETableSection.Funcionario:
-                    await ReloadFuncionarios();
-                    await HideAndCreateSectionAndOrCell(ETableSection.Funcionario);
-                    goto case ETableSection.Data;
-                case ETableSection.Mef:
-                    await ReloadMefs();
-                    await HideAndCreateSectionAndOrCell(ETableSection.Mef);
-                    goto case ETableSection.Data;
-                case ETableSection.LocalizacaoOrigem:
-                    await HideAndCreateSectionAndOrCell(ETableSection.LocalizacaoOrigem);
-                    goto case ETableSection.Data;
-                case ETableSection.LocalizacaoSubOrigem:
-                    await HideAndCreateSectionAndOrCell(ETableSection.LocalizacaoSubOrigem);
-                    goto case ETableSection.Data;
-                case ETableSection.LocalizacaoEspecificaOrigem:
-                    await HideAndCreateSectionAndOrCell(ETableSection.LocalizacaoEspecificaOrigem);
-                    goto case ETableSection.Data;
-                case ETableSection.LocalizacaoDestino:
-                    // Destination data is reloaded only when a destination pen is set; the sub and
-                    // specific destination cases always reload it.
-                    if (AtividadeLancamento.AtividadeLancamentoLocalizacao.CurralDestino != null)
-                    {
-                        await ReloadCurralDestino();
-                    }
-
-                    await HideAndCreateSectionAndOrCell(ETableSection.LocalizacaoDestino);
-                    goto case ETableSection.Data;
-                case ETableSection.LocalizacaoSubDestino:
-                    await ReloadCurralDestino();
-                    await HideAndCreateSectionAndOrCell(ETableSection.LocalizacaoSubDestino);
-                    goto case ETableSection.Data;
-                case ETableSection.LocalizacaoEspecificaDestino:
-                    await ReloadCurralDestino();
-                    await HideAndCreateSectionAndOrCell(ETableSection.LocalizacaoEspecificaDestino);
-                    goto case ETableSection.Data;
-                case ETableSection.Estagio:
-                    // Cycle data is reloaded only when an origin cycle is set.
-                    if (AtividadeLancamento.AtividadeLancamentoLocalizacao.CicloProdutivoOrigem != null)
-                    {
-                        await ReloadCicloProdutivo();
-                    }
-
-                    await HideAndCreateSectionAndOrCell(ETableSection.Estagio);
-                    goto case ETableSection.Data;
-                case ETableSection.Produto:
-                    await ReloadAtividadeLancamentoProdutos();
-                    await HideAndCreateSectionAndOrCell(ETableSection.Produto);
-                    goto case ETableSection.Data;
-                case ETableSection.Lote:
-                    await ReloadAtividadeLancamentoLotes();
-                    await HideAndCreateSectionAndOrCell(ETableSection.Lote);
-                    goto case ETableSection.Data;
-                case ETableSection.DescarteMotivo:
-                    await HideAndCreateSectionAndOrCell(ETableSection.DescarteMotivo);
-                    goto case ETableSection.Data;
-                case ETableSection.Requisicoes:
-                    await HideAndCreateSectionAndOrCell(ETableSection.Requisicoes);
-                    goto case ETableSection.Data;
-                case ETableSection.Observacao:
-                    ReloadObservacao();
-                    await HideAndCreateSectionAndOrCell(ETableSection.Observacao);
-                    goto case ETableSection.Data;
-                case ETableSection.NovaEmpresa:
-                    await HideAndCreateSectionAndOrCell(ETableSection.NovaEmpresa);
-                    goto case ETableSection.Data;
-                case ETableSection.ColunaPersonalizada:
-                case ETableSection.Data:
-                default:
-                    // If any of products, batches or requests has rows, all three sections get a
-                    // height of 146 (100 plus 46); otherwise all three are reset with -1. The
-                    // three always share one height.
-                    if (AtividadeLancamento.AtividadeLancamentoProdutos.Any() ||
-                        AtividadeLancamento.AtividadeLancamentoLotes.Any() ||
-                        AtividadeLancamento.Requisicoes.Any())
-                    {
-                        UpdateHeightTableSectionSafe(GetIndextableForSection(ETableSection.Produto, true), 100.0 + 46.0);
-                        UpdateHeightTableSectionSafe(GetIndextableForSection(ETableSection.Lote, true), 100.0 + 46.0);
-                        UpdateHeightTableSectionSafe(GetIndextableForSection(ETableSection.Requisicoes, true), 100.0 + 46.0);
-                    }
-                    else
-                    {
-                        UpdateHeightTableSectionSafe(GetIndextableForSection(ETableSection.Produto, true), -1);
-                        UpdateHeightTableSectionSafe(GetIndextableForSection(ETableSection.Lote, true), -1);
-                        UpdateHeightTableSectionSafe(GetIndextableForSection(ETableSection.Requisicoes, true), -1);
-                    }
-
-                    // The short delay lets pending section changes settle before the batched
-                    // commit redraws the table.
-                    await Task.Delay(150);
-                    Table.BatchCommit();
-                    break;
-            }
+            await UpdateScreenPropsEvent(e, auxChangedAtividade);
         }
     }
 }

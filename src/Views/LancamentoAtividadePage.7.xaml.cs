@@ -141,6 +141,367 @@ namespace FENLEVIA.App.Views
          _novaEmpresa_Tapped = false;
       }
 
+      private async void TextCellAtividade_Tapped(object sender, EventArgs e)
+      {
+         if (_atividadeTapped)
+            return;
+
+         _atividadeTapped = true;
+
+         await Utilities.Helpers.List.CallSingleSelectableListAsync(_atividadeService,
+            async (o, args) =>
+            {
+               var atividade = (Atividade)((Xamarin.Forms.ListView)o).SelectedItem;
+               AtividadeLancamento.Atividade = atividade;
+
+               // true: the activity has just changed, so its default workers, equipment and
+               // products are loaded.
+               await UpdateScreenAsync(ETableSection.Atividade, true);
+            });
+
+         _atividadeTapped = false;
+      }
+
+      private async void TextCellFuncionario_Tapped(object sender, EventArgs e)
+      {
+         if (_funcionario_Tapped)
+            return;
+
+         _funcionario_Tapped = true;
+
+         // The picker shows every worker row of the entry and marks the chosen ones on the rows
+         // themselves, so all rows are kept on confirm.
+         await Utilities.Helpers.List.CallMultipleSelectableListFuncionarioAsync((o, args) =>
+         {
+            UpdateLancamentoAtividadeProperty(((MultipleSelectableListFuncionarioPage)o).Items.ToExtendedList());
+         }, AtividadeLancamento.AtividadeLancamentoFuncionarios);
+
+         _funcionario_Tapped = false;
+      }
+
+      private async void Funcionarios_OnAdd(object sender, EventArgs e)
+      {
+         if (_dontrefreshscreen)
+            return;
+
+         await UpdateScreenAsync(ETableSection.Funcionario, false);
+      }
+
+      private async void TextCellMef_Tapped(object sender, EventArgs e)
+      {
+         if (_mef_Tapped)
+            return;
+
+         _mef_Tapped = true;
+
+         // As with workers, every equipment row is kept and carries its own selection.
+         await Utilities.Helpers.List.CallMultipleSelectableListMefAsync((o, args) =>
+         {
+            UpdateLancamentoAtividadeProperty(((MultipleSelectableListMefPage)o).Items.ToExtendedList());
+         }, AtividadeLancamento.AtividadeLancamentoMefs);
+
+         _mef_Tapped = false;
+      }
+
+      private async void Mefs_OnAdd(object sender, EventArgs e)
+      {
+         if (_dontrefreshscreen)
+            return;
+
+         await UpdateScreenAsync(ETableSection.Mef, false);
+      }
+
+      private async void TextCellLocalizacao_Tapped(object sender, EventArgs e)
+      {
+         if (_localizacao_Tapped)
+            return;
+
+         _localizacao_Tapped = true;
+
+         await Utilities.Helpers.List.CallMultipleSelectableListAsync(_serviceLocalizacao, (o, args) =>
+         {
+            UpdateLancamentoAtividadeProperty
+            (
+               ((MultipleSelectableListPage<Localizacao>)o).SelectedItems.Select(i => i.Item).ToExtendedList()
+            );
+         }, AtividadeLancamento.Localizacoes);
+
+         _localizacao_Tapped = false;
+      }
+
+      private async void Localizacoes_OnAdd(object sender, EventArgs e)
+      {
+         if (_dontrefreshscreen)
+            return;
+
+         // With no origin location left, only the display text is refreshed.
+         if (!AtividadeLancamento.Localizacoes.Any())
+         {
+            AtividadeLancamento.UpdateDisplayText();
+            return;
+         }
+
+         // As after a scanned location: the section is refreshed, then the lots at the chosen
+         // places are loaded, selected.
+         await UpdateScreenAsync(ETableSection.LocalizacaoOrigem, false);
+         await LoadLotesByLocalizacao(true);
+      }
+
+      private async void TextCellLocalizacaoSub_Tapped(object sender, EventArgs e)
+      {
+         if (_localizacaoSub_Tapped)
+            return;
+
+         _localizacaoSub_Tapped = true;
+
+         // Only the sub-locations of the chosen origin locations are offered.
+         var itens = await _localizacaoSubService.GetFullByLocalizacaoAsync(string.Join(",", AtividadeLancamento.Localizacoes.Select(i => i.Id)));
+
+         await Utilities.Helpers.List.CallMultipleSelectableListAsync(_localizacaoSubService, (o, args) =>
+         {
+            UpdateLancamentoAtividadeProperty
+            (
+               ((MultipleSelectableListPage<LocalizacaoSub>)o).SelectedItems.Select(i => i.Item).ToExtendedList()
+            );
+         }, AtividadeLancamento.Localizacoessub, itens);
+
+         _localizacaoSub_Tapped = false;
+      }
+
+      private async void LocalizacoesSub_OnAdd(object sender, EventArgs e)
+      {
+         if (_dontrefreshscreen)
+            return;
+
+         if (!AtividadeLancamento.Localizacoessub.Any())
+         {
+            AtividadeLancamento.UpdateDisplayText();
+            return;
+         }
+
+         await UpdateScreenAsync(ETableSection.LocalizacaoSubOrigem, false);
+         await LoadLotesByLocalizacao(true);
+      }
+
+      private async void TextCellLocalizacaoEspecifica_Tapped(object sender, EventArgs e)
+      {
+         if (_localizacaoEspecifica_Tapped)
+            return;
+
+         _localizacaoEspecifica_Tapped = true;
+
+         var itens = await _localizacaoEspecificaService.GetFullByLocalizacaoSubAsync(string.Join(",", AtividadeLancamento.Localizacoessub.Select(i => i.Id)));
+
+         await Utilities.Helpers.List.CallMultipleSelectableListAsync(_localizacaoEspecificaService, (o, args) =>
+         {
+            UpdateLancamentoAtividadeProperty
+            (
+               ((MultipleSelectableListPage<LocalizacaoEspecifica>)o).SelectedItems.Select(i => i.Item).ToExtendedList()
+            );
+         }, AtividadeLancamento.Localizacoesespecifica, itens);
+
+         _localizacaoEspecifica_Tapped = false;
+      }
+
+      private async void LocalizacoesEspecifica_OnAdd(object sender, EventArgs e)
+      {
+         if (_dontrefreshscreen)
+            return;
+
+         if (!AtividadeLancamento.Localizacoesespecifica.Any())
+         {
+            AtividadeLancamento.UpdateDisplayText();
+            return;
+         }
+
+         await UpdateScreenAsync(ETableSection.LocalizacaoEspecificaOrigem, false);
+         await LoadLotesByLocalizacao(true);
+      }
+
+      private async void AtividadeLancamentoLotes_OnAdd(object sender, EventArgs e)
+      {
+         if (_dontrefreshscreen)
+            return;
+
+         // With no selected lot, only the display text is refreshed, not the lot section.
+         if (!AtividadeLancamento.AtividadeLancamentoLotes.Where(i => i.IsSelected).Any())
+            AtividadeLancamento.UpdateDisplayText();
+         else
+            await UpdateScreenAsync(ETableSection.Lote, false);
+      }
+
+      private async void TextCellLocalizacaoDestino_Tapped(object sender, EventArgs e)
+      {
+         if (_localizacaoDestino_Tapped)
+            return;
+
+         _localizacaoDestino_Tapped = true;
+
+         await Utilities.Helpers.List.CallSingleSelectableListAsync(_serviceLocalizacao,
+            async (o, args) =>
+            {
+               var localizacao = (Localizacao)((Xamarin.Forms.ListView)o).SelectedItem;
+               AtividadeLancamento.AtividadeLancamentoLocalizacao.IdLocalizacao = localizacao.Id;
+               AtividadeLancamento.AtividadeLancamentoLocalizacao.Localizacao = localizacao.Descricao;
+
+               await UpdateScreenAsync(ETableSection.LocalizacaoDestino, false);
+            });
+
+         _localizacaoDestino_Tapped = false;
+      }
+
+      private async void TextCellLocalizacaoSubDestino_Tapped(object sender, EventArgs e)
+      {
+         if (_localizacaoSubDestino_Tapped)
+            return;
+
+         _localizacaoSubDestino_Tapped = true;
+
+         // Only the sub-locations of the destination location are offered.
+         var itens = await _localizacaoSubService.GetFullByLocalizacaoAsync(AtividadeLancamento.AtividadeLancamentoLocalizacao.IdLocalizacao);
+
+         await Utilities.Helpers.List.CallSingleSelectableListAsync(_localizacaoSubService,
+            async (o, args) =>
+            {
+               var localizacaoSub = (LocalizacaoSub)((Xamarin.Forms.ListView)o).SelectedItem;
+               AtividadeLancamento.AtividadeLancamentoLocalizacao.IdLocalizacaoSub = localizacaoSub.Id;
+               AtividadeLancamento.AtividadeLancamentoLocalizacao.LocalizacaoSub = localizacaoSub.Descricao;
+
+               await UpdateScreenAsync(ETableSection.LocalizacaoSubDestino, false);
+            }, itens);
+
+         _localizacaoSubDestino_Tapped = false;
+      }
+
+      private async void TextCellLocalizacaoEspecificaDestino_Tapped(object sender, EventArgs e)
+      {
+         if (_localizacaoEspecificaDestino_Tapped)
+            return;
+
+         _localizacaoEspecificaDestino_Tapped = true;
+
+         // Only the specific locations of the destination sub-location are offered.
+         var itens = await _localizacaoEspecificaService.GetFullByLocalizacaoSubAsync(AtividadeLancamento.AtividadeLancamentoLocalizacao.IdLocalizacaoSub.GetValueOrDefault());
+
+         await Utilities.Helpers.List.CallSingleSelectableListAsync(_localizacaoEspecificaService,
+            async (o, args) =>
+            {
+               var localizacaoEspecifica = (LocalizacaoEspecifica)((Xamarin.Forms.ListView)o).SelectedItem;
+               AtividadeLancamento.AtividadeLancamentoLocalizacao.IdLocalizacaoEspecifica = localizacaoEspecifica.Id;
+               AtividadeLancamento.AtividadeLancamentoLocalizacao.LocalizacaoEspecifica = localizacaoEspecifica.Descricao;
+
+               await UpdateScreenAsync(ETableSection.LocalizacaoEspecificaDestino, false);
+            }, itens);
+
+         _localizacaoEspecificaDestino_Tapped = false;
+      }
+
+      private async void TextCellCicloProdutivo_Tapped(object sender, EventArgs e)
+      {
+         if (_cicloProdutivo_Tapped)
+            return;
+
+         _cicloProdutivo_Tapped = true;
+
+         await Utilities.Helpers.List.CallSingleSelectableListAsync(_cicloProdutivoService,
+            async (o, args) =>
+            {
+               var cicloProdutivo = (CicloProdutivo)((Xamarin.Forms.ListView)o).SelectedItem;
+               AtividadeLancamento.AtividadeLancamentoLocalizacao.IdCicloProdutivo = cicloProdutivo.Id;
+               AtividadeLancamento.AtividadeLancamentoLocalizacao.CicloProdutivo = cicloProdutivo.Descricao;
+
+               await UpdateScreenAsync(ETableSection.CicloProdutivo, false);
+            });
+
+         _cicloProdutivo_Tapped = false;
+      }
+
+      private async void TextCellEstagio_Tapped(object sender, EventArgs e)
+      {
+         if (_estagio_Tapped)
+            return;
+
+         _estagio_Tapped = true;
+
+         // Only the stages of the chosen productive cycle are offered.
+         var itens = await _estagioService.GetAllByCicloProdutivoAsync(AtividadeLancamento.AtividadeLancamentoLocalizacao.IdCicloProdutivo.GetValueOrDefault());
+
+         await Utilities.Helpers.List.CallSingleSelectableListAsync(_estagioService,
+            async (o, args) =>
+            {
+               var estagio = (Estagio)((Xamarin.Forms.ListView)o).SelectedItem;
+               AtividadeLancamento.AtividadeLancamentoLocalizacao.IdEstagio = estagio.Id;
+               AtividadeLancamento.AtividadeLancamentoLocalizacao.Estagio = estagio.Descricao;
+
+               await UpdateScreenAsync(ETableSection.Estagio, false);
+            }, itens);
+
+         _estagio_Tapped = false;
+      }
+
+      private async void TextCellDescarteMotivo_Tapped(object sender, EventArgs e)
+      {
+         if (_descarteMotivo_Tapped)
+            return;
+
+         _descarteMotivo_Tapped = true;
+
+         await Utilities.Helpers.List.CallSingleSelectableListAsync(_descarteMotivoService,
+            async (o, args) =>
+            {
+               var descarteMotivo = (DescarteMotivo)((Xamarin.Forms.ListView)o).SelectedItem;
+               AtividadeLancamento.IdDescarteMotivo = descarteMotivo.Id;
+               AtividadeLancamento.DescarteMotivo = descarteMotivo.Descricao;
+
+               await UpdateScreenAsync(ETableSection.DescarteMotivo, false);
+            });
+
+         _descarteMotivo_Tapped = false;
+      }
+
+      private async void TextCellAlvo_Tapped(object sender, EventArgs e)
+      {
+         if (_alvo_Tapped)
+            return;
+
+         _alvo_Tapped = true;
+
+         await Utilities.Helpers.List.CallSingleSelectableListAsync(_alvoService,
+            async (o, args) =>
+            {
+               var alvo = (Alvo)((Xamarin.Forms.ListView)o).SelectedItem;
+               AtividadeLancamento.IdAlvo = alvo.Id;
+               AtividadeLancamento.Alvo = alvo.Descricao;
+
+               await UpdateScreenAsync(ETableSection.Alvo, false);
+            });
+
+         _alvo_Tapped = false;
+      }
+
+      private async void TextCellAvaliacao_Tapped(object sender, EventArgs e)
+      {
+         if (_avaliacao_Tapped)
+            return;
+
+         _avaliacao_Tapped = true;
+
+         // Only the assessments of the chosen target are offered.
+         var itens = await _alvoAvaliacaoService.GetAllByIdAlvoAsync(AtividadeLancamento.IdAlvo.GetValueOrDefault());
+
+         await Utilities.Helpers.List.CallSingleSelectableListAsync(_alvoAvaliacaoService,
+            async (o, args) =>
+            {
+               var avaliacao = (AlvoAvaliacao)((Xamarin.Forms.ListView)o).SelectedItem;
+               AtividadeLancamento.IdAlvoAvaliacao = avaliacao.Id;
+               AtividadeLancamento.Avaliacao = avaliacao.Descricao;
+
+               await UpdateScreenAsync(ETableSection.Avaliacao, false);
+            }, itens);
+
+         _avaliacao_Tapped = false;
+      }
+
       private async void ButtonCancel_Clicked(object sender, EventArgs e)
       {
          // The permission check runs before the guard, so a denied check leaves the flag

@@ -376,21 +376,12 @@ namespace FENLEVIA.App.Views
 
                         if (!AtividadeLancamento.Planejamento && !AtividadeLancamento.LancamentoPlanejamento)
                         {
-                            // The callback returns true, so the timer repeats every second for as
-                            // long as the app runs. While the start date is today and the user has
-                            // not entered an end time, the end time follows the clock. It is
-                            // written to both the picker and the model. The timer is started only
-                            // for entries that are neither planning nor planned.
-                            Device.StartTimer(TimeSpan.FromSeconds(1), () =>
-                            {
-                                if (AtividadeLancamento.DataInicial.Date == DateTime.Now.Date && !_horaFinalInformada)
-                                {
-                                    DateTime dateTime = DateTime.Now;
-                                    TimePickerCellHoraFinal.TimePicker.Time = AtividadeLancamento.HoraFinal = new TimeSpan(dateTime.Hour, dateTime.Minute, dateTime.Second);
-                                }
-
-                                return true;
-                            });
+                            // AtualizarHoraFinal returns true, so the timer repeats every second
+                            // for as long as the app runs. While the start date is today and the
+                            // user has not entered an end time, the end time follows the clock. It
+                            // is written to both the picker and the model. The timer is started
+                            // only for entries that are neither planning nor planned.
+                            Device.StartTimer(TimeSpan.FromSeconds(1), AtualizarHoraFinal);
                         }
 
                         // This is cleared only after the full activity setup has completed without

@@ -152,8 +152,6 @@ namespace FENLEVIA.App.Views
         /// </summary>
         public LancamentoAtividadePage(AtividadeLancamentoViewModel atividadeLancamento = null, bool lancamentoPlanejamento = false, bool edicao = false)
         {
-            InitializeComponent();
-
             _lancamentoPlanejamento = lancamentoPlanejamento;
 
             #region inicializa os serviços
@@ -201,7 +199,7 @@ namespace FENLEVIA.App.Views
             _horaFinalInformada = atividadeLancamento != null | lancamentoPlanejamento;
             // Saving while in progress is always on when editing; for a new entry it follows the
             // user setting.
-            _settings_salvarAndamento = _editing || Helpers.Settings.SalvarLancamentoEmAdamento;
+            _settings_salvarAndamento = _editing || Utilities.Helpers.Settings.SalvarLancamentoEmAdamento;
 
             // A new entry starts marked as in progress and carries the planning flag, which Init
             // uses for the title and the bottom buttons.
@@ -224,7 +222,7 @@ namespace FENLEVIA.App.Views
 
             #region Adiciona o usuario logado
 
-            if (Helpers.Settings.AdicionarFuncionarioLogadoLancamentoAtividade)
+            if (Utilities.Helpers.Settings.AdicionarFuncionarioLogadoLancamentoAtividade)
             {
                 // Convert.ToInt32 gives 0 for a null string and throws FormatException for text
                 // that is not a number.

@@ -355,7 +355,7 @@ namespace FENLEVIA.App.Views
 
             try
             {
-                await List.CallPlanejamentoListAsync(_planejamentoService, _deviceActionService, _settings, null, true);
+                await Utilities.Helpers.List.CallPlanejamentoListAsync(_planejamentoService, _deviceActionService, _settings, null, true);
             }
             catch (Exception ex)
             {
@@ -384,7 +384,7 @@ namespace FENLEVIA.App.Views
             // The flag blocks repeated taps until the list call completes. It is cleared only
             // after the await returns.
             _lancamentosRealizados_Tapped = true;
-            await List.CallAtividadesListAsync(Resolver.Resolve<IAtividadeLancamentoService>(), _deviceActionService, _settings, false, false);
+            await Utilities.Helpers.List.CallAtividadesListAsync(Resolver.Resolve<IAtividadeLancamentoService>(), _deviceActionService, _settings, false, false);
             _lancamentosRealizados_Tapped = false;
         }
 
@@ -402,7 +402,7 @@ namespace FENLEVIA.App.Views
 
             _lancamentosPlanejamentosRealizados_Tapped = true;
             // Same call as the past-entries handler, but with the first flag set to true.
-            await List.CallAtividadesListAsync(Resolver.Resolve<IAtividadeLancamentoService>(), _deviceActionService, _settings, true, false);
+            await Utilities.Helpers.List.CallAtividadesListAsync(Resolver.Resolve<IAtividadeLancamentoService>(), _deviceActionService, _settings, true, false);
             _lancamentosPlanejamentosRealizados_Tapped = false;
         }
 

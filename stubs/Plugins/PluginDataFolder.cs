@@ -11,7 +11,7 @@ namespace FENLEVIA.App.Plugins
     /// not empty; otherwise it is "FENLEVIA.App" under the user's local application data folder.
     /// The variable is read at each call, so a change takes effect at once.
     /// </summary>
-    internal static class PluginDataFolder
+    public static class PluginDataFolder
     {
         public const string EnvironmentVariable = "FENLEVIA_APP_DATA";
 

@@ -14,6 +14,8 @@ namespace FENLEVIA.App.Abstractions.Repositories
          /// </summary>
          Task<IEnumerable<LoteDTO>> GetFullAllAsync(int idEmpresa);
  
+        Task<IEnumerable<LoteDTO>> GetFullByLocalizacaoAsync(bool somentePermiteAtividade, bool plantio, string localizacao, string localizacaoSub, string localizacaoEspecifica);
+
         /// <summary>
         /// The three location levels are separate strings. A null idEmpresa is accepted by the
         /// signature.

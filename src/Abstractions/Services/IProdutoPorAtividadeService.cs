@@ -16,8 +16,8 @@ namespace FENLEVIA.App.Abstractions.Services
         /// <summary>
         /// idestagio may be null; the other overload leaves out the main product.
         /// </summary>
-        Task<IEnumerable<ProdutoPorAtividadeDTO>> GetProdutoByAtividade(int idProdutoPrincipal, AtividadePadrao tipoAtividade, int? idestagio);
-        Task<IEnumerable<ProdutoPorAtividadeDTO>> GetProdutoByAtividade(AtividadePadrao tipoAtividade, int? idestagio);
+        Task<IEnumerable<ProdutoPorAtividadeDTO>> GetProdutoByAtividade(int idProdutoPrincipal, AtividadePadrao tipoAtividade, int? idestagio = null);
+        Task<IEnumerable<ProdutoPorAtividadeDTO>> GetProdutoByAtividade(AtividadePadrao tipoAtividade, int? idestagio = null);
         Task<DateTime> GetLastUpdatedItem();
         /// <summary>
         /// A null tipoAtividade with optional top and page lets the server request be paged.

@@ -36,6 +36,15 @@ namespace FENLEVIA.App.Models.Data
 
         public NivelAcesso NivelAcesso { get; set; }
 
+        /// <summary>
+        /// The three fields below stay null when the server does not send them.
+        /// </summary>
+        public TipoFuncionario? TipoFuncionario { get; set; }
+
+        public TipoRemuneracao? TipoRemuneracao { get; set; }
+
+        public bool? RegistroPonto { get; set; }
+
         [SQLite.Ignore]
         public IEnumerable<Permissao> Permissoes { get; set; }
 

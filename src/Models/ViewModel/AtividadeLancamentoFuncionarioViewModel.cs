@@ -95,6 +95,12 @@ namespace FENLEVIA.App.Models.ViewModel
 
         public string Id { get; set; }
 
+        /// <summary>
+        /// Value the worker reports, read to suggest the harvested quantity.
+        /// </summary>
+        [IgnoreMap]
+        public decimal ValorInformado { get; set; }
+
         [IgnoreMap]
         public bool IsSelected {
             get { return _isSelected; }

@@ -400,7 +400,7 @@ namespace FENLEVIA.App.Utilities.Helpers
         /// normalised; a word with uppercase letters or accents matches nothing. Repeated spaces
         /// give empty words, which match every item.
         /// </summary>
-        public static IEnumerable<LoteDTO> FilterLoteBasedOnConfig(IEnumerable<LoteDTO> lotes, string s)
+        public static IEnumerable<LoteDTO> FilterLoteBasedOnConfig(this IEnumerable<LoteDTO> lotes, string s)
         {
             var stringPieces = s.Split(new[] { ' ' });
             var final = lotes;

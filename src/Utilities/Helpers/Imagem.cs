@@ -54,7 +54,7 @@ namespace FENLEVIA.App.Utilities.Helpers
 
 			image.Path = file.Path;
 
-			await deviceActionService.ShowLoadingAsync(AppResources.Saving, canCancel: false);
+			await deviceActionService.ShowLoadingAsync(AppResources.Saving, cancelable: false);
 			await imageService.UpsertAsync(image);
 			// The media file is disposed only after the upsert; if the upsert throws, it is not
 			// disposed and the loading indicator stays shown.
@@ -83,7 +83,7 @@ namespace FENLEVIA.App.Utilities.Helpers
 				if (string.IsNullOrEmpty(idVinculo))
 					return;
 
-				await deviceActionService.ShowLoadingAsync(AppResources.LoadingImagens, canCancel: false);
+				await deviceActionService.ShowLoadingAsync(AppResources.LoadingImagens, cancelable: false);
 				var images = await imageService.GetByIdVinculoAsync(idVinculo);
 				var gallery = new ImagesPage($"{AppResources.Galeria}", idVinculo, images);
 				await deviceActionService.HideLoadingAsync();
@@ -91,7 +91,7 @@ namespace FENLEVIA.App.Utilities.Helpers
 			}
 			catch (Exception ex)
 			{
-				deviceActionService.Toast(AppResources.Fail, alt: false);
+				deviceActionService.Toast(AppResources.Fail, longDuration: false);
 				throw ex;
 			}
 		}

@@ -181,13 +181,13 @@ namespace FENLEVIA.App.Utilities.Helpers
 				return;
 			}
 
-			await deviceActionService.ShowLoadingAsync(AppResources.LoadingAtividadeLancamento, canCancel: false);
+			await deviceActionService.ShowLoadingAsync(AppResources.LoadingAtividadeLancamento, cancelable: false);
 			var planejamento = await planejamentoService.GetByIdAsync(idPlanejamento);
 			var atividadeLancamento = await AtividadeLancamento.GetAtividadeLancamentoAsync(planejamento);
 			await deviceActionService.HideLoadingAsync();
 			// Pops the list page before the carousel opens through the menu, so going back does
 			// not return to the picker.
-			await App.NavigationPopAsync(hasAnimation: true);
+			await App.NavigationPopAsync(animated: true);
 			await App.MenuNavigateNewPage(new LancamentoAtividadeCarouselPage(atividadeLancamento));
 		}
 
@@ -195,7 +195,7 @@ namespace FENLEVIA.App.Utilities.Helpers
 		{
 			listaPlanejamentos = listaPlanejamentos ?? await planejamentoService.GetAllFullAsync();
 			// Plans are sorted by date, then by Id, so plans on the same day keep a stable order.
-			var list = new MultipleSelectableListPage<PlanejamentoDTO>(AppResources.TitlePlanejamento, listaPlanejamentos.OrderBy(i => i.Data).ThenBy(i => i.Id).ToSelectableItemWrapper(), isFirstPage: false, allowConfirm: allowConfirm);
+			var list = new MultipleSelectableListPage<PlanejamentoDTO>(AppResources.TitlePlanejamento, listaPlanejamentos.OrderBy(i => i.Data).ThenBy(i => i.Id).ToSelectableItemWrapper(), confirmOnDisappearing: false, allowConfirm: allowConfirm);
 			// The in-progress check runs again at confirm time, because an entry may have started
 			// after the page opened.
 			list.Confirmed += async (sender, args) =>
@@ -206,7 +206,7 @@ namespace FENLEVIA.App.Utilities.Helpers
 
 					return;
 				}
-				await deviceActionService.ShowLoadingAsync(AppResources.LoadingAtividadeLancamento, canCancel: false);
+				await deviceActionService.ShowLoadingAsync(AppResources.LoadingAtividadeLancamento, cancelable: false);
 				var ids = ((MultipleSelectableListPage<PlanejamentoDTO>)sender).SelectedItems.Where(i => i.IsSelected).Select(i => i.Item.Id);
 
 				var planejamentos = new List<Planejamento>();
@@ -218,7 +218,7 @@ namespace FENLEVIA.App.Utilities.Helpers
 
 				var atividadeLancamento = await AtividadeLancamento.GetAtividadeLancamentoAsync(planejamentos);
 				await deviceActionService.HideLoadingAsync();
-				await App.NavigationPopAsync(hasAnimation: true);
+				await App.NavigationPopAsync(animated: true);
 				await App.MenuNavigateNewPage(new LancamentoAtividadeCarouselPage(atividadeLancamento));
 			};
 			await App.NavigatePushAsync(list);
@@ -234,22 +234,22 @@ namespace FENLEVIA.App.Utilities.Helpers
 					deviceActionService.Toast(AppResources.MensagemAtividadeEmAndamento, false);
 					return;
 				}
-				await deviceActionService.ShowLoadingAsync(planejamentos ? AppResources.LoadingAtividadeLancamentoPlanejamento : AppResources.LoadingAtividadeLancamento, canCancel: false);
+				await deviceActionService.ShowLoadingAsync(planejamentos ? AppResources.LoadingAtividadeLancamentoPlanejamento : AppResources.LoadingAtividadeLancamento, cancelable: false);
 				var atv = (AtividadeLancamentoDTO)((ItemTappedEventArgs)e).Item;
 				// An entry with a job id is shown on the sync page; otherwise it is mapped and
 				// reopened for editing.
 				if (atv.IdJob != null)
 				{
 					await deviceActionService.HideLoadingAsync();
-					await App.NavigationPopAsync(hasAnimation: true);
+					await App.NavigationPopAsync(animated: true);
 					await App.MenuNavigateNewPage(new SincronizacaoLancamentoPage(atv.Id));
 				}
 				else
 				{
 					var mappedatividade = await AtividadeLancamento.MapToViewModel(atv, true);
 					await deviceActionService.HideLoadingAsync();
-					await App.NavigationPopAsync(hasAnimation: true);
-					await App.MenuNavigateNewPage(new LancamentoAtividadeCarouselPage(mappedatividade, canExecute: true));
+					await App.NavigationPopAsync(animated: true);
+					await App.MenuNavigateNewPage(new LancamentoAtividadeCarouselPage(mappedatividade, edicao: true));
 				}
 			};
 			await App.NavigatePushAsync(page);

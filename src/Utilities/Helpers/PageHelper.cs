@@ -40,7 +40,7 @@ namespace FENLEVIA.App.Utilities.Helpers
 
             try
             {
-                await deviceActionService.ShowLoadingAsync(AppResources.LoadingExpedicao, canCancel: false);
+                await deviceActionService.ShowLoadingAsync(AppResources.LoadingExpedicao, cancelable: false);
                 // All products are fetched in a single call for every order's IdOC, then shared
                 // out per order below.
                 var ops = await ordemProducaoService.GetAllAsyncByOrdemProducao(ordensProducao.Select(i => i.IdOC).ToList());

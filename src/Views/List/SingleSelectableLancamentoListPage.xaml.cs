@@ -13,7 +13,7 @@ using FENLEVIA.App.Models.Data.DTO;
 using FENLEVIA.App.Resources;
 using FENLEVIA.App.Services;
 using FENLEVIA.App.Utilities;
-using Constants = FENLEVIA.App.Utilities.Constants;
+using Constants = FENLEVIA.App.Constants;
 using String = FENLEVIA.App.Utilities.String;
 
 namespace FENLEVIA.App.Views.List
@@ -47,7 +47,7 @@ namespace FENLEVIA.App.Views.List
             ListView = new ListView
             {
                 Margin = new Thickness(10),
-                BackgroundColor = Color.FromHex(Utilities.Constants.Color.BackGroundPageColor),
+                BackgroundColor = Color.FromHex(Constants.Color.BackGroundPageColor),
                 HasUnevenRows = true,
                 ItemTemplate = new DataTemplate(() =>
                 {
@@ -61,7 +61,7 @@ namespace FENLEVIA.App.Views.List
                     var pdlabel = new Label
                     {
                         FontSize = 13,
-                        TextColor = Color.FromHex(Utilities.Constants.Color.Primary)
+                        TextColor = Color.FromHex(Constants.Color.Primary)
                     };
 
                     pdlabel.SetBinding(Label.TextProperty, nameof(AtividadeLancamentoListItemDTO.Descricao));
@@ -110,7 +110,7 @@ namespace FENLEVIA.App.Views.List
             var stackLayout = new StackLayout();
             stackLayout.Children.Add(SearchBar);
             stackLayout.Children.Add(ListView);
-            stackLayout.BackgroundColor = Color.FromHex(Utilities.Constants.Color.BackGroundPageColor);
+            stackLayout.BackgroundColor = Color.FromHex(Constants.Color.BackGroundPageColor);
             Content = stackLayout;
         }
 

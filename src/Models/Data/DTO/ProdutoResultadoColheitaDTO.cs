@@ -8,5 +8,6 @@ namespace FENLEVIA.App.Models.Data.DTO
     {
         public string Produto { get; set; }
         public string ProdutoResultadoColheita { get; set; }
+        public int IdLote { get; set; }
     }
 }

@@ -1,0 +1,31 @@
+using System;
+using System.IO;
+using FENLEVIA.App.Abstractions.Services;
+using FENLEVIA.App.Plugins;
+
+namespace FENLEVIA.App.Desktop.Services
+{
+    /// <summary>
+    /// Writes to app.log in the data folder; the crash service writes there too.
+    /// </summary>
+    public class LogService : ILogService, ICrashService
+    {
+        private static readonly object _lock = new object();
+
+        public void Log( Exception e, string category, string subcategory )
+        {
+            Write( $"{category} | {subcategory} | {e}" );
+        }
+
+        public void Log( Exception e, string crashCategory, string crashSubCategory, string userName, string userEmail, string empresa )
+        {
+            Write( $"{crashCategory} | {crashSubCategory} | {userName} <{userEmail}> | {empresa} | {e}" );
+        }
+
+        private static void Write( string line )
+        {
+            lock( _lock )
+                File.AppendAllText( Path.Combine( PluginDataFolder.EnsureCreated(), "app.log" ), $"{DateTime.Now:o} {line}{Environment.NewLine}" );
+        }
+    }
+}

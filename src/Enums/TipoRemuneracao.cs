@@ -1,0 +1,7 @@
+namespace FENLEVIA.App.Enums
+{
+    public enum TipoRemuneracao
+    {
+        Hora
+    }
+}
