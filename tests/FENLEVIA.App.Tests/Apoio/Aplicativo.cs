@@ -113,6 +113,9 @@ namespace FENLEVIA.App.Tests.Apoio
             var inicio = Saida.Count;
             Ui.Tocar( AppResources.ButtonSincronizar );
             await Ui.Esperar( () => Saida.Skip( inicio ).Any( l => l == "toast: " + AppResources.SyncingComplete || l.EndsWith( AppResources.SyncFailed ) ), 60000 );
+            // After its toast the page still opens the login page of a user who is not logged in.
+            if( Saida.Skip( inicio ).Contains( "toast: " + AppResources.SyncingComplete ) && !Resolver.Resolve<IAuthService>().IsAuthenticated )
+                await Ui.Esperar( () => Ui.Visivel is LoginPage );
         }
 
         public async Task Entrar( string email, string senha )
