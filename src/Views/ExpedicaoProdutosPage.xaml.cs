@@ -742,9 +742,9 @@ namespace FENLEVIA.App.Views
 
         private async Task<bool> ValidateBeforeConfirm()
         {
-            // Confirmation needs every row to have its current balance covered by its selected
-            // lots. Covering more than the balance passes, and an empty list passes.
-            if (Items.Any(i => i.QuantidadeAtendidaLotesSelecionados() < OrdemProducao.QuantidadeSaldoAtual(i)))
+            // Confirmation needs every row to have its balance covered by its selected lots.
+            // Covering more than the balance passes, and an empty list passes.
+            if (Items.Any(i => i.QuantidadeAtendidaLotesSelecionados() < i.QuantidadeSaldo))
             {
                 _deviceActionService.Toast(AppResources.MensagemExpedicaoParcialAindaPossuiSaldo, false);
                 return false;

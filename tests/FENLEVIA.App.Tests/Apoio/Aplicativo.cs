@@ -113,6 +113,8 @@ namespace FENLEVIA.App.Tests.Apoio
             var inicio = Saida.Count;
             Ui.Tocar( AppResources.ButtonSincronizar );
             await Ui.Esperar( () => Saida.Skip( inicio ).Any( l => l == "toast: " + AppResources.SyncingComplete || l.EndsWith( AppResources.SyncFailed ) ), 60000 );
+            if( Saida.Skip( inicio ).Contains( "toast: " + AppResources.SyncingComplete ) && !Resolver.Resolve<IAuthService>().IsAuthenticated )
+                await Ui.Esperar( () => Ui.Visivel is LoginPage ); // the sync opens it by itself a moment after its toast
         }
 
         public async Task Entrar( string email, string senha )
