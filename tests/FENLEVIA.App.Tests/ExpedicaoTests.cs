@@ -21,10 +21,11 @@ namespace FENLEVIA.App.Tests
             using( var app = new Aplicativo().ComServidor().Configurado() )
             {
                 ComEstoque( app );
+                app.NoServidor( "produtos/comercial", new[] { new { Id = 1, IdGrupoDeProdutoComercial = 7, IdProdutoComercial = 40, Padrao = true } } );
                 app.NoServidor( "ordemproducao", new[]
                 {
-                    Linha( "5000-1", 5000, 1, "Muda de eucalipto A", 100 ),
-                    Linha( "5000-2", 5000, 2, "Muda de eucalipto B", 50 )
+                    Linha( "5000-1", 5000, 1, "Muda de eucalipto", 100 ),
+                    Linha( "5000-2", 5000, 2, "Muda comercial", 50, idProduto: 40 )
                 } );
                 await app.IniciarSincronizadoELogado();
 
@@ -32,16 +33,17 @@ namespace FENLEVIA.App.Tests
                 Assert.True( Ui.Mostra( expedicao.Items.Single().Descricao ) );
 
                 var produtos = await AbrirProdutos( expedicao );
-                Assert.Equal( new[] { 100m, 50m }, produtos.Items.Select( i => i.PropQuantidadeSaldoAtual ) );
+                Assert.Equal( new[] { 50m, 100m }, produtos.Items.Select( i => i.PropQuantidadeSaldoAtual ) );
 
                 await LerLote( produtos, "#LOTE#100#C1" );
                 var popup = await Popup();
-                Ui.Escrever( "0", "150", popup );
+                Quantidade( popup, "150" );
                 Ui.Tocar( FontAwesome.Check, popup );
 
                 Assert.Equal( new[] { 0m, 0m }, produtos.Items.Select( i => i.PropQuantidadeSaldoAtual ) );
                 Ui.Tocar( FontAwesome.Check, produtos );
                 await Ui.Esperar( () => Ui.Visivel == expedicao );
+                Assert.True( Ui.Mostra( FontAwesome.CheckCircle, expedicao ) );
 
                 Ui.Tocar( FontAwesome.Check, expedicao );
                 await app.EsperarToast( AppResources.ExpedicaoConcluida );
@@ -80,7 +82,7 @@ namespace FENLEVIA.App.Tests
                 var produtos = await AbrirProdutos( expedicao );
                 await LerLote( produtos, "#LOTE#100#C1" );
                 var popup = await Popup();
-                Ui.Escrever( "0", "80", popup );
+                Quantidade( popup, "80" );
                 Ui.Tocar( FontAwesome.Check, popup );
                 Assert.Equal( 0m, produtos.Items.Single().PropQuantidadeSaldoAtual );
             }
@@ -115,7 +117,7 @@ namespace FENLEVIA.App.Tests
 
                 await LerLote( produtos, "#LOTE#101#C1" );
                 var popup = await Popup();
-                Ui.Escrever( "0", "300", popup );
+                Quantidade( popup, "500" );
                 Ui.Tocar( FontAwesome.Check, popup );
                 Assert.Equal( new[] { 40m, 100m }, produtos.Items.Select( i => i.PropQuantidadeSaldoAtual ) );
 
@@ -125,7 +127,7 @@ namespace FENLEVIA.App.Tests
 
                 await LerLote( produtos, "#LOTE#100#C1" );
                 popup = await Popup();
-                Ui.Escrever( "0", "100", popup );
+                Quantidade( popup, "100" );
                 Ui.Tocar( FontAwesome.Check, popup );
                 var vezes = app.Saida.Count( l => l == "toast: " + AppResources.LoteSelecionadoSemSaldo );
                 Ui.Tocar( LinhaDoProduto( produtos, "Muda de eucalipto" ) );
@@ -155,7 +157,7 @@ namespace FENLEVIA.App.Tests
                 var produtos = await AbrirProdutos( expedicao );
                 await LerLote( produtos, "#LOTE#100#C1" );
                 var popup = await Popup();
-                Ui.Escrever( "0", "15", popup );
+                Quantidade( popup, "15" );
                 Ui.Tocar( FontAwesome.Check, popup );
                 Ui.Tocar( FontAwesome.Check, produtos );
                 Assert.Equal( 2, app.Saida.Count( l => l == "toast: " + AppResources.MensagemExpedicaoParcialAindaPossuiSaldo ) );
@@ -164,7 +166,7 @@ namespace FENLEVIA.App.Tests
                 Ui.Tocar( LinhaDoProduto( produtos, "Muda de eucalipto" ) );
                 await Scanner.Ler( "#LOTE#100#C1" );
                 popup = await Popup();
-                Ui.Escrever( "0", "5", popup );
+                Quantidade( popup, "5" );
                 Ui.Tocar( FontAwesome.Check, popup );
                 Assert.Equal( new[] { 15m, 5m }, produtos.Items.Single().OLotesSelecionadosExpedicao.Select( l => l.QuantidadeMovimento ) );
                 Ui.Tocar( FontAwesome.Check, produtos );
@@ -228,6 +230,15 @@ namespace FENLEVIA.App.Tests
         {
             await Ui.Esperar( () => PopupNavigation.Instance.PopupStack.LastOrDefault() is ExpedicaoProdutosPopUpLotePage );
             return (ExpedicaoProdutosPopUpLotePage)PopupNavigation.Instance.PopupStack.Last();
+        }
+
+        /// <summary>Types the quantity as a user does: the entry takes the focus, then gives it up.</summary>
+        private static void Quantidade( ExpedicaoProdutosPopUpLotePage popup, string quantidade )
+        {
+            var entrada = (IVisualElementController)Ui.Elementos( popup ).OfType<Entry>().First();
+            entrada.SetValueFromRenderer( VisualElement.IsFocusedPropertyKey, true );
+            Ui.Escrever( "0", quantidade, popup );
+            entrada.SetValueFromRenderer( VisualElement.IsFocusedPropertyKey, false );
         }
 
         private static SQLiteConnection Banco() => Utilities.Resolver.Resolve<Abstractions.Services.ISqlService>().GetConnection();
