@@ -1,11 +1,11 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using FENLEVIA.App.Controls;
 using FENLEVIA.App.Resources;
 using FENLEVIA.App.Tests.Apoio;
 using FENLEVIA.App.Views;
+using Plugin.Settings;
 using Rg.Plugins.Popup.Services;
 using SQLite;
 using Xamarin.Forms;
@@ -29,8 +29,8 @@ namespace FENLEVIA.App.Tests
                 } );
                 await app.IniciarSincronizadoELogado();
 
-                var expedicao = await AbrirOrdem( app, "#OP#5000" );
-                Assert.True( Ui.Mostra( expedicao.Items.Single().Descricao ) );
+                var expedicao = await AbrirOrdem( "#OP#5000" );
+                Assert.True( MostraOrdem( expedicao, 5000 ) );
 
                 var produtos = await AbrirProdutos( expedicao );
                 Assert.Equal( new[] { 50m, 100m }, produtos.Items.Select( i => i.PropQuantidadeSaldoAtual ) );
@@ -60,7 +60,7 @@ namespace FENLEVIA.App.Tests
         {
             using( var app = new Aplicativo().ComServidor().Configurado() )
             {
-                Plugin.Settings.CrossSettings.Current.AddOrUpdateValue( "Settings_Expedicao", true );
+                CrossSettings.Current.AddOrUpdateValue( "Settings_Expedicao", true );
                 ComEstoque( app );
                 app.NoServidor( "produtos/comercial", new[] { new { Id = 1, IdGrupoDeProdutoComercial = 7, IdProdutoComercial = 40, Padrao = true } } );
                 app.NoServidor( "ordemproducao", new[]
@@ -69,9 +69,9 @@ namespace FENLEVIA.App.Tests
                     Linha( "6001-1", 6001, 12, "Muda de eucalipto", 30 )
                 } );
                 await app.IniciarSincronizadoELogado();
-                app.NoServidor( "ordemproducao", new object[ 0 ] );
+                app.NoServidor( "ordemproducao", new object[ 0 ] ); // from now on only the synced orders have them
 
-                var expedicao = await AbrirOrdem( app, "#OPCVH#PV-77" );
+                var expedicao = await AbrirOrdem( "#OPCVH#PV-77" );
                 Assert.Equal( new[] { 6000 }, expedicao.Items.Select( o => o.IdOC ) );
 
                 ( (IMenuItemController)expedicao.ToolbarItems.Single() ).Activate();
@@ -100,7 +100,7 @@ namespace FENLEVIA.App.Tests
                     Linha( "7000-2", 7000, 22, "Muda de eucalipto", 400 )
                 } );
                 await app.IniciarSincronizadoELogado();
-                var produtos = await AbrirProdutos( await AbrirOrdem( app, "#OP#7000" ) );
+                var produtos = await AbrirProdutos( await AbrirOrdem( "#OP#7000" ) );
 
                 await LerLote( produtos, "#LOTE#102#C1" );
                 await app.EsperarToast( AppResources.LoteNaoEstaSituacaoStatusEstoque );
@@ -149,7 +149,7 @@ namespace FENLEVIA.App.Tests
                 app.NoServidor( "ordemproducao", new[] { Linha( "8000-1", 8000, 31, "Muda de eucalipto", 20, codigo: "PV-80" ) } );
                 app.NoServidor( "ordemproducao/expedicao", new { Errors = new[] { "Pedido PV-80 já faturado" } } );
                 await app.IniciarSincronizadoELogado();
-                var expedicao = await AbrirOrdem( app, "#OPCVH#PV-80" );
+                var expedicao = await AbrirOrdem( "#OPCVH#PV-80" );
 
                 Ui.Tocar( FontAwesome.Check, expedicao );
                 await app.EsperarToast( AppResources.MensagemExpedicaoParcialAindaPossuiSaldo );
@@ -160,7 +160,7 @@ namespace FENLEVIA.App.Tests
                 Quantidade( popup, "15" );
                 Ui.Tocar( FontAwesome.Check, popup );
                 Ui.Tocar( FontAwesome.Check, produtos );
-                Assert.Equal( 2, app.Saida.Count( l => l == "toast: " + AppResources.MensagemExpedicaoParcialAindaPossuiSaldo ) );
+                await Ui.Esperar( () => app.Saida.Count( l => l == "toast: " + AppResources.MensagemExpedicaoParcialAindaPossuiSaldo ) == 2 );
                 Assert.Same( produtos, Ui.Visivel );
 
                 Ui.Tocar( LinhaDoProduto( produtos, "Muda de eucalipto" ) );
@@ -205,7 +205,7 @@ namespace FENLEVIA.App.Tests
             };
         }
 
-        private static async Task<ExpedicaoPage> AbrirOrdem( Aplicativo app, string codigo )
+        private static async Task<ExpedicaoPage> AbrirOrdem( string codigo )
         {
             Ui.Tocar( "QRCode" );
             await Scanner.Ler( codigo );
@@ -213,9 +213,9 @@ namespace FENLEVIA.App.Tests
             return (ExpedicaoPage)Ui.Visivel;
         }
 
-        private static async Task<ExpedicaoProdutosPage> AbrirProdutos( ExpedicaoPage expedicao, int ordem = 0 )
+        private static async Task<ExpedicaoProdutosPage> AbrirProdutos( ExpedicaoPage expedicao )
         {
-            Ui.Tocar( Ui.ComTexto( expedicao.Items[ ordem ].Descricao, expedicao ).First() );
+            Ui.Tocar( Ui.ComTexto( expedicao.Items[ 0 ].Descricao, expedicao ).First() );
             await Ui.Esperar( () => Ui.Visivel is ExpedicaoProdutosPage );
             return (ExpedicaoProdutosPage)Ui.Visivel;
         }
