@@ -28,7 +28,7 @@ namespace FENLEVIA.App.Tests
 
                 Ui.Tocar( AppResources.ButtonQRCodeConfigurar );
                 await Ui.Esperar( () => Ui.Visivel is ScanPage );
-                Scanner.Ler( "http://127.0.0.1:9|mp|contrato-lido|mp|42" );
+                await Scanner.Ler( "http://127.0.0.1:9|mp|contrato-lido|mp|42" );
 
                 await app.EsperarAlerta( AppResources.ConfigFailedGetConnection );
                 Assert.Contains( "loading: " + AppResources.GetConnAndTestConnectivity, app.Saida );
@@ -52,7 +52,7 @@ namespace FENLEVIA.App.Tests
                 // Without "|mp|" there is no contract key: the failure and the exception's message.
                 Ui.Tocar( AppResources.ButtonQRCodeConfigurar );
                 await Ui.Esperar( () => Ui.Visivel is ScanPage );
-                Scanner.Ler( "http://127.0.0.1:9" );
+                await Scanner.Ler( "http://127.0.0.1:9" );
                 await Ui.Esperar( () => FormsPlatform.Alerts.Count == 2 );
                 var alertas = FormsPlatform.Alerts.ToList();
                 Assert.Equal( 2, alertas.Count );
@@ -63,7 +63,7 @@ namespace FENLEVIA.App.Tests
                 // An empty read ends at once in the failure, and the button still opens the scanner.
                 Ui.Tocar( AppResources.ButtonQRCodeConfigurar );
                 await Ui.Esperar( () => Ui.Visivel is ScanPage );
-                Scanner.Ler( "" );
+                await Scanner.Ler( "" );
                 await Ui.Esperar( () => FormsPlatform.Alerts.Count == 3 );
                 Assert.EndsWith( ": " + AppResources.ConfigFailed, FormsPlatform.Alerts[ 2 ] );
                 Assert.IsType<ConfigPage>( Ui.Visivel );
