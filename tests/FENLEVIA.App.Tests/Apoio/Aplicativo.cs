@@ -113,9 +113,10 @@ namespace FENLEVIA.App.Tests.Apoio
             var inicio = Saida.Count;
             Ui.Tocar( AppResources.ButtonSincronizar );
             await Ui.Esperar( () => Saida.Skip( inicio ).Any( l => l == "toast: " + AppResources.SyncingComplete || l.EndsWith( AppResources.SyncFailed ) ), 60000 );
-            // After its toast the page still opens the login page of a user who is not logged in.
-            if( Saida.Skip( inicio ).Contains( "toast: " + AppResources.SyncingComplete ) && !Resolver.Resolve<IAuthService>().IsAuthenticated )
-                await Ui.Esperar( () => Ui.Visivel is LoginPage );
+            // After its toast the page still leaves by itself: to the login page of a user who is not
+            // logged in, else back to the page below.
+            if( Saida.Skip( inicio ).Contains( "toast: " + AppResources.SyncingComplete ) )
+                await Ui.Esperar( () => !( Ui.Visivel is SincronizePage ) );
         }
 
         public async Task Entrar( string email, string senha )
