@@ -150,7 +150,11 @@ namespace FENLEVIA.App.Tests.Apoio
         {
             var itens = ( (ITemplatedItemsView<Cell>)lista ).TemplatedItems;
             for( var i = 0; i < itens.Count; i++ )
+            {
+                // A row on the screen has appeared, as the platform's list raises it.
+                itens[ i ].SendAppearing();
                 yield return itens[ i ];
+            }
         }
 
         private static void TocarCelula( Cell celula )
