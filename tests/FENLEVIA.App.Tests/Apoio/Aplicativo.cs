@@ -113,6 +113,8 @@ namespace FENLEVIA.App.Tests.Apoio
             var inicio = Saida.Count;
             Ui.Tocar( AppResources.ButtonSincronizar );
             await Ui.Esperar( () => Saida.Skip( inicio ).Any( l => l == "toast: " + AppResources.SyncingComplete || l.EndsWith( AppResources.SyncFailed ) ), 60000 );
+            // After its toast the sync page waits 200 ms and pops, with nothing to show for it.
+            await Task.Delay( 300 );
         }
 
         public async Task Entrar( string email, string senha )
