@@ -266,11 +266,11 @@ namespace FENLEVIA.App.Services
                 {
                     l.IdAtividadeLancamento = o.Id;
                     // Needs o.Atividade to be loaded. When the activity does not ask for movement
-                    // input, both movement quantities copy the quantity, e.g. Quantidade 12 gives
-                    // QuantidadeMovimento 12 and QuantidadeMovimentoRecipiente 12.
+                    // input, both movement quantities copy the lot's quantity, e.g. QuantidadeLote 12
+                    // gives QuantidadeMovimento 12 and QuantidadeMovimentoRecipiente 12.
                     if(!o.Atividade.InformarMovimento)
                     {
-                        l.QuantidadeMovimento = l.Quantidade;
+                        l.QuantidadeMovimento = l.QuantidadeLote;
                         l.QuantidadeMovimentoRecipiente = l.QuantidadeMovimento;
                     }
                     await _atividadeLancamentoLoteService.UpsertAsync(Mapper.Map<AtividadeLancamentoLoteDTO, AtividadeLancamentoLote>(l));
