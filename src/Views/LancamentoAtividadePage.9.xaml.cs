@@ -46,8 +46,6 @@ namespace FENLEVIA.App.Views
                     case ETableSection.Atividade:
 
                         await ShowAsync(ETableSection.Atividade);
-                        Title = AtividadeLancamento.Atividade.Descricao;
-                        App.SetTitle(AtividadeLancamento.Atividade.Descricao);
 
                         if (AtividadeLancamento.Atividade == null || AtividadeLancamento.Atividade.Id == 0)
                         {
@@ -62,6 +60,9 @@ namespace FENLEVIA.App.Views
                             AtividadeLancamento.Atividade = null;
                             AtividadeLancamento.Atividade = atividade;
                         }
+
+                        Title = AtividadeLancamento.Atividade.Descricao;
+                        App.SetTitle(AtividadeLancamento.Atividade.Descricao);
 
                         if(AtividadeLancamento.Atividade.AtividadePadrao != AtividadePadrao.Normal && !AtividadeLancamento.Atividade.InformarLotes)
                         {
