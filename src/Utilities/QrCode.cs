@@ -478,7 +478,7 @@ namespace FENLEVIA.App.Utilities
                     {
                         atividadeLancamento.AtividadeLancamentoLocalizacao.IdLocalizacao = loc.Id;
                         atividadeLancamento.AtividadeLancamentoLocalizacao.Localizacao = loc.Descricao;
-                        toUpdateScreen.Add(ETableSection.LocalizacaoSubDestino);
+                        toUpdateScreen.Add(ETableSection.LocalizacaoDestino);
                     }
                     else
                     {
