@@ -113,10 +113,15 @@ namespace FENLEVIA.App.Tests.Apoio
             var inicio = Saida.Count;
             Ui.Tocar( AppResources.ButtonSincronizar );
             await Ui.Esperar( () => Saida.Skip( inicio ).Any( l => l == "toast: " + AppResources.SyncingComplete || l.EndsWith( AppResources.SyncFailed ) ), 60000 );
-            // After its toast the page still leaves by itself: to the login page of a user who is not
-            // logged in, else back to the page below.
+            // 200 ms after its toast the page still leaves by itself: to the login page of a user who
+            // is not logged in, else back one page, with nothing to show for it.
             if( Saida.Skip( inicio ).Contains( "toast: " + AppResources.SyncingComplete ) )
-                await Ui.Esperar( () => !( Ui.Visivel is SincronizePage ) );
+            {
+                if( Resolver.Resolve<IAuthService>().IsAuthenticated )
+                    await Task.Delay( 300 );
+                else
+                    await Ui.Esperar( () => Ui.Visivel is LoginPage );
+            }
         }
 
         public async Task Entrar( string email, string senha )
