@@ -206,8 +206,8 @@ namespace FENLEVIA.App.Views
         }
 
         /// <summary>
-        /// Checks the job until it ends or the page is left. A failed job clears the entry's job
-        /// id, so the entry is no longer pending online and can be opened and saved again.
+        /// Checks the job until it ends or the page is left. A failed job leaves the entry with its
+        /// job id, so the next sync stops at it (CheckSyncPendingAtividadeLancamentoOnlineAsync).
         /// </summary>
         private async Task FollowJobAsync(AtividadeLancamentoDTO atividadeLancamento)
         {
@@ -265,7 +265,6 @@ namespace FENLEVIA.App.Views
                         return;
 
                     case JobStateName.Failed:
-                        _atividadeLancamentoService.UpdateIdJob(atividadeLancamento.Id, null);
                         Finish(false, estado, mensagem);
                         return;
 
