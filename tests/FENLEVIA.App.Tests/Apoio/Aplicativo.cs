@@ -113,6 +113,9 @@ namespace FENLEVIA.App.Tests.Apoio
             var inicio = Saida.Count;
             Ui.Tocar( AppResources.ButtonSincronizar );
             await Ui.Esperar( () => Saida.Skip( inicio ).Any( l => l == "toast: " + AppResources.SyncingComplete || l.EndsWith( AppResources.SyncFailed ) ), 60000 );
+            // A sync that ended well with nobody logged in opens LoginPage 200 ms after its toast.
+            if( Saida.Skip( inicio ).Contains( "toast: " + AppResources.SyncingComplete ) && !Resolver.Resolve<IAuthService>().IsAuthenticated )
+                await Ui.Esperar( () => Ui.Visivel is LoginPage );
         }
 
         public async Task Entrar( string email, string senha )
