@@ -172,6 +172,10 @@ namespace FENLEVIA.App.Views
 
             var item = (LoteHistorico)SelectedItem;
 
+            // A new entry gets its key when it is first saved.
+            if (string.IsNullOrEmpty(item.Id))
+                item.Id = Guid.NewGuid().ToString();
+
             // A separate object is sent with the edited text. IdLote comes from the page, so a new
             // entry is attached to this batch.
             var historico = new LoteHistorico()

@@ -270,6 +270,10 @@ namespace FENLEVIA.App.Tests
                 Assert.Equal( $"{AppResources.TitleHistorico} {AppResources.Lote} 100", historico.Title );
 
                 Ui.Escrever( null, "Folhas amareladas na bancada 1" );
+                Ui.Tocar( FontAwesome.Camera );
+                await app.EsperarAlerta( AppResources.MensagemSaveAntes );
+                Assert.Equal( 0, Listas.Contar( app, "images" ) );
+
                 Ui.Tocar( FontAwesome.Check );
                 await app.EsperarToast( AppResources.SavedRegistro );
                 Ui.Tocar( FontAwesome.Camera );

@@ -1,6 +1,5 @@
 using FENLEVIA.App.Abstractions;
 using SQLite;
-using System;
 using System.Collections.Generic;
 
 namespace FENLEVIA.App.Models.Data
@@ -14,8 +13,6 @@ namespace FENLEVIA.App.Models.Data
     {
         public LoteHistorico()
         {
-            // GUID key made locally, so a note can be saved offline.
-            Id = Guid.NewGuid().ToString();
             Images = new List<MPImage>();
         }
 
