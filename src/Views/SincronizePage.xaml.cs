@@ -431,8 +431,6 @@ namespace FENLEVIA.App.Views
                     // The first event for a name creates its row with a spinner.
                     if (ListSync.Any(i => i.Item2 == e.Item))
                     {
-                        StackLayoutSync.Children.RemoveAt(StackLayoutSync.Children.Count - 1);
-
                         // Only the first row recorded for this item name is updated. ListSync is
                         // the sole map from item name to its row.
                         var gridTemp = ListSync[ListSync.IndexOf(ListSync.First(j => j.Item2 == e.Item))].Item1.Children;
