@@ -111,8 +111,32 @@ namespace FENLEVIA.App.Tests.Apoio
                 await Ui.Menu( AppResources.MenuSincronizacao );
             await Ui.Esperar( () => Ui.Visivel is SincronizePage );
             var inicio = Saida.Count;
+            var pagina = Ui.Visivel;
             Ui.Tocar( AppResources.ButtonSincronizar );
-            await Ui.Esperar( () => Saida.Skip( inicio ).Any( l => l == "toast: " + AppResources.SyncingComplete || l.EndsWith( AppResources.SyncFailed ) ), 60000 );
+            Func<bool> concluida = () => Saida.Skip( inicio ).Contains( "toast: " + AppResources.SyncingComplete );
+            // After its toast, a sync that ends well opens the login when nobody is logged in.
+            await Ui.Esperar( () => concluida() && ( Ui.Visivel is LoginPage || Resolver.Resolve<IAuthService>().IsAuthenticated )
+                                    || Saida.Skip( inicio ).Any( l => l.EndsWith( AppResources.SyncFailed ) ) || MostraFalha( pagina ), 60000 );
+            // With someone logged in, the page leaves 200 ms after its toast (a pop, or the login after a
+            // logout), which would take away a page opened meanwhile; nothing shows it, so that pause is waited out.
+            if( concluida() && Resolver.Resolve<IAuthService>().IsAuthenticated )
+                await Task.Delay( 500 );
+        }
+
+        /// <summary>
+        /// A failed step is not printed: the sync page shows its row "step - SyncFailed". The sync's
+        /// thread may be adding rows meanwhile; a look that meets such a change is a miss.
+        /// </summary>
+        private static bool MostraFalha( Page pagina )
+        {
+            try
+            {
+                return Ui.Elementos( pagina ).Any( e => Ui.Texto( e )?.EndsWith( " - " + AppResources.SyncFailed ) == true );
+            }
+            catch( Exception )
+            {
+                return false;
+            }
         }
 
         public async Task Entrar( string email, string senha )
