@@ -114,7 +114,7 @@ namespace FENLEVIA.App.Tests
                 await app.IniciarSincronizadoELogado();
                 var lancamento = await SalvarLancamento();
                 var fotoLancamento = await TirarFoto( lancamento.Id );
-                var historico = new LoteHistorico { IdLote = 100, Historico = "Folhas amareladas" };
+                var historico = new LoteHistorico { Id = Guid.NewGuid().ToString(), IdLote = 100, Historico = "Folhas amareladas" };
                 await Resolver.Resolve<ILoteHistoricoService>().UpsertAsync( historico );
                 var fotoHistorico = await TirarFoto( historico.Id );
 
@@ -189,7 +189,7 @@ namespace FENLEVIA.App.Tests
                 await app.IniciarSincronizadoELogado();
                 var lancamento = await SalvarLancamento();
                 await TirarFoto( lancamento.Id );
-                var historico = new LoteHistorico { IdLote = 100, Historico = "Folhas amareladas" };
+                var historico = new LoteHistorico { Id = Guid.NewGuid().ToString(), IdLote = 100, Historico = "Folhas amareladas" };
                 await Resolver.Resolve<ILoteHistoricoService>().UpsertAsync( historico );
                 await TirarFoto( historico.Id );
                 app.NoServidor( caminho, new { Errors = new[] { "recusado" } } );
