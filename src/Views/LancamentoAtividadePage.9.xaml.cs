@@ -238,6 +238,11 @@ namespace FENLEVIA.App.Views
                             LogCrash(exC, MethodBase.GetCurrentMethod().Name);
                         }
 
+                        // A new entry gets its key once it has an activity: the one it keeps as draft,
+                        // for its photos and when saved.
+                        if (string.IsNullOrEmpty(AtividadeLancamento.Id))
+                            AtividadeLancamento.Id = Guid.NewGuid().ToString();
+
                         // This runs after the activity and its defaults are settled and before any
                         // dependent section is shown.
                         await UpdateCurrentLancamentoAtividadeId(AtividadeLancamento.Id);

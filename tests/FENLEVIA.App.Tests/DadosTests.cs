@@ -363,7 +363,7 @@ namespace FENLEVIA.App.Tests
         {
             var lancamento = new AtividadeLancamentoViewModel
             {
-                Atividade = atividade, Empresa = 1, DataInicial = DateTime.Today, HoraInicial = new TimeSpan( 8, 0, 0 ), HoraFinal = new TimeSpan( 9, 0, 0 )
+                Id = Guid.NewGuid().ToString(), Atividade = atividade, Empresa = 1, DataInicial = DateTime.Today, HoraInicial = new TimeSpan( 8, 0, 0 ), HoraFinal = new TimeSpan( 9, 0, 0 )
             };
             lancamento.AtividadeLancamentoLocalizacao.IdLocalizacao = "EA";
             lancamento.AtividadeLancamentoFuncionarios.Add( new AtividadeLancamentoFuncionarioViewModel

@@ -119,8 +119,8 @@ namespace FENLEVIA.App.Tests
             {
                 await app.IniciarSincronizadoELogado();
                 var formulario = await AbrirFormulario( AppResources.MenuLancamentoAtividade );
-                var id = formulario.AtividadeLancamento.Id;
                 await EscolherAtividade( "Adubação" );
+                var id = formulario.AtividadeLancamento.Id;
                 await EscolherLotes( "100" );
 
                 App.Current.MainPage.SendBackButtonPressed();
@@ -215,6 +215,9 @@ namespace FENLEVIA.App.Tests
             {
                 await app.IniciarSincronizadoELogado();
                 var formulario = await AbrirFormulario( AppResources.MenuLancamentoAtividade );
+                Ui.Tocar( FontAwesome.Camera );
+                await app.EsperarAlerta( AppResources.MensagemSaveAntes );
+
                 await EscolherAtividade( "Adubação" );
                 var id = formulario.AtividadeLancamento.Id;
 

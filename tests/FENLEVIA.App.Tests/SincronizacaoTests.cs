@@ -212,6 +212,7 @@ namespace FENLEVIA.App.Tests
         {
             var vm = new AtividadeLancamentoViewModel
             {
+                Id = Guid.NewGuid().ToString(),
                 Atividade = await Resolver.Resolve<IAtividadeService>().GetByIdAsync( 1 ),
                 Observacao = "Adubação de cobertura",
                 HoraFinal = new TimeSpan( 10, 0, 0 ),

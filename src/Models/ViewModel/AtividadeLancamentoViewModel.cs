@@ -48,10 +48,7 @@ namespace FENLEVIA.App.Models.ViewModel
         private string _displayTextRequisicao;
 
         public AtividadeLancamentoViewModel() {
-            // A new entry gets its GUID key at once, the one it keeps as draft and when saved, and
-            // starts today at the current time (to the minute).
-            Id = Guid.NewGuid().ToString();
-
+            // A new entry starts today at the current time (to the minute).
             var agora = DateTime.Now;
             DataInicial = agora.Date;
             HoraInicial = new TimeSpan(agora.Hour, agora.Minute, 0);

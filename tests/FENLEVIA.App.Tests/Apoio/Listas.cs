@@ -33,6 +33,7 @@ namespace FENLEVIA.App.Tests.Apoio
             var funcionario = await Resolver.Resolve<IFuncionarioService>().GetByIdAsync( 1 );
             var lancamento = new AtividadeLancamentoViewModel
             {
+                Id = Guid.NewGuid().ToString(),
                 Atividade = atividade,
                 Empresa = 1,
                 HoraInicial = new TimeSpan( 7, 0, 0 ),
