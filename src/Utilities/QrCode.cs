@@ -677,8 +677,11 @@ namespace FENLEVIA.App.Utilities
                     throw new Exception(Resources.AppResources.SemConexao);
                 }
 
-                // The server query uses only IdLote. A label that carries a lot number instead
-                // leaves IdLote at its default.
+                // The server query uses only IdLote: a label that carries the lot number takes the
+                // id of the synced lot with that number, as the entry form reads it.
+                if (!string.IsNullOrEmpty(movimento.NumeroLote))
+                    movimento.IdLote = (await serviceLote.GetFullByNLoteAsync(movimento.NumeroLote)).FirstOrDefault()?.Id ?? 0;
+
                 var lote = await serviceLote.GetFullByIdAsyncFromAPI(movimento.IdLote, Convert.ToInt32(authService.EmpresaId));
                 await deviceActionService.HideLoadingAsync();
                 return new Tuple<Type, object>(typeof(Lote), lote);

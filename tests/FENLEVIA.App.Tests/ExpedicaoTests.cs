@@ -163,8 +163,9 @@ namespace FENLEVIA.App.Tests
                 await Ui.Esperar( () => app.Saida.Count( l => l == "toast: " + AppResources.MensagemExpedicaoParcialAindaPossuiSaldo ) == 2 );
                 Assert.Same( produtos, Ui.Visivel );
 
+                // A label with the lot's number instead of its id reads the same lot.
                 Ui.Tocar( LinhaDoProduto( produtos, "Muda de eucalipto" ) );
-                await Scanner.Ler( "#LOTE#100#C1" );
+                await Scanner.Ler( "#NLOTE#L-100#C2" );
                 popup = await Popup();
                 Quantidade( popup, "5" );
                 Ui.Tocar( FontAwesome.Check, popup );
