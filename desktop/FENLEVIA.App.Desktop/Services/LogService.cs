@@ -6,23 +6,18 @@ using FENLEVIA.App.Plugins;
 namespace FENLEVIA.App.Desktop.Services
 {
     /// <summary>
-    /// Writes to app.log in the data folder; the crash service writes there too.
+    /// Writes to app.log in the data folder, where the crash service writes too.
     /// </summary>
-    public class LogService : ILogService, ICrashService
+    public class LogService : ILogService
     {
         private static readonly object _lock = new object();
-
-        public void Log( Exception e, string category, string subcategory )
-        {
-            Write( $"{category} | {subcategory} | {e}" );
-        }
 
         public void Log( Exception e, string crashCategory, string crashSubCategory, string userName, string userEmail, string empresa )
         {
             Write( $"{crashCategory} | {crashSubCategory} | {userName} <{userEmail}> | {empresa} | {e}" );
         }
 
-        private static void Write( string line )
+        public static void Write( string line )
         {
             lock( _lock )
                 File.AppendAllText( Path.Combine( PluginDataFolder.EnsureCreated(), "app.log" ), $"{DateTime.Now:o} {line}{Environment.NewLine}" );
