@@ -325,7 +325,10 @@ namespace FENLEVIA.App.Services
                                 {
                                     success = false;
                                 },
-                                null,
+                                s =>
+                                {
+                                    success = false;
+                                },
                                 s =>
                                 {
                                     success = false;
@@ -1495,8 +1498,9 @@ namespace FENLEVIA.App.Services
 
                 try
                 {
-                    if (produtoPorAtividades == null || !produtoPorAtividades.Any()) return true;
-                    await _produtoPorAtividadeService.Populate(produtoPorAtividades, deleteall);
+                    // With deleteall the old rows go even when the server sends none.
+                    if ((produtoPorAtividades == null || !produtoPorAtividades.Any()) && !deleteall) return true;
+                    await _produtoPorAtividadeService.Populate(produtoPorAtividades ?? new List<ProdutoPorAtividade>(), deleteall);
                 }
                 catch (SQLite.SQLiteException ex)
                 {
@@ -2057,7 +2061,7 @@ namespace FENLEVIA.App.Services
             LastSynced = null;
             LastSyncFailed = true;
             SyncInProgress = false;
-            FailedAt.Add(AppResources.SyncFailedQueue);
+            FailedAt = new List<string>(FailedAt) { AppResources.SyncFailedQueue };
             OnProgressChanged(true, item, false);
             SyncEnded?.Invoke(this, new ExtendedSyncEventArgs(true, item, false));
         }
@@ -2083,7 +2087,7 @@ namespace FENLEVIA.App.Services
             // own resource label.
             if (!string.IsNullOrEmpty(item))
             {
-                FailedAt.Add(item);
+                FailedAt = new List<string>(FailedAt) { item };
             }
 
             // Listeners get one last progress event for the failing or final item before

@@ -87,6 +87,7 @@ namespace FENLEVIA.App.Utilities
                             // toast.
                             if (!await syncService.TestServerConnectivity())
                             {
+                                await deviceActionService.HideLoadingAsync();
                                 deviceActionService.Toast(Resources.AppResources.SemConexao, false);
                                 return  ProcessReturn(deviceActionService, new Tuple<Type, object>(QrCodeTypes.OrdemProducaoDTO, model));
                             }
@@ -120,6 +121,7 @@ namespace FENLEVIA.App.Utilities
                         await deviceActionService.ShowLoadingAsync(Resources.AppResources.TestConnectivity, false, false);
                         if (!await syncService.TestServerConnectivity())
                         {
+                            await deviceActionService.HideLoadingAsync();
                             deviceActionService.Toast(Resources.AppResources.SemConexao, false);
                             return  ProcessReturn(deviceActionService, new Tuple<Type, object>(QrCodeTypes.OrdemProducaoDTO, model));
                         }

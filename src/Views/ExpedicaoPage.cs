@@ -407,6 +407,7 @@ namespace FENLEVIA.App.Views
                 // shown and nothing is sent.
                 if (!await _syncService.TestServerConnectivity())
                 {
+                    await _deviceActionService.HideLoadingAsync();
                     Device.BeginInvokeOnMainThread(async () =>
                     {
                         _deviceActionService.Toast(AppResources.SemConexao);

@@ -230,6 +230,7 @@ namespace FENLEVIA.App.Views
                 }
                 else
                 {
+                    await _deviceActionService.HideLoadingAsync();
                     await DisplayAlert(AppResources.ConfigTitle, AppResources.NecessarioRealizarConfiguracao, AppResources.Ok);
                     await App.NavigatePushAsync(new ConfigPage());
                     return;
@@ -279,6 +280,14 @@ namespace FENLEVIA.App.Views
 
                     // The exception text is shown to the user as is.
                     await DisplayAlert(AppResources.SyncTitle, ex.Message, AppResources.Ok);
+                }
+                finally
+                {
+                    // The sync has ended: the page leaves the shared service, so a later sync
+                    // started from another page does not run this page's ending too.
+                    _syncService.ProgressChanged -= ProgressChanged;
+                    _syncService.SyncStarted -= SyncStarted;
+                    _syncService.SyncEnded -= SyncEnded;
                 }
             }
             catch (Exception ex)

@@ -2,8 +2,10 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using FENLEVIA.App.Controls;
+using FENLEVIA.App.Desktop.Services;
 using FENLEVIA.App.Resources;
 using FENLEVIA.App.Tests.Apoio;
+using FENLEVIA.App.Utilities;
 using FENLEVIA.App.Views;
 using Plugin.Settings;
 using Rg.Plugins.Popup.Services;
@@ -28,6 +30,8 @@ namespace FENLEVIA.App.Tests
                     Linha( "5000-2", 5000, 2, "Muda comercial", 50, idProduto: 40 )
                 } );
                 await app.IniciarSincronizadoELogado();
+                // An order's label, read while the server is out of reach (as the entry form reads it).
+                await SemConexao( app, () => QrCode.GetObject( "#OP#5000" ) );
 
                 var expedicao = await AbrirOrdem( "#OP#5000" );
                 Assert.True( MostraOrdem( expedicao, 5000 ) );
@@ -45,6 +49,11 @@ namespace FENLEVIA.App.Tests
                 await Ui.Esperar( () => Ui.Visivel == expedicao );
                 Assert.True( Ui.Mostra( FontAwesome.CheckCircle, expedicao ) );
 
+                await SemConexao( app, () =>
+                {
+                    Ui.Tocar( FontAwesome.Check, expedicao );
+                    return Task.CompletedTask;
+                } );
                 Ui.Tocar( FontAwesome.Check, expedicao );
                 await app.EsperarToast( AppResources.ExpedicaoConcluida );
 
@@ -149,6 +158,7 @@ namespace FENLEVIA.App.Tests
                 app.NoServidor( "ordemproducao", new[] { Linha( "8000-1", 8000, 31, "Muda de eucalipto", 20, codigo: "PV-80" ) } );
                 app.NoServidor( "ordemproducao/expedicao", new { Errors = new[] { "Pedido PV-80 já faturado" } } );
                 await app.IniciarSincronizadoELogado();
+                await SemConexao( app, () => QrCode.GetObject( "#OPCVH#PV-80" ) );
                 var expedicao = await AbrirOrdem( "#OPCVH#PV-80" );
 
                 Ui.Tocar( FontAwesome.Check, expedicao );
@@ -178,6 +188,21 @@ namespace FENLEVIA.App.Tests
                 Assert.False( app.Toast( AppResources.ExpedicaoConcluida ) );
                 Assert.Equal( 1, Banco().ExecuteScalar<int>( "SELECT COUNT(*) FROM ordens_producao WHERE IdOC = 8000" ) );
             }
+        }
+
+        /// <summary>
+        /// Does this with the server out of reach: the toast SemConexao shows, with no loading left
+        /// open; then the server is in reach again.
+        /// </summary>
+        private static async Task SemConexao( Aplicativo app, Func<Task> acao )
+        {
+            var host = CrossSettings.Current.GetValueOrDefault( "Setttings_Host", null );
+            CrossSettings.Current.AddOrUpdateValue( "Setttings_Host", "http://127.0.0.1:9" );
+            var vezes = app.Saida.Count( l => l == "toast: " + AppResources.SemConexao );
+            await acao();
+            await Ui.Esperar( () => app.Saida.Count( l => l == "toast: " + AppResources.SemConexao ) > vezes );
+            Assert.Null( ( (DeviceActionService)Resolver.Resolve<Abstractions.Services.IDeviceActionService>() ).Loading );
+            CrossSettings.Current.AddOrUpdateValue( "Setttings_Host", host );
         }
 
         private static Label LinhaDoProduto( ExpedicaoProdutosPage produtos, string descricao )

@@ -1,9 +1,13 @@
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using FENLEVIA.App.Abstractions.Services;
+using FENLEVIA.App.Desktop.Services;
 using FENLEVIA.App.Resources;
 using FENLEVIA.App.Tests.Apoio;
+using FENLEVIA.App.Utilities;
 using FENLEVIA.App.Views;
+using Plugin.Settings;
 using SQLite;
 using Xunit;
 
@@ -33,6 +37,15 @@ namespace FENLEVIA.App.Tests
                     Assert.Contains( "images", tabelas );
                     Assert.Contains( "ordens_producao", tabelas );
                 }
+
+                // The sync tile on the unconfigured device sends to the configuration, with no loading left over it.
+                await App.NavigationPopAsync();
+                Ui.Tocar( AppResources.MenuSincronizacao );
+                await Ui.Esperar( () => Ui.Visivel is SincronizePage );
+                Ui.Tocar( AppResources.ButtonSincronizar );
+                await app.EsperarAlerta( AppResources.NecessarioRealizarConfiguracao );
+                await Ui.Esperar( () => Ui.Visivel is ConfigPage );
+                Assert.Null( ( (DeviceActionService)Resolver.Resolve<IDeviceActionService>() ).Loading );
             }
         }
 
@@ -41,7 +54,14 @@ namespace FENLEVIA.App.Tests
         {
             using( var app = new Aplicativo().ComServidor().Configurado() )
             {
-                await app.IniciarSincronizadoELogado();
+                app.Iniciar();
+                await app.Sincronizar();
+                // Started again as a new build: that empties the reference tables, so the start asks for a sync.
+                CrossSettings.Current.AddOrUpdateValue( "LastBuild", "0.0.0.0" );
+                app.Iniciar();
+                await Ui.Esperar( () => Ui.Visivel is SincronizePage );
+                await app.Sincronizar();
+                await app.Entrar( "ana@viveiro.test", "senha123" );
                 Assert.True( app.Toast( AppResources.LoginSucceded ) );
             }
         }

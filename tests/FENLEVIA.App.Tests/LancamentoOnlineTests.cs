@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using FENLEVIA.App.Controls;
 using FENLEVIA.App.Enums;
 using FENLEVIA.App.Models.Data.DTO;
+using FENLEVIA.App.Plugins;
 using FENLEVIA.App.Resources;
 using FENLEVIA.App.Tests.Apoio;
 using FENLEVIA.App.Views;
@@ -87,6 +88,15 @@ namespace FENLEVIA.App.Tests
                 Assert.Single( app.DoServidor( "atividades/lancamentosOnline" ) );
                 Assert.Empty( app.DoServidor( "atividades/lancamentosv3" ) );
                 Assert.Equal( new[] { ( id, (int?)idJob ) }, Lancamentos( app ) );
+
+                // A job still running keeps its entry as well, and the sync stops there again, ending once.
+                jobs[ 0 ][ "StateName" ] = "Processing";
+                app.NoServidor( "api/job/jobs", jobs );
+                await app.Sincronizar();
+                Assert.Empty( app.DoServidor( "atividades/lancamentosv3" ) );
+                Assert.Equal( new[] { ( id, (int?)idJob ) }, Lancamentos( app ) );
+                await Ui.Esperar( () => Ui.Visivel is SingleSelectableLancamentoListPage );
+                Assert.Equal( 2, FormsPlatform.Alerts.Count( a => a.EndsWith( ": " + AppResources.VerifiqueLancamentoComSincronizacaoOnlinePendentes ) ) );
             }
         }
 

@@ -111,6 +111,8 @@ namespace FENLEVIA.App.Tests
         {
             using( var app = new Aplicativo().ComServidor().Configurado() )
             {
+                // No Plantio products: each sync still replaces the others.
+                app.NoServidor( "produtos/poratividadev2", new[] { new { Id = "pa2", IdProduto = 10, TipoAtividade = "Descarte" } } );
                 await app.IniciarSincronizadoELogado();
                 var lancamento = await SalvarLancamento();
                 var fotoLancamento = await TirarFoto( lancamento.Id );
@@ -118,9 +120,11 @@ namespace FENLEVIA.App.Tests
                 await Resolver.Resolve<ILoteHistoricoService>().UpsertAsync( historico );
                 var fotoHistorico = await TirarFoto( historico.Id );
 
+                var inicio = app.Saida.Count;
                 await app.Sincronizar();
 
-                Assert.True( app.Toast( AppResources.SyncingComplete ) );
+                // The first sync's page, gone, does not end this one again.
+                Assert.Equal( 1, app.Saida.Skip( inicio ).Count( l => l == "toast: " + AppResources.SyncingComplete ) );
                 await Ui.Esperar( () => Ui.Visivel is HomePage );
 
                 var imagens = app.DoServidor( "imagens/post" );
@@ -176,6 +180,8 @@ namespace FENLEVIA.App.Tests
                 Assert.Equal( 2, banco.ExecuteScalar<int>( "SELECT count(*) FROM funcionarios" ) );
                 Assert.Equal( 0, banco.ExecuteScalar<int>( "SELECT count(*) FROM lotes" ) );
                 Assert.True( Resolver.Resolve<ISyncService>().LastSyncFailed );
+                // The sync page, opened again, names the failed step.
+                Assert.True( Ui.Mostra( AppResources.SyncProduto, new SincronizePage() ) );
             }
         }
 

@@ -28,6 +28,9 @@ namespace FENLEVIA.App.Utilities.Helpers
                 {
                     databaseService.DropTables(false);
                     databaseService.CreateTables(false);
+                    // The reference tables are empty again, so the start asks for a sync as on a
+                    // device that never synced (SyncService keeps its last date under this key).
+                    settings.Remove("lastSynced");
                 }
                 else
                 {
