@@ -211,9 +211,10 @@ namespace FENLEVIA.App.Views
             if (_editing || !_save)
                 return;
 
-            // Unselected lots are dropped here only when no origin localisation of any level is
-            // chosen. The final save later drops unselected lots in every case.
-            if (!AtividadeLancamento.Localizacoes.Any() &&
+            // Unselected lots are dropped here, before the checks of a final save, only when no
+            // origin localisation of any level is chosen; a draft keeps them, as the lot picker
+            // offers them. The final save later drops unselected lots in every case.
+            if (!emAndamento && !AtividadeLancamento.Localizacoes.Any() &&
                 !AtividadeLancamento.Localizacoessub.Any() &&
                 !AtividadeLancamento.Localizacoesespecifica.Any())
             {
@@ -377,7 +378,7 @@ namespace FENLEVIA.App.Views
             try
             {
                 // The draft is cleared before validation runs. If the final save fails, no
-                // in-progress copy remains in settings.
+                // in-progress copy remains in settings until a section is refreshed again.
                 _settings.AddOrUpdateValue("AtividadeEmAndamento", (string)null, null);
 
                 //HoraIncial & HoraFinal
@@ -417,6 +418,11 @@ namespace FENLEVIA.App.Views
                     await DisplayAlert(AtividadeLancamento.LancamentoPlanejamento ? AppResources.FailedSaveLancamentoPlanejamento : AppResources.FailedSaveLancamentoAtividade,
                                    validation.Errors.FirstOrDefault(),
                                    AppResources.Ok);
+
+                    // The entry stays open to be corrected: the workers and machines dropped above
+                    // are offered again, and their sections' refresh writes the draft back.
+                    await ReloadFuncionarios();
+                    await ReloadMefs();
 
                     return;
                 }

@@ -609,6 +609,10 @@ namespace FENLEVIA.App.Views
 
                await UpdateCurrentLancamentoAtividadeId(AtividadeLancamento.Id);
 
+               // The stored row is gone, so the entry is kept as the draft at once: leaving the
+               // form before any section changes does not lose it.
+               await SaveAtividadeAsync(true);
+
                await _deviceActionService.HideLoadingAsync();
             }
             else

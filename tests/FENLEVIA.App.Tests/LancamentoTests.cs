@@ -84,6 +84,10 @@ namespace FENLEVIA.App.Tests
                 Assert.False( app.Toast( AppResources.SavedLancamentoAtividade ) );
                 using( var banco = Banco( app ) )
                     Assert.Equal( 0, banco.ExecuteScalar<int>( "SELECT COUNT(*) FROM atividade_lancamentos" ) );
+
+                // The refused entry can be corrected: its lists still offer every worker and machine.
+                await EscolherNaLista( AppResources.TitleFuncionario, "Ana Souza" );
+                await EscolherNaLista( AppResources.TitleMef, "Trator 01" );
             }
         }
 
@@ -100,6 +104,12 @@ namespace FENLEVIA.App.Tests
                 Assert.False( Ui.Mostra( FontAwesome.Camera ) );
                 await EscolherAtividade( "Adubação" );
                 await EscolherLotes( "101" );
+                // With a lot chosen, the picker still offers the other lots.
+                TocarSecao( AppResources.TitleLote );
+                await Ui.Esperar( () => Ui.Visivel is MultipleSelectableListLotePage );
+                Ui.Tocar( "100" );
+                Ui.Tocar( FontAwesome.Check );
+                await Ui.Esperar( () => Ui.Visivel == formulario && formulario.AtividadeLancamento.DisplayTextLote == AppResources.DisplayTextAtividadeLancamentoLote );
                 Ui.Tocar( FontAwesome.Check );
 
                 await app.EsperarToast( AppResources.SavedLancamentoPlanejamento );
@@ -107,7 +117,7 @@ namespace FENLEVIA.App.Tests
                 using( var banco = Banco( app ) )
                 {
                     Assert.Equal( 1, banco.ExecuteScalar<int>( "SELECT COUNT(*) FROM atividade_lancamentos WHERE IdAtividade = 1 AND LancamentoPlanejamento = 1" ) );
-                    Assert.Equal( new[] { 101 }, banco.QueryScalars<int>( "SELECT IdLote FROM atividade_lancamento_lotes" ) );
+                    Assert.Equal( new[] { 100, 101 }, banco.QueryScalars<int>( "SELECT IdLote FROM atividade_lancamento_lotes ORDER BY IdLote" ) );
                 }
             }
         }

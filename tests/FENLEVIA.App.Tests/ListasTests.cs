@@ -192,7 +192,7 @@ namespace FENLEVIA.App.Tests
             {
                 app.NoServidor( "planejamento", new[] { Listas.Plano( 11, DateTime.Today.AddDays( 1 ), 1, 100, funcionarios: new[] { 1 } ) } );
                 await app.IniciarSincronizadoELogado();
-                await Listas.Lancar( 1, 100, "em edição" );
+                var emEdicao = await Listas.Lancar( 1, 100, "em edição" );
                 await Listas.Lancar( 5, 101, "outro" );
                 await Listas.Lancar( 1, 101, "planejado", lancamentoPlanejamento: true );
                 var aviso = "toast: " + AppResources.MensagemAtividadeEmAndamento;
@@ -222,6 +222,16 @@ namespace FENLEVIA.App.Tests
                 Ui.Tocar( FontAwesome.Check );
                 await Ui.Esperar( () => app.Saida.Count( l => l == aviso ) == 3 );
                 Assert.False( Ui.Visivel is LancamentoAtividadePage );
+
+                // The entry left while in edition comes back whole.
+                await Ui.Menu( AppResources.LancamentoAndamento );
+                await FormularioCarregado();
+                Assert.Equal( emEdicao, Formulario.AtividadeLancamento.Id );
+                Assert.Equal( "em edição", Formulario.AtividadeLancamento.Observacao );
+                Assert.Equal( new[] { 100 }, Formulario.AtividadeLancamento.AtividadeLancamentoLotes.Select( l => l.IdLote ) );
+                Ui.Tocar( FontAwesome.Check );
+                await app.EsperarToast( AppResources.SavedLancamentoAtividade );
+                Assert.Equal( 3, Listas.Lancamentos( app ).Count );
             }
         }
 
