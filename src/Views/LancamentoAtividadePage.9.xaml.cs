@@ -216,7 +216,9 @@ namespace FENLEVIA.App.Views
                             IEnumerable<ColunasPersonalizadas> colunas = await _colunasPersonalizadasService.GetAllByIdAtividadeAsync(AtividadeLancamento.Atividade.Id);
 
                             // The custom column list is rebuilt from scratch every time the
-                            // activity section runs.
+                            // activity section runs, after the sections of the last list are taken
+                            // out of the table.
+                            ColunasPersonalizadasTableSections?.ForEach(i => Table.Root.Remove(i.Section));
                             ColunasPersonalizadasTableSections = new ExtendedList<ColunaPersonalizadaAtividadeAux>();
 
                             foreach (ColunasPersonalizadas i in colunas)

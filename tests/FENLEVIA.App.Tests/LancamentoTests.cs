@@ -26,11 +26,17 @@ namespace FENLEVIA.App.Tests
         {
             using( var app = new Aplicativo().ComServidor().Configurado() )
             {
+                app.NoServidor( "atividades/colunaspersonalizadas", new[] { new { Id = 1, NomeColuna = "Vazao", AliasColuna = "Vazão", TipoColuna = 0, IdAtividade = 4 } } );
                 await app.IniciarSincronizadoELogado();
 
                 var formulario = await AbrirFormulario( AppResources.MenuLancamentoAtividade );
                 Assert.Equal( AppResources.TitleLancamentoAtividade, formulario.Title );
+                // A custom column's section shows once, and only while its activity is chosen.
+                await EscolherAtividade( "Irrigação" );
+                await EscolherAtividade( "Irrigação" );
+                Assert.Single( Secoes(), s => s.Title == "Vazão" );
                 await EscolherAtividade( "Adubação" );
+                Assert.DoesNotContain( Secoes(), s => s.Title == "Vazão" );
                 // The activity's default worker, machine and input come with it.
                 Assert.True( Ui.Mostra( "Bruno Lima" ) );
                 Assert.True( Ui.Mostra( "Trator 01" ) );
