@@ -45,7 +45,7 @@ namespace FENLEVIA.App.Views
 			_deviceActionService = Resolver.Resolve<IDeviceActionService>();
 			BackgroundColor = Color.FromHex(Constants.Color.BackGroundPageColor);
 
-			AtividadeLancamentoPage = new LancamentoAtividadePage(atividadeLancamento, lancamentoPlanejamento, edicao);
+			AtividadeLancamentoPage = new LancamentoAtividadePage(atividadeLancamento, lancamentoPlanejamento, edicao, fromScanner);
 
 			QrCodePage = new ScanPage(QrCodeRead);
 

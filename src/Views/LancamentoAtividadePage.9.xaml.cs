@@ -75,9 +75,10 @@ namespace FENLEVIA.App.Views
                         }
 
                         // Defaults are loaded only when the activity has just changed, when this
-                        // is a new entry, or when a planned entry has no details yet. Editing an
-                        // existing entry keeps the staff, machines and products already stored.
-                        if (auxChangedAtividade || !_editing ||
+                        // is a new entry (one started from a scanned label too), or when a planned
+                        // entry has no details yet. Editing an existing entry keeps the staff,
+                        // machines and products already stored.
+                        if (auxChangedAtividade || !_editing || _fromScanner ||
                             (AtividadeLancamento.Planejamento && !AtividadeLancamento.PlanejamentoHasDetails))
                         {
                             IEnumerable < AtividadeMefDTO > atividadeMefDto =
@@ -263,7 +264,10 @@ namespace FENLEVIA.App.Views
 
                             // if localization config is any, then we force the update for loading the listview data
                             if (AtividadeLancamento.Localizacoes.Any())
+                            {
                                 await UpdateScreenAsync(ETableSection.LocalizacaoOrigem);
+                                await LoadLotesByLocalizacao(true);
+                            }
 
                             // Sub-locations and specific locations are shown and refreshed only
                             // when the entry already holds some, which is the case when reopening

@@ -63,6 +63,7 @@ namespace FENLEVIA.App.Views
         private bool _buttonCancel;
         private bool _editing;
         private bool _edicao;
+        private bool _fromScanner;
         private bool _firstAtividade;
         private bool _lancamentoPlanejamento;
         private bool _horaFinalInformada;
@@ -150,7 +151,7 @@ namespace FENLEVIA.App.Views
         /// <summary>
         /// Recebe um lançamento que não foi salvo e preenche na nova tela.
         /// </summary>
-        public LancamentoAtividadePage(AtividadeLancamentoViewModel atividadeLancamento = null, bool lancamentoPlanejamento = false, bool edicao = false)
+        public LancamentoAtividadePage(AtividadeLancamentoViewModel atividadeLancamento = null, bool lancamentoPlanejamento = false, bool edicao = false, bool fromScanner = false)
         {
             _lancamentoPlanejamento = lancamentoPlanejamento;
 
@@ -192,7 +193,9 @@ namespace FENLEVIA.App.Views
             #endregion inicializa os serviços
 
             _edicao = edicao;
-            // Any entry passed in counts as editing, whether or not it was saved before.
+            _fromScanner = fromScanner;
+            // Any entry passed in counts as editing, whether or not it was saved before; one
+            // started from a scanned label still gets its activity's defaults (_fromScanner).
             _editing = atividadeLancamento != null;
             // End time counts as informed when an existing entry is reopened or this is a planning
             // entry. A new entry starts with false until the end time picker gets focus.

@@ -7,6 +7,8 @@ using FENLEVIA.App.Models.ViewModel;
 using FENLEVIA.App.Resources;
 using FENLEVIA.App.Tests.Apoio;
 using FENLEVIA.App.Utilities;
+using FENLEVIA.App.Views;
+using Xamarin.Forms;
 using Xunit;
 
 namespace FENLEVIA.App.Tests
@@ -14,7 +16,7 @@ namespace FENLEVIA.App.Tests
     /// <summary>
     /// How QrCode reads each kind of label into an entry, as the entry form calls it: GetObject
     /// finds the record on the synced tables, ReadQrCodeAsync puts it into the entry and names the
-    /// sections to refresh.
+    /// sections to refresh; and the entry that a label read on HomePage opens.
     /// </summary>
     public class QrCodeTests
     {
@@ -148,6 +150,40 @@ namespace FENLEVIA.App.Tests
                 Assert.Null( ( await QrCode.GetObject( "#MEF#99" ) ).Item2 );
                 Assert.True( app.Toast( AppResources.MensagemQRCodeRegistroNaoEncontrado ) );
             }
+        }
+
+        [Fact]
+        public async Task EtiquetasLidasNaTelaInicialComecamUmLancamentoNovo()
+        {
+            using( var app = new Aplicativo().ComServidor().Configurado() )
+            {
+                await app.IniciarSincronizadoELogado();
+
+                // An activity comes with its default worker, machine and input, as in a new entry.
+                await LerNaTelaInicial( "#ATV#1" );
+                await Ui.Esperar( () => Ui.Mostra( "Adubação" ) );
+                Assert.True( Ui.Mostra( "Bruno Lima" ) && Ui.Mostra( "Trator 01" ) && Ui.Mostra( "Adubo NPK" ) );
+
+                // A location's lots come selected once an activity is chosen.
+                App.Current.MainPage.SendBackButtonPressed();
+                await Ui.Esperar( () => Ui.Visivel is HomePage );
+                var formulario = await LerNaTelaInicial( "#LOC#EA" );
+                var secoes = Ui.Elementos( formulario ).OfType<TableView>().Single();
+                Ui.Tocar( secoes.Root.First().First() );
+                await Ui.Esperar( () => Ui.Visivel.Title == AppResources.TitleListaAtividade );
+                Ui.Tocar( "Adubação" );
+                await Ui.Esperar( () => Ui.Visivel == formulario && secoes.Root.Any( s => s.Title == AppResources.TitleObservacao ) );
+                Assert.Equal( new[] { 100 }, formulario.AtividadeLancamento.AtividadeLancamentoLotes.Where( l => l.IsSelected ).Select( l => l.IdLote ) );
+            }
+        }
+
+        /// <summary>Reads a label through HomePage's QR item; returns the entry form it opens.</summary>
+        private static async Task<LancamentoAtividadePage> LerNaTelaInicial( string codigo )
+        {
+            Ui.Tocar( "QRCode" );
+            await Scanner.Ler( codigo );
+            await Ui.Esperar( () => Ui.Visivel is LancamentoAtividadePage f && f.BindingContext != null );
+            return (LancamentoAtividadePage)Ui.Visivel;
         }
 
         /// <summary>Reads a label into the entry as the form does; returns the sections to refresh.</summary>
