@@ -389,11 +389,10 @@ namespace FENLEVIA.App.Utilities
                         // a Quantidade of 200 with a QuantidadeRecipiente of 50 gives 4 units per
                         // scan.
                         var QuantidaDeRecipiente = Convert.ToInt32(atividadeLancamento.AtividadeLancamentoLotes.First(i => i.IdLote == lote.Id).Quantidade / atividadeLancamento.AtividadeLancamentoLotes.First(i => i.IdLote == lote.Id).QuantidadeRecipiente);
-                        // The running totals are read back from the view strings, with blank taken
-                        // as 0. Convert.ToInt32 throws on text that is not an integer, and the
-                        // catch below reports that as an unexpected failure.
-                        var auxQtdMovimento = Convert.ToInt32(string.IsNullOrEmpty(atividadeLancamento.AtividadeLancamentoLotes.First(i => i.IdLote == lote.Id).QuantidadeMovimentoView) ? "0" : atividadeLancamento.AtividadeLancamentoLotes.First(i => i.IdLote == lote.Id).QuantidadeMovimentoView);
-                        var auxQtdMovimentoRecipiente = Convert.ToInt32(string.IsNullOrEmpty(atividadeLancamento.AtividadeLancamentoLotes.First(i => i.IdLote == lote.Id).QuantidadeMovimentoRecipienteView) ? "0" : atividadeLancamento.AtividadeLancamentoLotes.First(i => i.IdLote == lote.Id).QuantidadeMovimentoRecipienteView);
+                        // The running totals are read from the numeric quantities, not from their
+                        // display text, which carries a thousands separator.
+                        var auxQtdMovimento = Convert.ToInt32(atividadeLancamento.AtividadeLancamentoLotes.First(i => i.IdLote == lote.Id).QuantidadeMovimento);
+                        var auxQtdMovimentoRecipiente = Convert.ToInt32(atividadeLancamento.AtividadeLancamentoLotes.First(i => i.IdLote == lote.Id).QuantidadeMovimentoRecipiente);
 
                         atividadeLancamento.AtividadeLancamentoLotes.First(i => i.IdLote == lote.Id).IsSelected = true;
                         // Continuing the example, a moved total of 8 becomes 12, and the container

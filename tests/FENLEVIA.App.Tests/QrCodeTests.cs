@@ -93,6 +93,11 @@ namespace FENLEVIA.App.Tests
                 Assert.Equal( AppResources.MovimentoRecipienteQRCodeJaLido, repetida.Item1 );
                 Assert.Equal( 100m, lote.QuantidadeMovimento );
 
+                // The count goes on past a thousand units (shown as "1.000").
+                for( var recipiente = 3; recipiente <= 21; recipiente++ )
+                    await Ler( lancamento, "#LOTE#100#R" + recipiente );
+                Assert.Equal( ( 1050m, 21m ), ( lote.QuantidadeMovimento, lote.QuantidadeMovimentoRecipiente ) );
+
                 // By lot number: lot 101 holds 300 units in 6 containers.
                 await Ler( lancamento, "#NLOTE#L-101#R1" );
                 var lote101 = lancamento.AtividadeLancamentoLotes.Single( l => l.IdLote == 101 );
