@@ -122,6 +122,8 @@ namespace FENLEVIA.App.Tests
                 Assert.Equal( new[] { 11, 12 }, salvo.IdPlanejamentos );
                 Assert.Equal( "duas estufas", salvo.Observacao );
                 Assert.Equal( 2, Listas.Contar( app, "atividade_lancamento_lotes" ) );
+                // Adubação takes no movement input: each lot moves its whole quantity.
+                Assert.Equal( 2, Listas.Contar( app, "atividade_lancamento_lotes WHERE IdLote = 100 AND QuantidadeMovimento = 500 OR IdLote = 101 AND QuantidadeMovimento = 300" ) );
                 Assert.Equal( 2, Listas.Contar( app, "atividade_lancamento_funcionarios" ) );
             }
         }

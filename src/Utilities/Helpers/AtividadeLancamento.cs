@@ -66,6 +66,7 @@ namespace FENLEVIA.App.Utilities.Helpers
                     // container count. The QR pass below can then replace the displayed totals.
                     item.QuantidadeMovimento = item.Lote.Quantidade;
                     item.QuantidadeMovimentoRecipiente = item.Lote.QuantidadeRecipiente;
+                    item.QuantidadeLote = item.Lote.Quantidade;
                 }
 
                 foreach (var item in atividadeLancamento.AtividadeLancamentoFuncionarios)
