@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -35,7 +36,7 @@ namespace FENLEVIA.App.Views
         #region properties
         public ToolbarItem GalleyNavButton { get; set; }
         public ToolbarItem DeleteNavButton { get; set; }
-        public IEnumerable<LoteHistorico> Items { get; set; }
+        public ObservableCollection<LoteHistorico> Items { get; set; }
         public int IdLote { get; set; }
         #endregion
 
@@ -50,9 +51,10 @@ namespace FENLEVIA.App.Views
             _fileService = Resolver.Resolve<IFileService>();
             _imageService = Resolver.Resolve<IImageService>();
             _settings = Resolver.Resolve<ISettings>();
-            // Copied to a list once, so the caller's sequence is enumerated a single time and the
-            // carousel and handlers share the same items.
-            Items = historicos.ToList();
+            // Copied once into a collection the carousel observes, so the caller's sequence is
+            // enumerated a single time, the carousel and handlers share the same items and a note
+            // added after a save becomes a page.
+            Items = new ObservableCollection<LoteHistorico>(historicos);
             IdLote = idLote;
             // For lote 42 this reads "<TitleHistorico> <Lote> 42", with the two resource strings
             // separated by spaces.
@@ -194,7 +196,7 @@ namespace FENLEVIA.App.Views
 
             if (!string.IsNullOrEmpty(Items.LastOrDefault().Historico))
             {
-                Items.ToList().Add(new LoteHistorico());
+                Items.Add(new LoteHistorico() { IdLote = IdLote });
             }
         }
 

@@ -278,6 +278,10 @@ namespace FENLEVIA.App.Tests
 
                 Ui.Tocar( FontAwesome.Check );
                 await app.EsperarToast( AppResources.SavedRegistro );
+                // An empty page of the lot follows for the next note.
+                await Ui.Esperar( () => historico.Children.Count == 2 );
+                Assert.Equal( 100, ( (LoteHistorico)historico.Children[ 1 ].BindingContext ).IdLote );
+                Assert.True( string.IsNullOrEmpty( Ui.Elementos( historico.Children[ 1 ] ).OfType<Editor>().Single().Text ) );
                 Ui.Tocar( FontAwesome.Camera );
                 await Ui.Esperar( () => Listas.Contar( app, "images" ) == 1 );
 
