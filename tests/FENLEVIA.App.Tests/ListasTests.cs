@@ -122,6 +122,8 @@ namespace FENLEVIA.App.Tests
                 Assert.Equal( new[] { 11, 12 }, salvo.IdPlanejamentos );
                 Assert.Equal( "duas estufas", salvo.Observacao );
                 Assert.Equal( 2, Listas.Contar( app, "atividade_lancamento_lotes" ) );
+                // Adubação takes no movement input: each lot moves its whole quantity.
+                Assert.Equal( 2, Listas.Contar( app, "atividade_lancamento_lotes WHERE IdLote = 100 AND QuantidadeMovimento = 500 OR IdLote = 101 AND QuantidadeMovimento = 300" ) );
                 Assert.Equal( 2, Listas.Contar( app, "atividade_lancamento_funcionarios" ) );
             }
         }
@@ -286,6 +288,10 @@ namespace FENLEVIA.App.Tests
 
                 Ui.Tocar( FontAwesome.Check );
                 await app.EsperarToast( AppResources.SavedRegistro );
+                // An empty page of the lot follows for the next note.
+                await Ui.Esperar( () => historico.Children.Count == 2 );
+                Assert.Equal( 100, ( (LoteHistorico)historico.Children[ 1 ].BindingContext ).IdLote );
+                Assert.True( string.IsNullOrEmpty( Ui.Elementos( historico.Children[ 1 ] ).OfType<Editor>().Single().Text ) );
                 Ui.Tocar( FontAwesome.Camera );
                 await Ui.Esperar( () => Listas.Contar( app, "images" ) == 1 );
 
