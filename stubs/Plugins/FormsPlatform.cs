@@ -208,7 +208,20 @@ namespace FENLEVIA.App.Plugins
                 Timer timer = null;
                 timer = new Timer( _ =>
                 {
-                    if( !callback() )
+                    // A device runs the callback on its main thread, between the page's own work; here
+                    // it runs on a pool thread and may meet a page that is rebuilding its cells, so a
+                    // tick that fails so is skipped and the next one runs.
+                    bool keepRunning;
+                    try
+                    {
+                        keepRunning = callback();
+                    }
+                    catch( Exception )
+                    {
+                        keepRunning = true;
+                    }
+
+                    if( !keepRunning )
                     {
                         lock( _timers )
                             _timers.Remove( timer );
