@@ -1,11 +1,8 @@
 using System.Linq;
 using System.Threading.Tasks;
-using FENLEVIA.App.Abstractions.Services;
-using FENLEVIA.App.Desktop.Services;
 using FENLEVIA.App.Plugins;
 using FENLEVIA.App.Resources;
 using FENLEVIA.App.Tests.Apoio;
-using FENLEVIA.App.Utilities;
 using FENLEVIA.App.Views;
 using Plugin.Settings;
 using Xamarin.Forms;
@@ -32,7 +29,7 @@ namespace FENLEVIA.App.Tests
 
                 await app.EsperarAlerta( AppResources.ConfigFailedGetConnection );
                 Assert.Contains( "loading: " + AppResources.GetConnAndTestConnectivity, app.Saida );
-                await Ui.Esperar( () => ( (DeviceActionService)Resolver.Resolve<IDeviceActionService>() ).Loading == null );
+                await Ui.Esperar( () => Aplicativo.Carregando == null );
                 Assert.IsType<ConfigPage>( Ui.Visivel );
                 Assert.All( ChavesDaConfiguracao, chave => Assert.Null( CrossSettings.Current.GetValueOrDefault( chave, (string)null ) ) );
                 Assert.False( Ajustes.Configurado );

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using FENLEVIA.App.Controls;
-using FENLEVIA.App.Desktop.Services;
 using FENLEVIA.App.Resources;
 using FENLEVIA.App.Tests.Apoio;
 using FENLEVIA.App.Utilities;
@@ -201,7 +200,7 @@ namespace FENLEVIA.App.Tests
             var vezes = app.Saida.Count( l => l == "toast: " + AppResources.SemConexao );
             await acao();
             await Ui.Esperar( () => app.Saida.Count( l => l == "toast: " + AppResources.SemConexao ) > vezes );
-            Assert.Null( ( (DeviceActionService)Resolver.Resolve<Abstractions.Services.IDeviceActionService>() ).Loading );
+            Assert.Null( Aplicativo.Carregando );
             CrossSettings.Current.AddOrUpdateValue( "Setttings_Host", host );
         }
 

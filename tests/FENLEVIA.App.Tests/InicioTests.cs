@@ -1,11 +1,8 @@
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using FENLEVIA.App.Abstractions.Services;
-using FENLEVIA.App.Desktop.Services;
 using FENLEVIA.App.Resources;
 using FENLEVIA.App.Tests.Apoio;
-using FENLEVIA.App.Utilities;
 using FENLEVIA.App.Views;
 using Plugin.Settings;
 using SQLite;
@@ -45,7 +42,7 @@ namespace FENLEVIA.App.Tests
                 Ui.Tocar( AppResources.ButtonSincronizar );
                 await app.EsperarAlerta( AppResources.NecessarioRealizarConfiguracao );
                 await Ui.Esperar( () => Ui.Visivel is ConfigPage );
-                Assert.Null( ( (DeviceActionService)Resolver.Resolve<IDeviceActionService>() ).Loading );
+                Assert.Null( Aplicativo.Carregando );
             }
         }
 

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using FENLEVIA.App.Abstractions.Services;
 using FENLEVIA.App.Desktop;
+using FENLEVIA.App.Desktop.Services;
 using FENLEVIA.App.Plugins;
 using FENLEVIA.App.Resources;
 using FENLEVIA.App.Server;
@@ -149,6 +150,9 @@ namespace FENLEVIA.App.Tests.Apoio
             Ui.Tocar( AppResources.LoginTitle );
             await Ui.Esperar( () => Ui.Visivel is HomePage && Resolver.Resolve<IAuthService>().IsAuthenticated );
         }
+
+        /// <summary>The text of the loading overlay that shows, null when none does.</summary>
+        public static string Carregando => ( (DeviceActionService)Resolver.Resolve<IDeviceActionService>() ).Loading;
 
         /// <summary>True when the program printed this toast.</summary>
         public bool Toast( string texto ) => Saida.Contains( "toast: " + texto );
