@@ -45,7 +45,7 @@ namespace FENLEVIA.App
         /// </summary>
         public const int APIPagedSize = 500;
         public const string APICacheToken = "YOUR_CACHE_TOKEN";
-		public const string APICacheBaseUrl = "http://app-cache.example";
+		public const string APICacheBaseUrl = "https://app-cache.example";
 		public const string APICacheBaseUrlHM = "https://hm-cache.example/";
 
 		public const string APIGetConnectionStringUrl = "api/subscriptions/getconnstringbycontractkey";
