@@ -32,9 +32,10 @@ namespace FENLEVIA.App.Controls
                 foreach (Button button in Buttons)
                 {
                     button.BackgroundColor = Color.FromHex(Constants.Color.Primary);
-                    // One star column is made per button, while placement only uses columns 0 to
-                    // 2, so column width shrinks as buttons are added.
-                    gridStarColumns.Add(new ColumnDefinition { Width = GridLength.Star });
+                    // One star column is made per button, up to the three columns 0 to 2 used
+                    // for placement.
+                    if (gridStarColumns.Count < 3)
+                        gridStarColumns.Add(new ColumnDefinition { Width = GridLength.Star });
                 }
 
                 gridButtons.ColumnDefinitions = gridStarColumns;
