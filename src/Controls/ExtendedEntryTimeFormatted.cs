@@ -19,7 +19,10 @@ namespace FENLEVIA.App.Controls
                 // The flag defaults to false, so no formatting happens until a caller sets it to
                 // true.
                 if (!ShouldReactToTextChanges)
+                {
+                    base.OnPropertyChanged(propertyName);
                     return;
+                }
 
                 // Cleared before Text is assigned below, because that assignment re-enters this
                 // method; the flag is what stops the recursion.
