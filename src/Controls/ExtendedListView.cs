@@ -16,7 +16,11 @@ namespace FENLEVIA.App.Controls
         {
         }		
 
-        public int BottomPadding { get; set; }
+        public int BottomPadding
+        {
+            get { return (int)GetValue(BottomPaddingProperty); }
+            set { SetValue(BottomPaddingProperty, value); }
+        }
         public static readonly BindableProperty BottomPaddingProperty = BindableProperty.Create(
             "BottomPadding",
             typeof(int),
