@@ -36,7 +36,7 @@ namespace FENLEVIA.App.Models.ViewModel
             MovimentoRecipienteQrCode = new ExtendedList<string>();
         }
 
-        public string NrLote => Lote.NrLote;
+        public string NrLote => Lote?.NrLote;
 
         [IgnoreMap]
         public int IdProduto => Lote.IdProduto;
@@ -166,8 +166,15 @@ namespace FENLEVIA.App.Models.ViewModel
                 // Assigning a lot resets both moved quantities to the lot's full quantities,
                 // overwriting earlier entries. Example: a lot with Quantidade 120 sets
                 // QuantidadeMovimento to 120.
+                if (_lote == null) return;
                 QuantidadeMovimento = _lote.Quantidade;
                 QuantidadeMovimentoRecipiente = _lote.QuantidadeRecipiente;
+                _quantidadeMovimentoView = null;
+                _quantidadeMovimentoRecipienteView = null;
+                OnPropertyChanged(nameof(QuantidadeMovimento));
+                OnPropertyChanged(nameof(QuantidadeMovimentoView));
+                OnPropertyChanged(nameof(QuantidadeMovimentoRecipiente));
+                OnPropertyChanged(nameof(QuantidadeMovimentoRecipienteView));
             }
         }
 
