@@ -33,13 +33,13 @@ namespace FENLEVIA.App.Repositories
         }
 
         /// <summary>
-        /// Binds the date as its formatted string, so the comparison is textual; a null date binds
-        /// an empty string.
+        /// Rows with a non-empty DataAlteracao, compared as parsed dates against the given date;
+        /// a null date returns every such row.
         /// </summary>
         public async Task<IEnumerable<ProdutoComposicao>> GetAllAsync(DateTime? dataAlteracao)
         {
             return await Task.FromResult(Connection.Query<ProdutoComposicao>(@"SELECT * FROM produtos_composicao AS p
-                WHERE p.DataAlteracao > ?", $"{dataAlteracao}"));
+                WHERE p.DataAlteracao > ?", "").Where(i => dataAlteracao == null || Convert.ToDateTime(i.DataAlteracao) > dataAlteracao.Value));
         }
 
         /// <summary>
