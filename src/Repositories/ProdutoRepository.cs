@@ -59,13 +59,13 @@ namespace FENLEVIA.App.Repositories
         }
 
         /// <summary>
-        /// The date is bound as its formatted string, so the comparison is textual against the
-        /// stored DataAlteracao; a null date binds an empty string.
+        /// Rows with a DataAlteracao are read and compared as parsed dates against the given
+        /// date; a null date returns every row that has a DataAlteracao.
         /// </summary>
         public async Task<IEnumerable<Produto>> GetAllAsync(DateTime? dataAlteracao)
         {
             return await Task.FromResult(Connection.Query<Produto>(@"SELECT * FROM produtos AS p
-                WHERE p.DataAlteracao > ?", $"{dataAlteracao}"));
+                WHERE p.DataAlteracao > ?", "").Where(i => dataAlteracao == null || Convert.ToDateTime(i.DataAlteracao) > dataAlteracao.Value));
         }
 
         /// <summary>
