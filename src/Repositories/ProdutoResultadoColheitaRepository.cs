@@ -60,12 +60,12 @@ namespace FENLEVIA.App.Repositories
         }
 
         /// <summary>
-        /// Textual comparison against the formatted date; a null date binds an empty string.
+        /// Compares the parsed dates; a null date returns every row that carries a date.
         /// </summary>
         public async Task<IEnumerable<ProdutoResultadoColheita>> GetAllAsync(DateTime? dataAlteracao)
         {
             return await Task.FromResult(Connection.Query<ProdutoResultadoColheita>(@"SELECT * FROM produtos_resultado_colheita AS p
-                WHERE p.DataAlteracao > ?", $"{dataAlteracao}"));
+                WHERE p.DataAlteracao > ?", "").Where(i => dataAlteracao == null || Convert.ToDateTime(i.DataAlteracao) > dataAlteracao.Value));
         }
 
         /// <summary>
