@@ -166,6 +166,10 @@ namespace FENLEVIA.App.Services.API
                 {
                     content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/octet-stream");
                     var response = await client.PostAsync(url, content);
+                    if (!response.IsSuccessStatusCode)
+                    {
+                        return new CommandResult<CustomVision>(new[] { $"{(int)response.StatusCode} {response.ReasonPhrase}" });
+                    }
                     var contentResponse = await response.Content.ReadAsStringAsync();
                     return (CommandResult<CustomVision>)JsonConvert.DeserializeObject<CustomVision>(contentResponse);
                 }
