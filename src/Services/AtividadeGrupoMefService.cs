@@ -60,10 +60,10 @@ namespace FENLEVIA.App.Services
         /// Replaces the whole local table with the given list, so the result holds only the records
         /// passed in. An empty list leaves the table with no rows.
         /// </summary>
-        public Task Populate(IEnumerable<AtividadeGrupoMef> list)
+        public async Task Populate(IEnumerable<AtividadeGrupoMef> list)
         {
-            _atividadeGrupoMefRepository.DeleteAllAsync();
-            return _atividadeGrupoMefRepository.InsertAllAsync(list);
+            await _atividadeGrupoMefRepository.DeleteAllAsync();
+            await _atividadeGrupoMefRepository.InsertAllAsync(list);
         }
 
         public Task<IEnumerable<AtividadeGrupoMef>> GetAllAsync()
