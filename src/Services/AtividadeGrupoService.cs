@@ -66,10 +66,10 @@ namespace FENLEVIA.App.Services
         /// Clears the local table and then inserts the given list, so rows that are absent from the
         /// list do not survive a refresh.
         /// </summary>
-        public Task Populate(IEnumerable<AtividadeGrupo> list)
+        public async Task Populate(IEnumerable<AtividadeGrupo> list)
         {
-            _atividadeGrupoRepository.DeleteAllAsync();
-            return _atividadeGrupoRepository.InsertAllAsync(list);
+            await _atividadeGrupoRepository.DeleteAllAsync();
+            await _atividadeGrupoRepository.InsertAllAsync(list);
         }
 
         /// <summary>
