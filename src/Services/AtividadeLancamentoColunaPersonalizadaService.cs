@@ -73,22 +73,18 @@ namespace FENLEVIA.App.Services
         /// Removes every custom-column row found for this logged activity and activity pair,
         /// deleting by row id. With no rows, it does nothing.
         /// </summary>
-        public Task DeleteByAtividadeLancamento(string idAtividadeLancamento, int idAtividadae)
+        public async Task DeleteByAtividadeLancamento(string idAtividadeLancamento, int idAtividadae)
         {
             // Uses the same filter as GetFullByAtividadeLancamentoAsync, so exactly what that
             // method returns is what gets removed.
-            var result = _atividadeLancamentoColunasPersonalizadasRepository.GetFullByAtividadeLancamentoAsync(idAtividadeLancamento, idAtividadae);
-            if(result.Result.Any())
+            var result = await _atividadeLancamentoColunasPersonalizadasRepository.GetFullByAtividadeLancamentoAsync(idAtividadeLancamento, idAtividadae);
+            if(result.Any())
             {
-                foreach(var e in result.Result)
+                foreach(var e in result)
                 {
-                    _atividadeLancamentoColunasPersonalizadasRepository.DeleteAsync(e.Id);
+                    await _atividadeLancamentoColunasPersonalizadasRepository.DeleteAsync(e.Id);
                 }
             }
-
-            // The task returned here is already complete; it does not wrap the per-row delete
-            // calls.
-            return Task.CompletedTask;
         }
     }
 }
