@@ -71,21 +71,17 @@ namespace FENLEVIA.App.Services
         /// Removes every worker row linked to the logged activity, one delete per row id. An empty
         /// lookup result leaves the table as it was.
         /// </summary>
-        public Task DeleteByAtividadeLancamento(string idAtividadeLancamento)
+        public async Task DeleteByAtividadeLancamento(string idAtividadeLancamento)
         {
-            // The lookup result is read through Result, which blocks the caller until the rows are
-            // loaded.
-            var result = _atividadeLancamentoFuncionarioRepository.GetFullByAtividadeLancamentoAsync(idAtividadeLancamento);
-            if (result.Result.Any())
+            // The lookup result is awaited before the rows are deleted.
+            var result = await _atividadeLancamentoFuncionarioRepository.GetFullByAtividadeLancamentoAsync(idAtividadeLancamento);
+            if (result.Any())
             {
-                foreach (var e in result.Result)
+                foreach (var e in result)
                 {
-                    _atividadeLancamentoFuncionarioRepository.DeleteAsync(e.Id);
+                    await _atividadeLancamentoFuncionarioRepository.DeleteAsync(e.Id);
                 }
             }
-
-            // Returned as already complete; the per-row delete calls are not part of this task.
-            return Task.CompletedTask;
         }
     }
 }
