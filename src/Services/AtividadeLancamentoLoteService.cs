@@ -75,7 +75,7 @@ namespace FENLEVIA.App.Services
         /// Deletes every lot row linked to the logged activity by row id; with no rows, nothing
         /// happens.
         /// </summary>
-        public Task DeleteByAtividadeLancamento(string idAtividadeLancamento)
+        public async Task DeleteByAtividadeLancamento(string idAtividadeLancamento)
         {
             // Blocks on the lookup through Result before the rows are checked and deleted.
             var result = _atividadeLancamentoLoteRepository.GetFullByAtividadeLancamentoAsync(idAtividadeLancamento);
@@ -83,12 +83,9 @@ namespace FENLEVIA.App.Services
             {
                 foreach (var e in result.Result)
                 {
-                    _atividadeLancamentoLoteRepository.DeleteAsync(e.Id);
+                    await _atividadeLancamentoLoteRepository.DeleteAsync(e.Id);
                 }
             }
-
-            // Returned already complete, whatever state the per-row delete calls are in.
-            return Task.CompletedTask;
         }
     }
 }
