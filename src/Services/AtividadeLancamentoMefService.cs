@@ -71,7 +71,7 @@ namespace FENLEVIA.App.Services
         /// Removes every machine row of the logged activity, one delete per row id. An empty lookup
         /// result changes nothing.
         /// </summary>
-        public Task DeleteByAtividadeLancamento(string idAtividadeLancamento)
+        public async Task DeleteByAtividadeLancamento(string idAtividadeLancamento)
         {
             // The lookup result is read through Result, blocking the caller until the rows are
             // loaded.
@@ -80,12 +80,9 @@ namespace FENLEVIA.App.Services
             {
                 foreach (var e in result.Result)
                 {
-                    _atividadeLancamentoMefRepository.DeleteAsync(e.Id);
+                    await _atividadeLancamentoMefRepository.DeleteAsync(e.Id);
                 }
             }
-
-            // Returned as already complete; the delete calls issued above are not included in it.
-            return Task.CompletedTask;
         }
     }
 }
