@@ -71,7 +71,7 @@ namespace FENLEVIA.App.Services
         /// Deletes each product row found for the logged activity by its id. With no rows found,
         /// nothing changes.
         /// </summary>
-        public Task DeleteByAtividadeLancamento(string idAtividadeLancamento)
+        public async Task DeleteByAtividadeLancamento(string idAtividadeLancamento)
         {
             // Blocks on the lookup through Result before checking for rows.
             var result = _atividadeLancamentoProdutoRepository.GetFullByAtividadeLancamentoAsync(idAtividadeLancamento);
@@ -79,12 +79,9 @@ namespace FENLEVIA.App.Services
             {
                 foreach (var e in result.Result)
                 {
-                    _atividadeLancamentoProdutoRepository.DeleteAsync(e.Id);
+                    await _atividadeLancamentoProdutoRepository.DeleteAsync(e.Id);
                 }
             }
-
-            // Already complete when returned; the per-row delete calls are not part of this task.
-            return Task.CompletedTask;
         }
     }
 }
