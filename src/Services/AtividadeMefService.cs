@@ -56,10 +56,10 @@ namespace FENLEVIA.App.Services
         /// Replaces the local store's contents with the given list, so records missing from the
         /// list do not survive a refill.
         /// </summary>
-        public Task Populate(IEnumerable<AtividadeMef> list)
+        public async Task Populate(IEnumerable<AtividadeMef> list)
         {
-            _atividadeMefRepository.DeleteAllAsync();
-            return _atividadeMefRepository.InsertAllAsync(list);
+            await _atividadeMefRepository.DeleteAllAsync();
+            await _atividadeMefRepository.InsertAllAsync(list);
         }
 
         public Task<IEnumerable<AtividadeMef>> GetAllAsync()
