@@ -56,10 +56,10 @@ namespace FENLEVIA.App.Services
         /// Replaces the local set: every cached reason is cleared, then the given list is inserted.
         /// An empty list leaves the table empty.
         /// </summary>
-        public Task Populate(IEnumerable<DescarteMotivo> list)
+        public async Task Populate(IEnumerable<DescarteMotivo> list)
         {
-            _descarteMotivoRepository.DeleteAllAsync();
-            return _descarteMotivoRepository.InsertAllAsync(list);
+            await _descarteMotivoRepository.DeleteAllAsync();
+            await _descarteMotivoRepository.InsertAllAsync(list);
         }
 
         public Task<IEnumerable<DescarteMotivo>> GetAllAsync()
