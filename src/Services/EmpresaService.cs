@@ -56,10 +56,10 @@ namespace FENLEVIA.App.Services
         /// Full replace of the local companies: clear the table, then insert the list as given. An
         /// empty list leaves no companies cached.
         /// </summary>
-        public Task Populate(IEnumerable<Empresa> list)
+        public async Task Populate(IEnumerable<Empresa> list)
         {
-            _empresaRepository.DeleteAllAsync();
-            return _empresaRepository.InsertAllAsync(list);
+            await _empresaRepository.DeleteAllAsync();
+            await _empresaRepository.InsertAllAsync(list);
         }
 
         public Task<IEnumerable<Empresa>> GetAllAsync()
