@@ -56,10 +56,10 @@ namespace FENLEVIA.App.Services
         /// Replaces all cached stages with the given list, covering every cycle rather than a
         /// single one.
         /// </summary>
-        public Task Populate(IEnumerable<Estagio> list)
+        public async Task Populate(IEnumerable<Estagio> list)
         {
-            _estagioRepository.DeleteAllAsync();
-            return _estagioRepository.InsertAllAsync(list);
+            await _estagioRepository.DeleteAllAsync();
+            await _estagioRepository.InsertAllAsync(list);
         }
 
         /// <summary>
