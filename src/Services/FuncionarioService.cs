@@ -61,9 +61,9 @@ namespace FENLEVIA.App.Services
         /// gathered and handed to the permission service as one replacement set before the
         /// employees are inserted.
         /// </summary>
-        public Task Populate(IEnumerable<Funcionario> list)
+        public async Task Populate(IEnumerable<Funcionario> list)
         {
-            _funcionarioRepository.DeleteAllAsync();
+            await _funcionarioRepository.DeleteAllAsync();
 
             var permissoesAntigas = new List<Permissao>();
 
@@ -77,9 +77,9 @@ namespace FENLEVIA.App.Services
             // If no employee carries permissions, the permission service is not called, and any
             // permissions already cached stay as they are.
             if (permissoesAntigas.Any())
-                _permissaoService.Populate(permissoesAntigas);
+                await _permissaoService.Populate(permissoesAntigas);
 
-            return _funcionarioRepository.InsertAllAsync(list);
+            await _funcionarioRepository.InsertAllAsync(list);
         }
 
         /// <summary>
