@@ -43,19 +43,17 @@ namespace FENLEVIA.App.Services
     public Task<System.Collections.Generic.IEnumerable<MPImage>> GetByIdVinculoAsync(string idVinculo) => _imageRepository.GetByIdVinculoAsync(idVinculo);
 
     /// <summary>
-    /// Reads the linked images by blocking on the repository task, then starts one delete per image
-    /// without awaiting any; the returned task is already completed.
+    /// Reads the linked images, then deletes each image in turn; the returned task completes
+    /// once every delete has finished.
     /// </summary>
-    public Task DeleteByIdVinculoAsync(string idVinculo)
+    public async Task DeleteByIdVinculoAsync(string idVinculo)
     {
-      var images = _imageRepository.GetByIdVinculoAsync(idVinculo);
+      var images = await _imageRepository.GetByIdVinculoAsync(idVinculo);
 
-      if (!images.Result.Any())
-        return Task.CompletedTask;
-      foreach (var image in images.Result)
-        _imageRepository.DeleteAsync(image.Id);
-
-      return Task.CompletedTask;
+      if (!images.Any())
+        return;
+      foreach (var image in images)
+        await _imageRepository.DeleteAsync(image.Id);
     }
 
     #endregion GetFull
