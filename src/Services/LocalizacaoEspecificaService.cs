@@ -40,13 +40,13 @@ namespace FENLEVIA.App.Services
 
     #region Api
     /// <summary>
-    /// Replaces the local table with the given list. The delete is not awaited, so it runs
-    /// alongside the insert; only the insert task is returned.
+    /// Replaces the local table with the given list. The delete completes before the
+    /// insert starts.
     /// </summary>
-    public Task Populate(System.Collections.Generic.IEnumerable<LocalizacaoEspecifica> list)
+    public async Task Populate(System.Collections.Generic.IEnumerable<LocalizacaoEspecifica> list)
     {
-      _localizacaoEspecificaRepository.DeleteAllAsync();
-      return _localizacaoEspecificaRepository.InsertAllAsync(list);
+      await _localizacaoEspecificaRepository.DeleteAllAsync();
+      await _localizacaoEspecificaRepository.InsertAllAsync(list);
     }
     public Task<IEnumerable<LocalizacaoEspecifica>> GetAllAsync() => _localizacaoEspecificaRepository.GetAllAsync();
 
