@@ -40,12 +40,12 @@ namespace FENLEVIA.App.Services
 
     #region Api
     /// <summary>
-    /// The delete-all is started but not awaited; callers get only the insert task.
+    /// The delete-all completes before the insert starts.
     /// </summary>
-    public Task Populate(System.Collections.Generic.IEnumerable<LocalizacaoSub> list)
+    public async Task Populate(System.Collections.Generic.IEnumerable<LocalizacaoSub> list)
     {
-      _localizacaoSubRepository.DeleteAllAsync();
-      return _localizacaoSubRepository.InsertAllAsync(list);
+      await _localizacaoSubRepository.DeleteAllAsync();
+      await _localizacaoSubRepository.InsertAllAsync(list);
     }
 
     public Task<IEnumerable<LocalizacaoSub>> GetAllAsync() => _localizacaoSubRepository.GetAllAsync();
