@@ -31,25 +31,25 @@ namespace FENLEVIA.App.Services
 
     #region Insert, Update e Delete
     /// <summary>
-    /// The repository write is not awaited; the returned task is the image save.
+    /// The repository write is awaited before the images are saved.
     /// </summary>
-    public Task InsertAsync(LoteHistorico model)
+    public async Task InsertAsync(LoteHistorico model)
     {
-      _loteHistoricoRepository.InsertAsync(model);
-      return SaveImages(model);
+      await _loteHistoricoRepository.InsertAsync(model);
+      await SaveImages(model);
     }
 
-    public Task UpdateAsync(LoteHistorico model)
+    public async Task UpdateAsync(LoteHistorico model)
     {
-      _loteHistoricoRepository.UpdateAsync(model);
+      await _loteHistoricoRepository.UpdateAsync(model);
 
-      return SaveImages(model);
+      await SaveImages(model);
     }
 
-    public Task UpsertAsync(LoteHistorico model)
+    public async Task UpsertAsync(LoteHistorico model)
     {
-      _loteHistoricoRepository.UpsertAsync(model);
-      return SaveImages(model);
+      await _loteHistoricoRepository.UpsertAsync(model);
+      await SaveImages(model);
     }
 
     public Task<LoteHistorico> GetByIdAsync(string id) => _loteHistoricoRepository.GetByIdAsync(id);
@@ -83,18 +83,16 @@ namespace FENLEVIA.App.Services
     }
 
     /// <summary>
-    /// Every image gets the entry's Id as its IdVinculo before it is stored. Each upsert is started
-    /// without being awaited, and the method returns an already finished task.
+    /// Every image gets the entry's Id as its IdVinculo before it is stored. Each upsert is awaited
+    /// in turn, and the returned task completes when all images are stored.
     /// </summary>
-    private Task SaveImages(LoteHistorico model)
+    private async Task SaveImages(LoteHistorico model)
     {
       foreach (var item in model.Images)
       {
         item.IdVinculo = model.Id;
-        _imageService.UpsertAsync(item);
+        await _imageService.UpsertAsync(item);
       }
-
-      return Task.FromResult(0);
     }
 
     public async Task<CommandResult<IEnumerable<LoteHistorico>>> SendApi(IEnumerable<LoteHistorico> list) => await _apiService.SendHistoricoLote(list, "historicos/post");
