@@ -46,12 +46,12 @@ namespace FENLEVIA.App.Services
 
     #region Api
     /// <summary>
-    /// The delete-all is not awaited, so it may overlap the insert of the new list.
+    /// The delete-all completes before the insert of the new list.
     /// </summary>
-    public Task Populate(System.Collections.Generic.IEnumerable<LoteLocalizacao> list)
+    public async Task Populate(System.Collections.Generic.IEnumerable<LoteLocalizacao> list)
     {
-      _loteLocalizacaoRepository.DeleteAllAsync();
-      return _loteLocalizacaoRepository.InsertAllAsync(list);
+      await _loteLocalizacaoRepository.DeleteAllAsync();
+      await _loteLocalizacaoRepository.InsertAllAsync(list);
     }
 
     #endregion Api
