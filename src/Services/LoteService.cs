@@ -41,12 +41,12 @@ namespace FENLEVIA.App.Services
 
     #region Api
     /// <summary>
-    /// The delete is not awaited before the insert starts; only the insert task is returned.
+    /// The delete is awaited before the insert starts.
     /// </summary>
-    public Task Populate(System.Collections.Generic.IEnumerable<Lote> list)
+    public async Task Populate(System.Collections.Generic.IEnumerable<Lote> list)
     {
-      _loteRepository.DeleteAllAsync();
-      return _loteRepository.InsertAllAsync(list);
+      await _loteRepository.DeleteAllAsync();
+      await _loteRepository.InsertAllAsync(list);
     }
     #endregion Api
 
