@@ -39,12 +39,12 @@ namespace FENLEVIA.App.Services
 
     #region Api
     /// <summary>
-    /// The delete is started without awaiting, so it can still be running while the insert runs.
+    /// The delete is awaited before the insert runs.
     /// </summary>
-    public Task Populate(System.Collections.Generic.IEnumerable<Mef> list)
+    public async Task Populate(System.Collections.Generic.IEnumerable<Mef> list)
     {
-      _mefRepository.DeleteAllAsync();
-      return _mefRepository.InsertAllAsync(list);
+      await _mefRepository.DeleteAllAsync();
+      await _mefRepository.InsertAllAsync(list);
     }
 
     public Task<IEnumerable<Mef>> GetAllAsync() => _mefRepository.GetAllAsync();
