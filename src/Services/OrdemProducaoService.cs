@@ -59,10 +59,10 @@ namespace FENLEVIA.App.Services
             throw new NotSupportedException();
         }
 
-        public Task Populate(IEnumerable<OrdemProducaoProduto> list)
+        public async Task Populate(IEnumerable<OrdemProducaoProduto> list)
         {
-            _ordemProducaoRepository.DeleteAllAsync();
-            return _ordemProducaoRepository.InsertAllAsync(list);
+            await _ordemProducaoRepository.DeleteAllAsync();
+            await _ordemProducaoRepository.InsertAllAsync(list);
         }
 
         /// <summary>
@@ -131,10 +131,10 @@ namespace FENLEVIA.App.Services
         /// Replaces only the orders whose IdOC appears in the list and leaves other orders in
         /// place.
         /// </summary>
-        public Task PopulateById( IEnumerable<OrdemProducaoProduto> list)
+        public async Task PopulateById( IEnumerable<OrdemProducaoProduto> list)
         {
-            _ordemProducaoRepository.DeleteByIdOP(list.Select(i => i.IdOC));            
-            return _ordemProducaoRepository.InsertAllAsync(list);
+            await _ordemProducaoRepository.DeleteByIdOP(list.Select(i => i.IdOC));
+            await _ordemProducaoRepository.InsertAllAsync(list);
         }
     }
 }
