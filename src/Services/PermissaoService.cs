@@ -56,10 +56,10 @@ namespace FENLEVIA.App.Services
         /// Clears every stored permission and inserts the given list, so the table ends up holding
         /// just that list.
         /// </summary>
-        public Task Populate(IEnumerable<Permissao> list)
+        public async Task Populate(IEnumerable<Permissao> list)
         {
-            _permissaoRepository.DeleteAllAsync();
-            return _permissaoRepository.InsertAllAsync(list);
+            await _permissaoRepository.DeleteAllAsync();
+            await _permissaoRepository.InsertAllAsync(list);
         }
 
         /// <summary>
