@@ -56,10 +56,10 @@ namespace FENLEVIA.App.Services
         /// <summary>
         /// Clears every stored plan, then inserts the given list as the full replacement.
         /// </summary>
-        public Task Populate(IEnumerable<Planejamento> list)
+        public async Task Populate(IEnumerable<Planejamento> list)
         {
-            _planejamentoRepository.DeleteAllAsync();
-            return _planejamentoRepository.InsertAllAsync(list);
+            await _planejamentoRepository.DeleteAllAsync();
+            await _planejamentoRepository.InsertAllAsync(list);
         }
 
         public Task<IEnumerable<Planejamento>> GetAllAsync()
