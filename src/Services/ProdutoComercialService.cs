@@ -59,10 +59,10 @@ namespace FENLEVIA.App.Services
         /// Clears every stored commercial product, then inserts the given list as the full
         /// replacement.
         /// </summary>
-        public Task Populate(IEnumerable<ProdutoComercial> list)
+        public async Task Populate(IEnumerable<ProdutoComercial> list)
         {
-            _produtoComercialRepository.DeleteAllAsync();
-            return _produtoComercialRepository.InsertAllAsync(list);
+            await _produtoComercialRepository.DeleteAllAsync();
+            await _produtoComercialRepository.InsertAllAsync(list);
         }
 
         public Task<IEnumerable<ProdutoComercial>> GetListFromApi(int? top = null, int? page = null)
