@@ -55,10 +55,10 @@ namespace FENLEVIA.App.Services
         /// <summary>
         /// Clears every stored composition, then inserts the given list as the full replacement.
         /// </summary>
-        public Task Populate(IEnumerable<ProdutoComposicao> list)
+        public async Task Populate(IEnumerable<ProdutoComposicao> list)
         {
-            _produtoComposicaoRepository.DeleteAllAsync();
-            return _produtoComposicaoRepository.InsertAllAsync(list);
+            await _produtoComposicaoRepository.DeleteAllAsync();
+            await _produtoComposicaoRepository.InsertAllAsync(list);
         }
 
         /// <summary>
