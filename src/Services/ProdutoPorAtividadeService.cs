@@ -74,21 +74,21 @@ namespace FENLEVIA.App.Services
             throw new NotSupportedException();
         }
 
-        public Task Populate(IEnumerable<ProdutoPorAtividade> list)
+        public async Task Populate(IEnumerable<ProdutoPorAtividade> list)
         {
-            _produtoPorAtividadeRepository.DeleteAllAsync();
-            return _produtoPorAtividadeRepository.InsertAllAsync(list);
+            await _produtoPorAtividadeRepository.DeleteAllAsync();
+            await _produtoPorAtividadeRepository.InsertAllAsync(list);
         }
 
         /// <summary>
         /// Unlike the one-argument overload, this keeps existing rows unless deleteall is true, so
         /// incremental sync can add rows.
         /// </summary>
-        public Task Populate(IEnumerable<ProdutoPorAtividade> list, bool deleteall = false)
+        public async Task Populate(IEnumerable<ProdutoPorAtividade> list, bool deleteall = false)
         {
             if (deleteall)
-                _produtoPorAtividadeRepository.DeleteAllAsync();
-            return _produtoPorAtividadeRepository.InsertAllAsync(list);
+                await _produtoPorAtividadeRepository.DeleteAllAsync();
+            await _produtoPorAtividadeRepository.InsertAllAsync(list);
         }
 
         public async Task<IEnumerable<ProdutoPorAtividade>> GetAllAsync()
