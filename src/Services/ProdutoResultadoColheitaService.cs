@@ -57,10 +57,10 @@ namespace FENLEVIA.App.Services
         /// Replaces the stored table with the given list, so the list should hold every row to
         /// keep.
         /// </summary>
-        public Task Populate(IEnumerable<ProdutoResultadoColheita> list)
+        public async Task Populate(IEnumerable<ProdutoResultadoColheita> list)
         {
-            _produtoResultadoColheitaRepository.DeleteAllAsync();
-            return _produtoResultadoColheitaRepository.InsertAllAsync(list);
+            await _produtoResultadoColheitaRepository.DeleteAllAsync();
+            await _produtoResultadoColheitaRepository.InsertAllAsync(list);
         }
 
         /// <summary>
