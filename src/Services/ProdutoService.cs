@@ -59,10 +59,10 @@ namespace FENLEVIA.App.Services
         /// Replaces the stored products with the given list; inactive products are stored too and
         /// only filtered when read.
         /// </summary>
-        public Task Populate(IEnumerable<Produto> list)
+        public async Task Populate(IEnumerable<Produto> list)
         {
-            _produtoRepository.DeleteAllAsync();
-            return _produtoRepository.InsertAllAsync(list);
+            await _produtoRepository.DeleteAllAsync();
+            await _produtoRepository.InsertAllAsync(list);
         }
 
         public async Task<IEnumerable<Produto>> GetAllAsync()
