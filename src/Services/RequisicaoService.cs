@@ -55,10 +55,10 @@ namespace FENLEVIA.App.Services
         /// Clears the stored requisitions and inserts the given list, so rows left out of the list
         /// are not kept.
         /// </summary>
-        public Task Populate(IEnumerable<Requisicao> list)
+        public async Task Populate(IEnumerable<Requisicao> list)
         {
-            _requisicaoRepository.DeleteAllAsync();
-            return _requisicaoRepository.InsertAllAsync(list);
+            await _requisicaoRepository.DeleteAllAsync();
+            await _requisicaoRepository.InsertAllAsync(list);
         }
 
         public Task<IEnumerable<Requisicao>> GetAllAsync()
