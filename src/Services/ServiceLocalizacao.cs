@@ -58,10 +58,10 @@ namespace FENLEVIA.App.Services
         /// <summary>
         /// Clears the stored locations and inserts the given list; the list should be complete.
         /// </summary>
-        public Task Populate(IEnumerable<Localizacao> list)
+        public async Task Populate(IEnumerable<Localizacao> list)
         {
-            _localizacaoRepository.DeleteAllAsync();
-            return _localizacaoRepository.InsertAllAsync(list);
+            await _localizacaoRepository.DeleteAllAsync();
+            await _localizacaoRepository.InsertAllAsync(list);
         }
 
         public Task<IEnumerable<Localizacao>> GetAllAsync()
