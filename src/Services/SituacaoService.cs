@@ -55,10 +55,10 @@ namespace FENLEVIA.App.Services
         /// Clears the stored situations and inserts the given list, so rows left out of the list
         /// are not kept.
         /// </summary>
-        public Task Populate(IEnumerable<Situacao> list)
+        public async Task Populate(IEnumerable<Situacao> list)
         {
-            _situacaoRepository.DeleteAllAsync();
-            return _situacaoRepository.InsertAllAsync(list);
+            await _situacaoRepository.DeleteAllAsync();
+            await _situacaoRepository.InsertAllAsync(list);
         }
 
         public Task<IEnumerable<Situacao>> GetAllAsync()
