@@ -55,10 +55,10 @@ namespace FENLEVIA.App.Services
         /// Clears the stored statuses and inserts the given list, so rows left out of the list are
         /// not kept.
         /// </summary>
-        public Task Populate(IEnumerable<Status> list)
+        public async Task Populate(IEnumerable<Status> list)
         {
-            _statusRepository.DeleteAllAsync();
-            return _statusRepository.InsertAllAsync(list);
+            await _statusRepository.DeleteAllAsync();
+            await _statusRepository.InsertAllAsync(list);
         }
 
         public Task<IEnumerable<Status>> GetAllAsync()
