@@ -124,10 +124,10 @@ namespace FENLEVIA.App.Services.Validators
 
                 new ValidationRule<AtividadeLancamentoViewModel>(
                     new ExpressionSpecification<AtividadeLancamentoViewModel>(
-                    i => i.AtividadeLancamentoLotes.Where(j => j.IsSelected).Any(p => p.Lote.PlantioData < i.DataInicial)), "A data do lançamento da atividade deve ser maior que a data de plantio dos lotes"),
+                    i => i.AtividadeLancamentoLotes.Where(j => j.IsSelected).All(p => p.Lote.PlantioData < i.DataInicial)), "A data do lançamento da atividade deve ser maior que a data de plantio dos lotes"),
 
                 new ValidationRule<AtividadeLancamentoViewModel>(
-                    new ExpressionSpecification<AtividadeLancamentoViewModel>(i => atividade.Atividade.InformarLocalizacao && loteLocalizacaoService.ObterMaiorDataAtividadeLotes(string.Join(",", i.AtividadeLancamentoLotes.Where(j => j.IsSelected).Select(p=>p.IdLote).ToList()),i.Id).Result.Date < i.DataInicial.Date), 
+                    new ExpressionSpecification<AtividadeLancamentoViewModel>(i => !atividade.Atividade.InformarLocalizacao || loteLocalizacaoService.ObterMaiorDataAtividadeLotes(string.Join(",", i.AtividadeLancamentoLotes.Where(j => j.IsSelected).Select(p=>p.IdLote).ToList()),i.Id).Result.Date < i.DataInicial.Date), 
                     "A data do lançamento da atividade deve ser maior que a ultima data da localização"),
                 
                 new ValidationRule<AtividadeLancamentoViewModel>(
@@ -145,7 +145,7 @@ namespace FENLEVIA.App.Services.Validators
             // commas, e.g. lots 7 and 9 become "7,9", and the record's own Id is passed along. The
             // latest date returned must fall on an earlier calendar day than DataInicial. Only the
             // date parts are compared, so the same day fails. When no location is required, this
-            // rule yields false.
+            // rule passes.
             return _rules.ValidateAll(entity);
         }
     }
