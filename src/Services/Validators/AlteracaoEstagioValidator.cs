@@ -116,7 +116,7 @@ namespace FENLEVIA.App.Services.Validators
                     new ExpressionSpecification<AtividadeLancamentoViewModel>(i => !i.AtividadeLancamentoMefs.Any() ? true : i.AtividadeLancamentoMefs.All(p => p.HoraFinal >= p.HoraInicial)),
                     "O horário final do funcionario do lançamento da atividade deve ser maior que o horário inicial"),
                 new ValidationRule<AtividadeLancamentoViewModel>(
-                    new ExpressionSpecification<AtividadeLancamentoViewModel>(i => i.AtividadeLancamentoLotes.Where(j => j.IsSelected).Any(p => p.Lote.PlantioData < i.DataInicial)),
+                    new ExpressionSpecification<AtividadeLancamentoViewModel>(i => i.AtividadeLancamentoLotes.Where(j => j.IsSelected).All(p => p.Lote.PlantioData < i.DataInicial)),
                     "A data do lançamento da atividade deve ser maior que a data de plantio dos lotes"),
                 new ValidationRule<AtividadeLancamentoViewModel>(
                     new ExpressionSpecification<AtividadeLancamentoViewModel>(i =>
