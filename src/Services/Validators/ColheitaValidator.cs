@@ -66,7 +66,7 @@ namespace FENLEVIA.App.Services.Validators
                 }), "O horário final do funcionario do lançamento da atividade deve ser maior que o horário inicial"),
                 new ValidationRule<AtividadeLancamentoViewModel>(new ExpressionSpecification<AtividadeLancamentoViewModel>(i => i.AtividadeLancamentoProdutos.Where(j => j.IsSelected).Any(p => p.Quantidade > 0)), "Necessário informar a quantidade de colheita"),
                 new ValidationRule<AtividadeLancamentoViewModel>(new ExpressionSpecification<AtividadeLancamentoViewModel>(i => atividade.Atividade.InformarRequisicao ? i.Requisicoes.Any() : !i.Requisicoes.Any()), "Necessário informar requisições para o lançamento de atividade"),
-                new ValidationRule<AtividadeLancamentoViewModel>(new ExpressionSpecification<AtividadeLancamentoViewModel>(i => !atividade.Atividade.QRCodeNumeroLoteReservado || !atividade.AtividadeLancamentoProdutos.Any(j => string.IsNullOrEmpty(j.QRCodeNumeroLoteReservado))), FENLEVIA.App.Resources.AppResources.MensagemLeituraQRCodeNumeroLoteReservadoObrigatorio),
+                new ValidationRule<AtividadeLancamentoViewModel>(new ExpressionSpecification<AtividadeLancamentoViewModel>(i => !atividade.Atividade.QRCodeNumeroLoteReservado || !i.AtividadeLancamentoProdutos.Where(j => j.IsSelected).Any(j => string.IsNullOrEmpty(j.QRCodeNumeroLoteReservado))), FENLEVIA.App.Resources.AppResources.MensagemLeituraQRCodeNumeroLoteReservadoObrigatorio),
             };
         }
 
