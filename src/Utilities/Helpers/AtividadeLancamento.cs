@@ -92,7 +92,7 @@ namespace FENLEVIA.App.Utilities.Helpers
                 // movement that way.
                 if (atividadeLancamento.Atividade.InformarLeituraDeMovimentoPorQrCode)
                 {
-                    UpdateMovimentoBasedOnQrCodeReads(atividadeLancamento);
+                    await UpdateMovimentoBasedOnQrCodeReads(atividadeLancamento);
                 }
 
                 return atividadeLancamento;
@@ -217,7 +217,7 @@ namespace FENLEVIA.App.Utilities.Helpers
         /// Recomputes the displayed movement quantity and container count of each lot from its QR
         /// reads.
         /// </summary>
-        public static async void UpdateMovimentoBasedOnQrCodeReads(this AtividadeLancamentoViewModel atividadeLancamento)
+        public static async Task UpdateMovimentoBasedOnQrCodeReads(this AtividadeLancamentoViewModel atividadeLancamento)
         {
             try
             {
@@ -357,6 +357,8 @@ namespace FENLEVIA.App.Utilities.Helpers
                         {
                             atividadelancamentodto.AtividadeLancamentoLotes.AddRange(List.ToExtendedList(atividadeDetails.Lotes.Where(i => !atividadelancamentodto.AtividadeLancamentoLotes.Any(j => j.IdLote == i.IdLote))));
                         }
+
+                        atividadelancamentodto.AtividadeLancamentoQrCodes.AddRange(List.ToExtendedList(atividadeDetails.QrCodes));
 
                         // The fields from here on are overwritten by every group, so the entry
                         // keeps the target, dates, activity, location and note of the last group
