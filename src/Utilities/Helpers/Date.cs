@@ -31,7 +31,7 @@ namespace FENLEVIA.App.Utilities.Helpers
             }
 
             var weekNum = CultureInfo.InvariantCulture.Calendar.GetWeekOfYear(dt, CalendarWeekRule.FirstFourDayWeek, DayOfWeek.Monday);
-            var year = dt.Year;
+            var year = dt.Month == 1 && weekNum >= 52 ? dt.Year - 1 : dt.Year;
             // Two-digit year, a dot, then the week padded to two digits: week 7 of a year ending
             // in 24 gives "24.07".
             return $"{year.ToString().Substring(2, 2)}.{weekNum:00}";
