@@ -16,6 +16,7 @@ namespace FENLEVIA.App.Utilities.Helpers
         private static int _position;
         private static List<ExtendedEvent> Events { get; set; }
         private static Timer _timer;
+        private static readonly object _lock = new object();
 
         public static void Init()
         {
@@ -36,11 +37,17 @@ namespace FENLEVIA.App.Utilities.Helpers
             _ongoing = true;
             try
             {
-                if (Events.Any())
+                List<ExtendedEvent> snapshot;
+                lock (_lock)
                 {
-                    // GroupBy reads all of Events when the loop starts, so RemoveAll inside the
-                    // loop doesn't disturb it.
-                    foreach (var group in Events.GroupBy(i => i.Tipo))
+                    snapshot = Events.ToList();
+                }
+
+                if (snapshot.Any())
+                {
+                    // GroupBy reads a copy of Events taken when the loop starts, so RemoveAll
+                    // inside the loop doesn't disturb it.
+                    foreach (var group in snapshot.GroupBy(i => i.Tipo))
                     {
                         // The highest Position is the most recently enqueued event.
                         var ev = group.OrderByDescending(i => i.Position).FirstOrDefault();
@@ -49,14 +56,20 @@ namespace FENLEVIA.App.Utilities.Helpers
                         ev?.Method?.Invoke();
                         // This also removes events of the same type that were added while Method
                         // ran.
-                        Events.RemoveAll(i => i.Tipo == ev.Tipo);
+                        lock (_lock)
+                        {
+                            Events.RemoveAll(i => i.Tipo == ev.Tipo);
+                        }
                     }
                 }
 
-                if (!Events.Any())
+                lock (_lock)
                 {
-                    // Enqueue starts the timer again.
-                    _timer.Stop();
+                    if (!Events.Any())
+                    {
+                        // Enqueue starts the timer again.
+                        _timer.Stop();
+                    }
                 }
             }
             catch
@@ -69,20 +82,26 @@ namespace FENLEVIA.App.Utilities.Helpers
 
         public static void Enqueue(ExtendedEvent extendedEvent)
         {
-            if (!Events.Any() || !_timer.Enabled)
-            {
-                _timer.Start();
-            }
             // Blocks the calling thread for 100 ms on every call.
             Task.Delay(100).Wait();
-            // Position increases on every call, so the last enqueued event of a type wins.
-            extendedEvent.Position = _position++;
-            Events.Add(extendedEvent);
+            lock (_lock)
+            {
+                if (!Events.Any() || !_timer.Enabled)
+                {
+                    _timer.Start();
+                }
+                // Position increases on every call, so the last enqueued event of a type wins.
+                extendedEvent.Position = _position++;
+                Events.Add(extendedEvent);
+            }
         }
 
         public static void Dequeue(ExtendedEvent extendedEvent)
         {
-            Events.Remove(extendedEvent);
+            lock (_lock)
+            {
+                Events.Remove(extendedEvent);
+            }
         }
     }
 }
