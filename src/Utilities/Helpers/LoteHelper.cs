@@ -14,8 +14,9 @@ namespace FENLEVIA.App.Utilities.Helpers
 				// When a container applies and the product is programmable, units per container
 				// are Quantidade / QuantidadeRecipiente rounded to an int, and the container count
 				// is rounded up. Example: 100 / 10 = 10 per container, so 25 units need 3. A ratio
-				// below 0.5 rounds to 0 and divides by zero.
-				lote.QuantidadeMovimentoRecipienteView = String.FormatNumber(Math.Ceiling(movimento / (decimal)Convert.ToInt32(lote.Quantidade / lote.QuantidadeRecipiente)));
+				// that rounds to 0 shows "0".
+				var unidadesPorRecipiente = lote.QuantidadeRecipiente > 0 ? Convert.ToInt32(lote.Quantidade / lote.QuantidadeRecipiente) : 0;
+				lote.QuantidadeMovimentoRecipienteView = unidadesPorRecipiente > 0 ? String.FormatNumber(Math.Ceiling(movimento / (decimal)unidadesPorRecipiente)) : "0";
 			}
 			else
 			{
@@ -28,8 +29,8 @@ namespace FENLEVIA.App.Utilities.Helpers
 		public static void CalculateMovimentoRecipiente(this LoteDTO lote, decimal movimentoRecipiente)
 		{
 			// The inverse of CalculateMovimento: containers times units per container, with the
-			// same integer rounding. A zero QuantidadeRecipiente throws.
-			lote.QuantidadeMovimentoView = String.FormatNumber(movimentoRecipiente * (decimal)Convert.ToInt32(lote.Quantidade / lote.QuantidadeRecipiente));
+			// same integer rounding. A lot without a positive QuantidadeRecipiente shows "0".
+			lote.QuantidadeMovimentoView = lote.QuantidadeRecipiente > 0 ? String.FormatNumber(movimentoRecipiente * (decimal)Convert.ToInt32(lote.Quantidade / lote.QuantidadeRecipiente)) : "0";
 		}
 	}
 }
