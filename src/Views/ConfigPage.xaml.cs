@@ -196,6 +196,9 @@ namespace FENLEVIA.App.Views
 
             gridopcoes.Children.Add(LabelQrCodeLeituraInfinitaDelay, 0, ++gridRow);
             gridopcoes.Children.Add(QrCodeLeituraInfinitaDelay, 1, gridRow);
+
+            gridopcoes.Children.Add(LabelExibirConfirmacaoParaLancamentoAtividade, 0, ++gridRow);
+            gridopcoes.Children.Add(ExibirConfirmacaoParaLancamentoAtividade, 1, gridRow);
             
             BindingContext = this;
             
@@ -460,11 +463,11 @@ namespace FENLEVIA.App.Views
 
                             if (!connectionStringResult)
                             {
+                                // Loading is hidden before the alert. Otherwise the overlay would
+                                // stay up over the alert.
+                                await _deviceActionService.HideLoadingAsync();
                                 await DisplayAlert(AppResources.ConfigTitle,
                                         AppResources.ConfigFailedGetConnection, AppResources.Ok);
-                                // Loading is hidden before returning. Otherwise the overlay would
-                                // stay up after the alert is dismissed.
-                                await _deviceActionService.HideLoadingAsync();
                                 return;
                             }
 
