@@ -301,8 +301,8 @@ namespace FENLEVIA.App.Views
         #region Events
 
         /// <summary>
-        /// Runs on every appearance, not only the first, and each run appends another activity cell
-        /// and date cell to the Atividade section. The entry is read again each time, so the cells
+        /// Runs on every appearance, not only the first, and each run replaces the activity cell
+        /// and date cell in the Atividade section. The entry is read again each time, so the cells
         /// reflect its stored state at that moment.
         /// </summary>
         protected override async void OnAppearing()
@@ -331,6 +331,7 @@ namespace FENLEVIA.App.Views
 
             // Text cell first, then date, so the description sits above the date within the
             // section.
+            TableSectionAtividade.Clear();
             AdicionarItemSection(TableSectionAtividade, TextCellAtividade);
             AdicionarItemSection(TableSectionAtividade, DatePickerData);
 
