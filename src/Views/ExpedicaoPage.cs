@@ -243,6 +243,7 @@ namespace FENLEVIA.App.Views
                                         var result = await PageHelper.LoadOrdemProducao(ordensProducao);
 
                                         Items.AddRange(result);
+                                        Search();
                                     }
                                 }
 
