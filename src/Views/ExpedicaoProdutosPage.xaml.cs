@@ -461,6 +461,7 @@ namespace FENLEVIA.App.Views
 
                     if (!await _syncService.TestServerConnectivity())
                     {
+                        await _deviceActionService.HideLoadingAsync();
                         Device.BeginInvokeOnMainThread(async () =>
                         {
                             _deviceActionService.Toast(AppResources.SemConexao, false);
