@@ -343,7 +343,7 @@ namespace FENLEVIA.App.Views
         {
             Navigation.RemovePopupPageAsync(this);
 
-            return base.OnBackButtonPressed();
+            return true;
         }
 
         public void LogCrash(Exception e, string subCategory)
