@@ -1020,15 +1020,22 @@ namespace FENLEVIA.App.Views
 
             var authService = Resolver.Resolve<Abstractions.Services.IAuthService>();
 
-            // The loading indicator wraps only the fetch and is hidden before the list page is
-            // pushed.
-            await _deviceActionService.ShowLoadingAsync(AppResources.LoadingLotes, false, false);
-            // Convert.ToInt32 gives 0 for a null EmpresaId. A value that is not a number throws,
-            // and this method has no catch around it.
-            var lotes = await _loteService.GetFullAllAsync(Convert.ToInt32(authService.EmpresaId));
-            await _deviceActionService.HideLoadingAsync();
+            try
+            {
+                // The loading indicator wraps only the fetch and is hidden before the list page is
+                // pushed.
+                await _deviceActionService.ShowLoadingAsync(AppResources.LoadingLotes, false, false);
+                // Convert.ToInt32 gives 0 for a null EmpresaId. A value that is not a number throws,
+                // and the catch below logs it.
+                var lotes = await _loteService.GetFullAllAsync(Convert.ToInt32(authService.EmpresaId));
+                await _deviceActionService.HideLoadingAsync();
 
-            await App.NavigatePushAsync(new Views.List.SingleSelectableLoteListPage(AppResources.TitleListaLotes, lotes));
+                await App.NavigatePushAsync(new Views.List.SingleSelectableLoteListPage(AppResources.TitleListaLotes, lotes));
+            }
+            catch (Exception e)
+            {
+                LogCrash(e, MethodBase.GetCurrentMethod().Name);
+            }
 
             _buttonListaLotes_Clicked = false;
         }
