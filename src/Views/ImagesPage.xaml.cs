@@ -142,7 +142,8 @@ namespace FENLEVIA.App.Views
 
 			await _deviceActionService.ShowLoadingAsync(AppResources.Deleting, false, false);
 
-            await _imageService.DeleteAsync(new Models.Data.MPImage());
+            foreach (var item in Items)
+                await _imageService.DeleteAsync(item);
 			
 			await _deviceActionService.HideLoadingAsync();
 			_deviceActionService.Toast(AppResources.DeletedRegistro, false);
