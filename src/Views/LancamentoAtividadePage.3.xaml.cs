@@ -241,17 +241,17 @@ namespace FENLEVIA.App.Views
 
                             IEnumerable<Estagio> estagios = await _estagioService.GetAllByCicloProdutivoAsync(cicloProdutivoSelecionado.Id);
 
-                            // The location history is read for the first batch only, and that
-                            // batch stands for the whole selection.
-                            IEnumerable<LoteLocalizacaoDTO> localizacaoLote = await _loteLocalizacaoService.GetFullByLoteAsync(AtividadeLancamento.AtividadeLancamentoLotes.First().IdLote);
+                            // The location history is read for the first selected batch only, and
+                            // that batch stands for the whole selection.
+                            IEnumerable<LoteLocalizacaoDTO> localizacaoLote = await _loteLocalizacaoService.GetFullByLoteAsync(AtividadeLancamento.AtividadeLancamentoLotes.First(i => i.IsSelected).IdLote);
 
                             // The next stage is the first one, by Ordem, that comes after the
-                            // stage of the batch's earliest location record by DataInicial. For
+                            // stage of the batch's latest location record by DataInicial. For
                             // example, if that record's stage has Ordem 2 and the cycle holds
                             // Ordem 1, 2, 3 and 4, the stage with Ordem 3 is chosen. When the
                             // current stage is already the last one, estagio is null, and the next
                             // line throws into the catch below.
-                            Estagio estagio = estagios.OrderBy(i => i.Ordem).Where(i => i.Ordem > estagios.FirstOrDefault(j => j.Id == localizacaoLote.OrderBy(k => k.DataInicial).FirstOrDefault().IdEstagio).Ordem).FirstOrDefault();
+                            Estagio estagio = estagios.OrderBy(i => i.Ordem).Where(i => i.Ordem > estagios.FirstOrDefault(j => j.Id == localizacaoLote.OrderByDescending(k => k.DataInicial).FirstOrDefault().IdEstagio).Ordem).FirstOrDefault();
 
                             AtividadeLancamento.AtividadeLancamentoLocalizacao.IdEstagio = estagio.Id;
                             AtividadeLancamento.AtividadeLancamentoLocalizacao.Estagio = estagio.Descricao;
