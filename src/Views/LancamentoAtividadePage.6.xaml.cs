@@ -103,16 +103,19 @@ namespace FENLEVIA.App.Views
                         return;
                     }
 
-                    var temp = new AtividadeLancamentoProdutoViewModel
+                    if (AtividadeLancamento.AtividadeLancamentoLotes.Any(x => x.QuantidadeMovimento > 0))
                     {
-                        Produto = await _produtoService.GetByIdAsync(AtividadeLancamento.AtividadeLancamentoLotes.First(x => x.QuantidadeMovimento > 0).IdProduto),
-                        Fator = 1,
-                        Quantidade = quantidadeColhida,
-                        IsSelected = selected,
-                        IdLote = null
-                    };
+                        var temp = new AtividadeLancamentoProdutoViewModel
+                        {
+                            Produto = await _produtoService.GetByIdAsync(AtividadeLancamento.AtividadeLancamentoLotes.First(x => x.QuantidadeMovimento > 0).IdProduto),
+                            Fator = 1,
+                            Quantidade = quantidadeColhida,
+                            IsSelected = selected,
+                            IdLote = null
+                        };
 
-                    AtividadeLancamento.AtividadeLancamentoProdutos.Add(temp);
+                        AtividadeLancamento.AtividadeLancamentoProdutos.Add(temp);
+                    }
                 }
                 else
                 {
@@ -149,13 +152,14 @@ namespace FENLEVIA.App.Views
                             });
                         }
 
-                        if (tempList.Any() && quantidadeColhida > 0)
+                        if (tempList.Any() && quantidadeColhida > 0 && Equals(item.Key, resultaodcolheita.GroupBy(x => x.IdLote).Last().Key))
                         {
-                            // Puts the rounding remainder on the last item of this lot, so 3, 3, 3
-                            // becomes 3, 3, 4 for a total of 10.
-                            if (tempList.Sum(x => x.Quantidade) < quantidadeColhida)
+                            // Puts the rounding remainder on the last item of the last lot group, so
+                            // 3, 3, 3 becomes 3, 3, 4 for a total of 10.
+                            var restante = quantidadeColhida - AtividadeLancamento.AtividadeLancamentoProdutos.Sum(x => x.Quantidade) - tempList.Sum(x => x.Quantidade);
+                            if (restante > 0)
                             {
-                                tempList.LastOrDefault().Quantidade += quantidadeColhida - tempList.Sum(x => x.Quantidade);
+                                tempList.LastOrDefault().Quantidade += restante;
                             }
                         }
                         AtividadeLancamento.AtividadeLancamentoProdutos.AddRange(tempList);
@@ -379,15 +383,15 @@ namespace FENLEVIA.App.Views
             if (produtosAnteriores.Any())
             {
                 // Removes regenerated entries, including their components, for each main product
-                // the user had selected, then adds back the whole previous snapshot.
+                // the user had selected, then adds back the previous entries no longer in the list.
                 foreach (var pa in produtosAnteriores.Where(x => x.IsSelected))
                 {
                     AtividadeLancamento.AtividadeLancamentoProdutos.RemoveAll(x => x.IdProdutoPrincipal == pa.IdProdutoPrincipal);
                     AtividadeLancamento.AtividadeLancamentoProdutos.RemoveAll(x => x.IdProdutoCompoe == pa.IdProdutoPrincipal);
                 }
-                // Every previous entry is appended, selected or not. Unselected ones can therefore
-                // sit next to fresh copies of the same product.
-                AtividadeLancamento.AtividadeLancamentoProdutos.AddRange(produtosAnteriores);
+                // Previous entries no longer in the list are appended, selected or not. Unselected
+                // ones that stayed in the list can still sit next to fresh copies of the same product.
+                AtividadeLancamento.AtividadeLancamentoProdutos.AddRange(produtosAnteriores.Where(x => !AtividadeLancamento.AtividadeLancamentoProdutos.Any(y => ReferenceEquals(y, x))).ToList());
             }
 
             _produto_Tapped = false;
