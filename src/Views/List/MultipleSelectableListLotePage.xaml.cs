@@ -338,7 +338,8 @@ namespace FENLEVIA.App.Views.List
                         // container count is rounded up from that. Example: 100 units in 8
                         // containers gives 12.5, which rounds to 12, so typing 30 units gives
                         // ceiling(30 / 12) = 3 containers.
-                        decimal quantidadeCalculada = Math.Ceiling(quantidade / Convert.ToInt32(lote.Quantidade / lote.QuantidadeRecipiente));
+                        int unidadesPorRecipiente = lote.QuantidadeRecipiente != 0 ? Convert.ToInt32(lote.Quantidade / lote.QuantidadeRecipiente) : 0;
+                        decimal quantidadeCalculada = unidadesPorRecipiente != 0 ? Math.Ceiling(quantidade / unidadesPorRecipiente) : 0;
                         value = quantidadeCalculada.FormatNumber();
                         if (!_allowQuantidadeMaior)
                         {
@@ -401,7 +402,7 @@ namespace FENLEVIA.App.Views.List
                     // This is the reverse of the units-to-containers conversion, using the same
                     // rounded units per container. Example: 3 containers at 12 units each gives 36
                     // units, which is capped at lote.Quantidade unless larger amounts are allowed.
-                    decimal value = quantidade * Convert.ToInt32(lote.Quantidade / lote.QuantidadeRecipiente);
+                    decimal value = lote.QuantidadeRecipiente != 0 ? quantidade * Convert.ToInt32(lote.Quantidade / lote.QuantidadeRecipiente) : 0;
                     string text = value.FormatNumber();
 
                     if (!_allowQuantidadeMaior)
@@ -541,13 +542,11 @@ namespace FENLEVIA.App.Views.List
 
             _buttonNext_Clicked = true;
 
-
+            _buttonConfirmed = true;
             OnConfirmed();
 
             await App.NavigationPopAsync(true);
             _buttonNext_Clicked = false;
-
-            _buttonConfirmed = true;
         }
 
         public void LogCrash(Exception e, string subCategory)
