@@ -96,7 +96,7 @@ namespace FENLEVIA.App.Views.List
                     }
                     };
 
-                    grid_0.Children.Add(switch_0, 0, 0);
+                    grid_0.Children.Add(switch_0, 1, 0);
 
                     var cell = new ExtendedViewCell
                     {
