@@ -226,7 +226,8 @@ namespace FENLEVIA.App.Views.List
                 // together with its components.
                 if (produto.Fator == 1 && Items.Any(i => i.IsSelected && i.IdProduto != produto.IdProduto &&
                         (i.TipoNovo == Enums.TipoProduto.CaldaAgrotoxico ||
-                        i.TipoNovo == Enums.TipoProduto.FormulacaoFertilizante) && i.Fator == 1
+                        i.TipoNovo == Enums.TipoProduto.FormulacaoFertilizante ||
+                        i.TipoNovo == Enums.TipoProduto.SubstratoComposto) && i.Fator == 1
                         ))
                 {
                     AtividadeLancamentoProdutoViewModel produtoOld = Items.FirstOrDefault(i =>
