@@ -130,9 +130,20 @@ namespace FENLEVIA.App.Views
             {
                 if (!string.IsNullOrEmpty(EntryPassword.Text))
                 {
-                    var func =
-                        await _funcionarioService.Authenticate(EntryEmail.Text.Trim().ToLower(),
-                            SHA1Crypto.GenerateHash(EntryPassword.Text));
+                    Funcionario func;
+                    try
+                    {
+                        func =
+                            await _funcionarioService.Authenticate(EntryEmail.Text.Trim().ToLower(),
+                                SHA1Crypto.GenerateHash(EntryPassword.Text));
+                    }
+                    catch (Exception ex)
+                    {
+                        LogCrash(ex, "Autenticando login");
+                        _onLoginButtonClicked = false;
+                        await DisplayAlert(AppResources.LoginTitle, AppResources.FalhaAoEntrar, AppResources.Ok);
+                        return;
+                    }
 
                     if (func != null)
                     {
