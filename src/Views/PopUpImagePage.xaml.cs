@@ -62,11 +62,10 @@ namespace FENLEVIA.App.Views
 
         protected override bool OnBackButtonPressed()
         {
-            // Removal is started without waiting for it. The back-press result still comes from
-            // the base page.
+            // Removal is started without waiting for it. The back press is reported as handled.
             Navigation.RemovePopupPageAsync(this);
 
-            return base.OnBackButtonPressed();
+            return true;
         }
 
         public void LogCrash(Exception e, string subCategory)
