@@ -49,12 +49,12 @@ namespace FENLEVIA.App.Repositories
         }
 
         /// <summary>
-        /// Textual comparison against the formatted date; a null date binds an empty string.
+        /// Compares the parsed dates; a null date returns every row that carries a date.
         /// </summary>
         public async Task<IEnumerable<ProdutoPorAtividade>> GetAllAsync(DateTime? dataAlteracao)
         {
             return await Task.FromResult(Connection.Query<ProdutoPorAtividade>(@"SELECT * FROM produtos_poratividade AS p
-                WHERE p.DataAlteracao > ?", $"{dataAlteracao}"));
+                WHERE p.DataAlteracao > ?", "").Where(i => dataAlteracao == null || Convert.ToDateTime(i.DataAlteracao) > dataAlteracao.Value));
         }
 
         /// <summary>
