@@ -55,10 +55,10 @@ namespace FENLEVIA.App.Services
         /// <summary>
         /// Clears the stored evaluations of every target and inserts the given list.
         /// </summary>
-        public Task Populate(IEnumerable<AlvoAvaliacao> list)
+        public async Task Populate(IEnumerable<AlvoAvaliacao> list)
         {
-            _alvoAvaliacaoRepository.DeleteAllAsync();
-            return _alvoAvaliacaoRepository.InsertAllAsync(list);
+            await _alvoAvaliacaoRepository.DeleteAllAsync();
+            await _alvoAvaliacaoRepository.InsertAllAsync(list);
         }
 
         public Task<IEnumerable<AlvoAvaliacao>> GetAllByIdAlvoAsync(int idAlvo)

@@ -55,10 +55,10 @@ namespace FENLEVIA.App.Services
         /// Clears the stored targets and inserts the given list, so rows left out of the list are
         /// not kept.
         /// </summary>
-        public Task Populate(IEnumerable<Alvo> list)
+        public async Task Populate(IEnumerable<Alvo> list)
         {
-            _repositoryAlvo.DeleteAllAsync();
-            return _repositoryAlvo.InsertAllAsync(list);
+            await _repositoryAlvo.DeleteAllAsync();
+            await _repositoryAlvo.InsertAllAsync(list);
         }
 
         public Task<IEnumerable<Alvo>> GetAllAsync()

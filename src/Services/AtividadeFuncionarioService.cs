@@ -57,10 +57,10 @@ namespace FENLEVIA.App.Services
         /// Clears the stored links and inserts the given list, so links left out of the list are
         /// not kept.
         /// </summary>
-        public Task Populate(IEnumerable<AtividadeFuncionario> list)
+        public async Task Populate(IEnumerable<AtividadeFuncionario> list)
         {
-            _atividadeFuncionarioRepository.DeleteAllAsync();
-            return _atividadeFuncionarioRepository.InsertAllAsync(list);
+            await _atividadeFuncionarioRepository.DeleteAllAsync();
+            await _atividadeFuncionarioRepository.InsertAllAsync(list);
         }
 
         public Task<IEnumerable<AtividadeFuncionario>> GetAllAsync()

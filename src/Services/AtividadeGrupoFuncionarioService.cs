@@ -61,10 +61,10 @@ namespace FENLEVIA.App.Services
         /// Clears the stored links and inserts the given list, so links left out of the list are
         /// not kept.
         /// </summary>
-        public Task Populate(IEnumerable<AtividadeGrupoFuncionario> list)
+        public async Task Populate(IEnumerable<AtividadeGrupoFuncionario> list)
         {
-            _atividadeGrupoFuncionarioRepository.DeleteAllAsync();
-            return _atividadeGrupoFuncionarioRepository.InsertAllAsync(list);
+            await _atividadeGrupoFuncionarioRepository.DeleteAllAsync();
+            await _atividadeGrupoFuncionarioRepository.InsertAllAsync(list);
         }
 
         public Task<IEnumerable<AtividadeGrupoFuncionario>> GetAllAsync()

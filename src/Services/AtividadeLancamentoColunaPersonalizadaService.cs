@@ -54,10 +54,10 @@ namespace FENLEVIA.App.Services
             throw new NotImplementedException();
         }
 
-        public Task Populate(IEnumerable<AtividadeLancamentoColunasPersonalizadas> list)
+        public async Task Populate(IEnumerable<AtividadeLancamentoColunasPersonalizadas> list)
         {
-            _atividadeLancamentoColunasPersonalizadasRepository.DeleteAllAsync();
-            return _atividadeLancamentoColunasPersonalizadasRepository.InsertAllAsync(list);
+            await _atividadeLancamentoColunasPersonalizadasRepository.DeleteAllAsync();
+            await _atividadeLancamentoColunasPersonalizadasRepository.InsertAllAsync(list);
         }
 
         /// <summary>

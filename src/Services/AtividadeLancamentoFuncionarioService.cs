@@ -53,10 +53,10 @@ namespace FENLEVIA.App.Services
             throw new NotImplementedException();
         }
 
-        public Task Populate(IEnumerable<AtividadeLancamentoFuncionario> list)
+        public async Task Populate(IEnumerable<AtividadeLancamentoFuncionario> list)
         {
-            _atividadeLancamentoFuncionarioRepository.DeleteAllAsync();
-            return _atividadeLancamentoFuncionarioRepository.InsertAllAsync(list);
+            await _atividadeLancamentoFuncionarioRepository.DeleteAllAsync();
+            await _atividadeLancamentoFuncionarioRepository.InsertAllAsync(list);
         }
 
         /// <summary>

@@ -53,10 +53,10 @@ namespace FENLEVIA.App.Services
             throw new NotImplementedException();
         }
 
-        public Task Populate(IEnumerable<AtividadeLancamentoLocalizacao> list)
+        public async Task Populate(IEnumerable<AtividadeLancamentoLocalizacao> list)
         {
-            _atividadeLancamentoLocalizacaoRepository.DeleteAllAsync();
-            return _atividadeLancamentoLocalizacaoRepository.InsertAllAsync(list);
+            await _atividadeLancamentoLocalizacaoRepository.DeleteAllAsync();
+            await _atividadeLancamentoLocalizacaoRepository.InsertAllAsync(list);
         }
 
         /// <summary>

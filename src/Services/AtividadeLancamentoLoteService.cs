@@ -57,10 +57,10 @@ namespace FENLEVIA.App.Services
             throw new NotImplementedException();
         }
 
-        public Task Populate(IEnumerable<AtividadeLancamentoLote> list)
+        public async Task Populate(IEnumerable<AtividadeLancamentoLote> list)
         {
-            _atividadeLancamentoLoteRepository.DeleteAllAsync();
-            return _atividadeLancamentoLoteRepository.InsertAllAsync(list);
+            await _atividadeLancamentoLoteRepository.DeleteAllAsync();
+            await _atividadeLancamentoLoteRepository.InsertAllAsync(list);
         }
 
         /// <summary>

@@ -53,10 +53,10 @@ namespace FENLEVIA.App.Services
             throw new NotImplementedException();
         }
 
-        public Task Populate(IEnumerable<AtividadeLancamentoMef> list)
+        public async Task Populate(IEnumerable<AtividadeLancamentoMef> list)
         {
-            _atividadeLancamentoMefRepository.DeleteAllAsync();
-            return _atividadeLancamentoMefRepository.InsertAllAsync(list);
+            await _atividadeLancamentoMefRepository.DeleteAllAsync();
+            await _atividadeLancamentoMefRepository.InsertAllAsync(list);
         }
 
         /// <summary>

@@ -53,10 +53,10 @@ namespace FENLEVIA.App.Services
             throw new NotImplementedException();
         }
 
-        public Task Populate(IEnumerable<AtividadeLancamentoProduto> list)
+        public async Task Populate(IEnumerable<AtividadeLancamentoProduto> list)
         {
-            _atividadeLancamentoProdutoRepository.DeleteAllAsync();
-            return _atividadeLancamentoProdutoRepository.InsertAllAsync(list);
+            await _atividadeLancamentoProdutoRepository.DeleteAllAsync();
+            await _atividadeLancamentoProdutoRepository.InsertAllAsync(list);
         }
 
         /// <summary>

@@ -51,10 +51,10 @@ namespace FENLEVIA.App.Services
             throw new NotImplementedException();
         }
 
-        public Task Populate(IEnumerable<AtividadeLancamentoQrCode> list)
+        public async Task Populate(IEnumerable<AtividadeLancamentoQrCode> list)
         {
-            _atividadeLancamentoQrCodeRepository.DeleteAllAsync();
-            return _atividadeLancamentoQrCodeRepository.InsertAllAsync(list);
+            await _atividadeLancamentoQrCodeRepository.DeleteAllAsync();
+            await _atividadeLancamentoQrCodeRepository.InsertAllAsync(list);
         }
 
         public Task<IEnumerable<AtividadeLancamentoQrCode>> GetFullByAtividadeLancamentoAsync(string idAtividadeLancamento)

@@ -97,10 +97,10 @@ namespace FENLEVIA.App.Services
             throw new NotImplementedException();
         }
 
-        public Task Populate(IEnumerable<AtividadeLancamento> list)
+        public async Task Populate(IEnumerable<AtividadeLancamento> list)
         {
-            _atividadeLancamentoRepository.DeleteAllAsync();
-            return _atividadeLancamentoRepository.InsertAllAsync(list);
+            await _atividadeLancamentoRepository.DeleteAllAsync();
+            await _atividadeLancamentoRepository.InsertAllAsync(list);
         }
 
         #endregion

@@ -57,10 +57,10 @@ namespace FENLEVIA.App.Services
         /// Clears the stored activities and inserts the given list; an empty list leaves the table
         /// empty.
         /// </summary>
-        public Task Populate(IEnumerable<Atividade> list)
+        public async Task Populate(IEnumerable<Atividade> list)
         {
-            _atividadeRepository.DeleteAllAsync();
-            return _atividadeRepository.InsertAllAsync(list);
+            await _atividadeRepository.DeleteAllAsync();
+            await _atividadeRepository.InsertAllAsync(list);
         }
 
         public Task<IEnumerable<Atividade>> GetAllByAtividadePadraoAsync(AtividadePadrao atividadePadrao)

@@ -55,10 +55,10 @@ namespace FENLEVIA.App.Services
         /// <summary>
         /// Clears the stored links and inserts the given list; an empty list leaves the table empty.
         /// </summary>
-        public Task Populate(IEnumerable<CicloProdutivoProduto> list)
+        public async Task Populate(IEnumerable<CicloProdutivoProduto> list)
         {
-            _cicloProdutivoProdutoRepository.DeleteAllAsync();
-            return _cicloProdutivoProdutoRepository.InsertAllAsync(list);
+            await _cicloProdutivoProdutoRepository.DeleteAllAsync();
+            await _cicloProdutivoProdutoRepository.InsertAllAsync(list);
         }
 
         public Task<IEnumerable<CicloProdutivoProduto>> GetAllAsync()

@@ -56,10 +56,10 @@ namespace FENLEVIA.App.Services
         /// Clears the stored cycles and inserts the given list; an empty list leaves the table
         /// empty.
         /// </summary>
-        public Task Populate(IEnumerable<CicloProdutivo> list)
+        public async Task Populate(IEnumerable<CicloProdutivo> list)
         {
-            _cicloProdutivoRepository.DeleteAllAsync();
-            return _cicloProdutivoRepository.InsertAllAsync(list);
+            await _cicloProdutivoRepository.DeleteAllAsync();
+            await _cicloProdutivoRepository.InsertAllAsync(list);
         }
 
         public Task<IEnumerable<CicloProdutivo>> GetFullByProdutoAsync(string idProduto)

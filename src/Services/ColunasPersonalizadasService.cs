@@ -56,10 +56,10 @@ namespace FENLEVIA.App.Services
         /// Clears the stored columns and inserts the given list as it is. The sync step has
         /// already moved the server Id to IdColuna and given each row a new GUID Id.
         /// </summary>
-        public Task Populate(IEnumerable<ColunasPersonalizadas> list)
+        public async Task Populate(IEnumerable<ColunasPersonalizadas> list)
         {
-            _colunasPersonalizadasRepository.DeleteAllAsync();
-            return _colunasPersonalizadasRepository.InsertAllAsync(list);
+            await _colunasPersonalizadasRepository.DeleteAllAsync();
+            await _colunasPersonalizadasRepository.InsertAllAsync(list);
         }
 
         public Task<IEnumerable<ColunasPersonalizadas>> GetAllByIdAtividadeAsync(int idAtividade)

@@ -31,10 +31,10 @@ namespace FENLEVIA.App.Services
 
     public Task DeleteOldAsync(System.Collections.Generic.IEnumerable<MPImage> localList, System.Collections.Generic.IEnumerable<MPImage> list) => throw new System.NotImplementedException();
 
-    public Task Populate(System.Collections.Generic.IEnumerable<MPImage> list)
+    public async Task Populate(System.Collections.Generic.IEnumerable<MPImage> list)
     {
-      _imageRepository.DeleteAllAsync();
-      return _imageRepository.InsertAllAsync(list);
+      await _imageRepository.DeleteAllAsync();
+      await _imageRepository.InsertAllAsync(list);
     }
     #endregion Insert, Update e Delete
 

@@ -60,10 +60,10 @@ namespace FENLEVIA.App.Services
     #endregion Insert, Update e Delete
 
     #region Api
-    public Task Populate(IEnumerable<LoteHistorico> list)
+    public async Task Populate(IEnumerable<LoteHistorico> list)
     {
-      _loteHistoricoRepository.DeleteAllAsync();
-      return _loteHistoricoRepository.InsertAllAsync(list);
+      await _loteHistoricoRepository.DeleteAllAsync();
+      await _loteHistoricoRepository.InsertAllAsync(list);
     }
 
     public async Task<IEnumerable<LoteHistorico>> GetByIdLoteAsync(int idLote) => await _loteHistoricoRepository.GetByIdLoteAsync(idLote);
