@@ -127,7 +127,8 @@ namespace FENLEVIA.App.Tests
                     ( AppResources.SettingAplicarCoreListaLotes, true, () => Ajustes.AplicarCoresListaLotes ),
                     ( AppResources.SettingAdicionarFuncionarioLogadoLancamentoAtividade, false, () => Ajustes.AdicionarFuncionarioLogadoLancamentoAtividade ),
                     ( AppResources.SettingUnidadesFuncionarioSugestaoColheita, false, () => Ajustes.UtilizarUnidadesFuncionarioParaSugestaoQuantidadeColheita ),
-                    ( AppResources.SettingQRCodeLeituraInfinita, false, () => Ajustes.QrCodeLeituraInfinita )
+                    ( AppResources.SettingQRCodeLeituraInfinita, false, () => Ajustes.QrCodeLeituraInfinita ),
+                    ( AppResources.SettingMostrarTelaDeConfirmacao, false, () => Ajustes.ExibirConfirmacaoParaLancamentoAtividade )
                 };
                 foreach( var chave in chaves )
                 {

@@ -187,6 +187,10 @@ namespace FENLEVIA.App.Tests
                     produto.Quantidade = 40;
                     produto.QRCodeNumeroLoteReservado = "L-900";
                     Assert.Empty( Validacao.Erros( container, lancamento ) );
+
+                    // A product left unselected needs no reading.
+                    lancamento.AtividadeLancamentoProdutos.Add( new AtividadeLancamentoProdutoViewModel { Produto = new Produto { Id = 11 }, IdProduto = 11 } );
+                    Assert.Empty( Validacao.Erros( container, lancamento ) );
                 }
             }
         }
@@ -209,6 +213,22 @@ namespace FENLEVIA.App.Tests
 
                 lancamento = Validacao.Lancamento( alteracao, Validacao.Lote( 100 ) );
                 lancamento.AtividadeLancamentoLocalizacao.IdEstagio = 2;
+                Assert.Empty( Validacao.Erros( container, lancamento ) );
+
+                // Every selected lot, not only one, must be planted before the entry's date.
+                lancamento = Validacao.Lancamento( alteracao, Validacao.Lote( 100 ), Validacao.Lote( 102, plantio: DateTime.Today.AddDays( 1 ).ToString( "yyyy-MM-dd" ) ) );
+                lancamento.AtividadeLancamentoLocalizacao.IdEstagio = 2;
+                Assert.Equal( new[] { "A data do lançamento da atividade deve ser maior que a data de plantio dos lotes" }, Validacao.Erros( container, lancamento ) );
+            }
+        }
+
+        [Fact]
+        public void AlteracaoDeEmpresaSemLocalizacaoNaoPedeADataDaLocalizacao()
+        {
+            using( var app = new Aplicativo() )
+            {
+                var container = Banco.Iniciar();
+                var lancamento = Validacao.Lancamento( Validacao.Atividade( AtividadePadrao.AlteracaoDeEmpresa ), Validacao.Lote( 100 ) );
                 Assert.Empty( Validacao.Erros( container, lancamento ) );
             }
         }
