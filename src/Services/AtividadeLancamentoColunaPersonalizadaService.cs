@@ -64,20 +64,20 @@ namespace FENLEVIA.App.Services
         /// The second argument is forwarded unchanged to the repository together with the
         /// logged-activity id; both select which custom columns come back.
         /// </summary>
-        public Task<IEnumerable<AtividadeLancamentoColunasPersonalizadasDTO>> GetFullByAtividadeLancamentoAsync(string idAtividadeLancamento, int idAtividadae)
+        public Task<IEnumerable<AtividadeLancamentoColunasPersonalizadasDTO>> GetFullByAtividadeLancamentoAsync(string idAtividadeLancamento, int idAtividade)
         {
-            return _atividadeLancamentoColunasPersonalizadasRepository.GetFullByAtividadeLancamentoAsync(idAtividadeLancamento, idAtividadae);
+            return _atividadeLancamentoColunasPersonalizadasRepository.GetFullByAtividadeLancamentoAsync(idAtividadeLancamento, idAtividade);
         }
 
         /// <summary>
         /// Removes every custom-column row found for this logged activity and activity pair,
         /// deleting by row id. With no rows, it does nothing.
         /// </summary>
-        public async Task DeleteByAtividadeLancamento(string idAtividadeLancamento, int idAtividadae)
+        public async Task DeleteByAtividadeLancamento(string idAtividadeLancamento, int idAtividade)
         {
             // Uses the same filter as GetFullByAtividadeLancamentoAsync, so exactly what that
             // method returns is what gets removed.
-            var result = await _atividadeLancamentoColunasPersonalizadasRepository.GetFullByAtividadeLancamentoAsync(idAtividadeLancamento, idAtividadae);
+            var result = await _atividadeLancamentoColunasPersonalizadasRepository.GetFullByAtividadeLancamentoAsync(idAtividadeLancamento, idAtividade);
             if(result.Any())
             {
                 foreach(var e in result)

@@ -390,7 +390,7 @@ namespace FENLEVIA.App.Utilities
                         // This is the number of units in one container for this lot. For example,
                         // a Quantidade of 200 with a QuantidadeRecipiente of 50 gives 4 units per
                         // scan.
-                        var QuantidaDeRecipiente = Convert.ToInt32(atividadeLancamento.AtividadeLancamentoLotes.First(i => i.IdLote == lote.Id).Quantidade / atividadeLancamento.AtividadeLancamentoLotes.First(i => i.IdLote == lote.Id).QuantidadeRecipiente);
+                        var unidadesPorRecipiente = Convert.ToInt32(atividadeLancamento.AtividadeLancamentoLotes.First(i => i.IdLote == lote.Id).Quantidade / atividadeLancamento.AtividadeLancamentoLotes.First(i => i.IdLote == lote.Id).QuantidadeRecipiente);
                         // The running totals are read from the numeric quantities, not from their
                         // display text, which carries a thousands separator.
                         var auxQtdMovimento = Convert.ToInt32(atividadeLancamento.AtividadeLancamentoLotes.First(i => i.IdLote == lote.Id).QuantidadeMovimento);
@@ -399,7 +399,7 @@ namespace FENLEVIA.App.Utilities
                         atividadeLancamento.AtividadeLancamentoLotes.First(i => i.IdLote == lote.Id).IsSelected = true;
                         // Continuing the example, a moved total of 8 becomes 12, and the container
                         // count below rises by one.
-                        atividadeLancamento.AtividadeLancamentoLotes.First(i => i.IdLote == lote.Id).QuantidadeMovimentoView = (auxQtdMovimento + QuantidaDeRecipiente).ToString(CultureInfo.CurrentCulture);
+                        atividadeLancamento.AtividadeLancamentoLotes.First(i => i.IdLote == lote.Id).QuantidadeMovimentoView = (auxQtdMovimento + unidadesPorRecipiente).ToString(CultureInfo.CurrentCulture);
                         atividadeLancamento.AtividadeLancamentoLotes.First(i => i.IdLote == lote.Id).QuantidadeMovimentoRecipienteView = (auxQtdMovimentoRecipiente + 1).ToString(CultureInfo.CurrentCulture);
                         // The label is recorded on the lot, which drives the duplicate check
                         // above, and also on the entry's list of QR codes.

@@ -53,7 +53,7 @@ namespace FENLEVIA.App.Views
             {
                 // Only lots with a moved quantity above zero count, one id per distinct product,
                 // e.g. lots of products 4, 4 and 7 give "4,7".
-                var resultaodcolheita = await _produtoResultadoColheita.GetFullByProdutoAsync(string.Join<int>(",", AtividadeLancamento.AtividadeLancamentoLotes.Where(x => x.QuantidadeMovimento > 0).GroupBy(x => x.IdProduto).Select(x => x.Key)));
+                var resultadoColheita = await _produtoResultadoColheita.GetFullByProdutoAsync(string.Join<int>(",", AtividadeLancamento.AtividadeLancamentoLotes.Where(x => x.QuantidadeMovimento > 0).GroupBy(x => x.IdProduto).Select(x => x.Key)));
                 var colheitaUnica = true;
                 var listresultados = new List<int>();
                 var quantidadeColhida = 0.0M;
@@ -81,7 +81,7 @@ namespace FENLEVIA.App.Views
 
                 // No harvest result is set up for the lot products, so the lot product itself
                 // becomes the output. That only works when the moved lots share one product.
-                if (!resultaodcolheita.Any())
+                if (!resultadoColheita.Any())
                 {
                     if (AtividadeLancamento.AtividadeLancamentoLotes.Where(x => x.QuantidadeMovimento > 0).GroupBy(x => x.IdProduto).Count() > 1)
                     {
@@ -121,9 +121,9 @@ namespace FENLEVIA.App.Views
                 {
                     // Allows several output products only within the first lot group. From the
                     // second group on, any result product not already seen aborts the whole load.
-                    foreach (var item in resultaodcolheita.GroupBy(x => x.IdLote))
+                    foreach (var item in resultadoColheita.GroupBy(x => x.IdLote))
                     {
-                        foreach (var res in resultaodcolheita.Where(x => x.IdLote == item.Key))
+                        foreach (var res in resultadoColheita.Where(x => x.IdLote == item.Key))
                         {
                             if (!colheitaUnica && !listresultados.Any(x => x == res.IdProdutoResultadoColheita))
                             {
@@ -140,19 +140,19 @@ namespace FENLEVIA.App.Views
                             listresultados.Add(res.IdProdutoResultadoColheita);
                         }
                         var tempList = new ExtendedList<AtividadeLancamentoProdutoViewModel>();
-                        foreach (var i in resultaodcolheita.Where(x => x.IdLote == item.Key))
+                        foreach (var i in resultadoColheita.Where(x => x.IdLote == item.Key))
                         {
                             tempList.Add(new AtividadeLancamentoProdutoViewModel
                             {
                                 Produto = await _produtoService.GetByIdAsync(i.IdProdutoResultadoColheita),
                                 Fator = 1,
-                                Quantidade = System.Math.Floor(quantidadeColhida / resultaodcolheita.Count()),
+                                Quantidade = System.Math.Floor(quantidadeColhida / resultadoColheita.Count()),
                                 IsSelected = selected,
                                 IdLote = null
                             });
                         }
 
-                        if (tempList.Any() && quantidadeColhida > 0 && Equals(item.Key, resultaodcolheita.GroupBy(x => x.IdLote).Last().Key))
+                        if (tempList.Any() && quantidadeColhida > 0 && Equals(item.Key, resultadoColheita.GroupBy(x => x.IdLote).Last().Key))
                         {
                             // Puts the rounding remainder on the last item of the last lot group, so
                             // 3, 3, 3 becomes 3, 3, 4 for a total of 10.

@@ -68,9 +68,9 @@ namespace FENLEVIA.App.Views
 
                     // Item1 holds an error message, with empty meaning success. Item2 lists the
                     // sections whose data this scan changed.
-                    Tuple<string, List<ETableSection>> teste = await QrCode.ReadQrCodeAsync(AtividadeLancamento, result, deleteLoteRelacao);
-                    var errorMessage = teste.Item1;
-                    var updatedTables = teste.Item2;
+                    Tuple<string, List<ETableSection>> resultado = await QrCode.ReadQrCodeAsync(AtividadeLancamento, result, deleteLoteRelacao);
+                    var errorMessage = resultado.Item1;
+                    var updatedTables = resultado.Item2;
 
                     // On error nothing is refreshed, and the entry keeps whatever state
                     // ReadQrCodeAsync left it in.

@@ -12,11 +12,11 @@ namespace FENLEVIA.App.Abstractions.Services
         /// <summary>
         /// The activity id is needed alongside the entry id to match the custom columns.
         /// </summary>
-        Task<IEnumerable<AtividadeLancamentoColunasPersonalizadasDTO>> GetFullByAtividadeLancamentoAsync(string idAtividadeLancamento, int idAtividadae);
+        Task<IEnumerable<AtividadeLancamentoColunasPersonalizadasDTO>> GetFullByAtividadeLancamentoAsync(string idAtividadeLancamento, int idAtividade);
 
         /// <summary>
         /// Deleting by entry also takes the activity id, matching the lookup above.
         /// </summary>
-        Task DeleteByAtividadeLancamento(string idAtividadeLancamento, int idAtividadae);
+        Task DeleteByAtividadeLancamento(string idAtividadeLancamento, int idAtividade);
     }
 }

@@ -187,10 +187,10 @@ namespace FENLEVIA.App.Views.List
             await Task.Delay(100);
             // Both sides have diacritics removed and are lowercased, so an unaccented search
             // matches an accented description.
-            var teste = Items.Where(i => FENLEVIA.App.Utilities.String.RemoveDiacritics(i.DescricaoMef).ToLower().Contains(FENLEVIA.App.Utilities.String.RemoveDiacritics(SearchBar.Text).ToLower()));
+            var filtrados = Items.Where(i => FENLEVIA.App.Utilities.String.RemoveDiacritics(i.DescricaoMef).ToLower().Contains(FENLEVIA.App.Utilities.String.RemoveDiacritics(SearchBar.Text).ToLower()));
 
-            FilteredItems = teste.ToList();
-            ListView.ItemsSource = teste;
+            FilteredItems = filtrados.ToList();
+            ListView.ItemsSource = filtrados;
         }
 
         /// <summary>
