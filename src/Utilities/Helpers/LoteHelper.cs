@@ -16,7 +16,7 @@ namespace FENLEVIA.App.Utilities.Helpers
 				// is rounded up. Example: 100 / 10 = 10 per container, so 25 units need 3. A ratio
 				// that rounds to 0 shows "0".
 				var unidadesPorRecipiente = lote.QuantidadeRecipiente > 0 ? Convert.ToInt32(lote.Quantidade / lote.QuantidadeRecipiente) : 0;
-				lote.QuantidadeMovimentoRecipienteView = unidadesPorRecipiente > 0 ? String.FormatNumber(Math.Ceiling(movimento / (decimal)unidadesPorRecipiente)) : "0";
+				lote.QuantidadeMovimentoRecipienteView = unidadesPorRecipiente > 0 ? String.FormatNumber(Math.Ceiling(movimento / unidadesPorRecipiente)) : "0";
 			}
 			else
 			{
@@ -30,7 +30,7 @@ namespace FENLEVIA.App.Utilities.Helpers
 		{
 			// The inverse of CalculateMovimento: containers times units per container, with the
 			// same integer rounding. A lot without a positive QuantidadeRecipiente shows "0".
-			lote.QuantidadeMovimentoView = lote.QuantidadeRecipiente > 0 ? String.FormatNumber(movimentoRecipiente * (decimal)Convert.ToInt32(lote.Quantidade / lote.QuantidadeRecipiente)) : "0";
+			lote.QuantidadeMovimentoView = lote.QuantidadeRecipiente > 0 ? String.FormatNumber(movimentoRecipiente * Convert.ToInt32(lote.Quantidade / lote.QuantidadeRecipiente)) : "0";
 		}
 	}
 }
