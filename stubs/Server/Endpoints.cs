@@ -139,7 +139,7 @@ namespace FENLEVIA.App.Server
         }
 
         /// <summary>
-        /// api/job/checkstatus?idJob= (for SyncOnline.CheckStatus, SyncService step 1): the Job of
+        /// api/job/checkstatus?idJob= (for SyncOnline.CheckStatus): the Job of
         /// api/job/jobs.json with that Id, as it is in the file (a test may set it to Failed there).
         /// </summary>
         public JsonNode JobStatus(Request r)

@@ -17,7 +17,7 @@ using Xunit;
 namespace FENLEVIA.App.Tests
 {
     /// <summary>
-    /// J8: an entry of an activity with APPOnline (4 Irrigação) is sent at once by
+    /// An entry of an activity with APPOnline (4 Irrigação) is sent at once by
     /// SincronizacaoLancamentoPage and its server job is followed.
     /// </summary>
     public class LancamentoOnlineTests
