@@ -2112,7 +2112,7 @@ namespace FENLEVIA.App.Services
                 // page is incremented right after the request, so the next pass asks for the
                 // following page. For example, 1,200 rows come back as 500, 500 and 200 from pages
                 // 0 to 2. Page 3 comes back empty, so there are four calls in total.
-                var list = await service.GetListFromApi(500, page); page++;
+                var list = await service.GetListFromApi(Constants.APIPagedSize, page); page++;
 
                 // Se não retornou dados, finaliza o laço
                 if (list == null || !list.Any())
