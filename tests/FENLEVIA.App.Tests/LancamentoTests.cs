@@ -204,6 +204,31 @@ namespace FENLEVIA.App.Tests
         }
 
         [Fact]
+        public async Task MudancaDeEstagioSugereOEstagioQueSegueOAtualDoLote()
+        {
+            using( var app = new Aplicativo().ComServidor().Configurado() )
+            {
+                var atividades = app.DoServidor( "atividades" );
+                atividades.Add( Newtonsoft.Json.Linq.JObject.FromObject( new { Id = 6, Descricao = "Mudança de estágio", AtividadePadrao = 5, Tipo = 1, Padrao = "Produção", InformarLotes = true } ) );
+                app.NoServidor( "atividades", atividades );
+                var estagios = app.DoServidor( "ciclosprodutivos/estagios" );
+                estagios.Add( Newtonsoft.Json.Linq.JObject.FromObject( new { Id = 3, IdCicloProdutivo = 1, Descricao = "Expedição", Ordem = 3 } ) );
+                app.NoServidor( "ciclosprodutivos/estagios", estagios );
+                // Lot 100 went from Germinação to Rustificação.
+                var localizacoes = app.DoServidor( "lotes/localizacoes" );
+                localizacoes.Add( Newtonsoft.Json.Linq.JObject.FromObject( new { Id = 4, IdLote = 100, IdLocalizacao = "EA", IdSubLocalizacao = 1, IdLocalizacaoEspecifica = 1, IdEstagio = 2, DataInicial = "2026-11-25T00:00:00", IdAtividadeLancamento = 0 } ) );
+                app.NoServidor( "lotes/localizacoes", localizacoes );
+                await app.IniciarSincronizadoELogado();
+
+                var formulario = await AbrirFormulario( AppResources.MenuLancamentoAtividade );
+                await LerNoFormulario( "#ATV#6" );
+                await LerNoFormulario( "#LOTE#100" );
+                await Ui.Esperar( () => formulario.AtividadeLancamento.AtividadeLancamentoLocalizacao.Estagio != null );
+                Assert.Equal( "Expedição", formulario.AtividadeLancamento.AtividadeLancamentoLocalizacao.Estagio );
+            }
+        }
+
+        [Fact]
         public async Task EtiquetaLidaNaTelaInicialAbreOFormularioPreenchido()
         {
             using( var app = new Aplicativo().ComServidor().Configurado() )
