@@ -351,16 +351,16 @@ namespace FENLEVIA.App.Views
                         /*Nesse caso adiciona os caldas e substratos compostos que envolvem o produto principal*/
                         if (AtividadeLancamento.Atividade.Tipo == TipoAtividade.AcresceEstoqueDoInsumo)
                         {
-                            // Every component of the main product is added here with no duplicate
-                            // check. Calling this again without clearing the list repeats those
-                            // entries.
+                            // Every component of the main product is added here, unless the list
+                            // already holds it for that main product, so a reload without clearing
+                            // the list does not repeat it.
                             foreach (var c in produtosAtividade.Where(x => x.IdProdutoPrincipal == p.Id))
                             {
                                 // Reuses a product already loaded and only fetches it by id when
                                 // it is not in the list. A null result is skipped.
                                 var temp = produtos.Any(x => x.Id == c.IdProduto) ? produtos.First(x => x.Id == c.IdProduto) : await _produtoService.GetByIdAsync(c.IdProduto);
 
-                                if (temp != null)
+                                if (temp != null && !AtividadeLancamento.AtividadeLancamentoProdutos.Any(x => x.IdProdutoPrincipal == p.Id && x.IdProdutoCompoe == temp.Id))
                                 {
                                     AtividadeLancamento.AtividadeLancamentoProdutos.Add(new AtividadeLancamentoProdutoViewModel
                                     {
