@@ -54,41 +54,37 @@ namespace FENLEVIA.App.Services
             throw new NotImplementedException();
         }
 
-        public Task Populate(IEnumerable<AtividadeLancamentoColunasPersonalizadas> list)
+        public async Task Populate(IEnumerable<AtividadeLancamentoColunasPersonalizadas> list)
         {
-            _atividadeLancamentoColunasPersonalizadasRepository.DeleteAllAsync();
-            return _atividadeLancamentoColunasPersonalizadasRepository.InsertAllAsync(list);
+            await _atividadeLancamentoColunasPersonalizadasRepository.DeleteAllAsync();
+            await _atividadeLancamentoColunasPersonalizadasRepository.InsertAllAsync(list);
         }
 
         /// <summary>
         /// The second argument is forwarded unchanged to the repository together with the
         /// logged-activity id; both select which custom columns come back.
         /// </summary>
-        public Task<IEnumerable<AtividadeLancamentoColunasPersonalizadasDTO>> GetFullByAtividadeLancamentoAsync(string idAtividadeLancamento, int idAtividadae)
+        public Task<IEnumerable<AtividadeLancamentoColunasPersonalizadasDTO>> GetFullByAtividadeLancamentoAsync(string idAtividadeLancamento, int idAtividade)
         {
-            return _atividadeLancamentoColunasPersonalizadasRepository.GetFullByAtividadeLancamentoAsync(idAtividadeLancamento, idAtividadae);
+            return _atividadeLancamentoColunasPersonalizadasRepository.GetFullByAtividadeLancamentoAsync(idAtividadeLancamento, idAtividade);
         }
 
         /// <summary>
         /// Removes every custom-column row found for this logged activity and activity pair,
         /// deleting by row id. With no rows, it does nothing.
         /// </summary>
-        public Task DeleteByAtividadeLancamento(string idAtividadeLancamento, int idAtividadae)
+        public async Task DeleteByAtividadeLancamento(string idAtividadeLancamento, int idAtividade)
         {
             // Uses the same filter as GetFullByAtividadeLancamentoAsync, so exactly what that
             // method returns is what gets removed.
-            var result = _atividadeLancamentoColunasPersonalizadasRepository.GetFullByAtividadeLancamentoAsync(idAtividadeLancamento, idAtividadae);
-            if(result.Result.Any())
+            var result = await _atividadeLancamentoColunasPersonalizadasRepository.GetFullByAtividadeLancamentoAsync(idAtividadeLancamento, idAtividade);
+            if(result.Any())
             {
-                foreach(var e in result.Result)
+                foreach(var e in result)
                 {
-                    _atividadeLancamentoColunasPersonalizadasRepository.DeleteAsync(e.Id);
+                    await _atividadeLancamentoColunasPersonalizadasRepository.DeleteAsync(e.Id);
                 }
             }
-
-            // The task returned here is already complete; it does not wrap the per-row delete
-            // calls.
-            return Task.CompletedTask;
         }
     }
 }

@@ -96,7 +96,7 @@ namespace FENLEVIA.App.Views.List
                     }
                     };
 
-                    grid_0.Children.Add(switch_0, 0, 0);
+                    grid_0.Children.Add(switch_0, 1, 0);
 
                     var cell = new ExtendedViewCell
                     {
@@ -187,10 +187,10 @@ namespace FENLEVIA.App.Views.List
             await Task.Delay(100);
             // Both sides have diacritics removed and are lowercased, so an unaccented search
             // matches an accented description.
-            var teste = Items.Where(i => FENLEVIA.App.Utilities.String.RemoveDiacritics(i.DescricaoMef).ToLower().Contains(FENLEVIA.App.Utilities.String.RemoveDiacritics(SearchBar.Text).ToLower()));
+            var filtrados = Items.Where(i => FENLEVIA.App.Utilities.String.RemoveDiacritics(i.DescricaoMef).ToLower().Contains(FENLEVIA.App.Utilities.String.RemoveDiacritics(SearchBar.Text).ToLower()));
 
-            FilteredItems = teste.ToList();
-            ListView.ItemsSource = teste;
+            FilteredItems = filtrados.ToList();
+            ListView.ItemsSource = filtrados;
         }
 
         /// <summary>

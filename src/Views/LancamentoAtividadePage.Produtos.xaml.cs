@@ -53,7 +53,7 @@ namespace FENLEVIA.App.Views
             {
                 // Only lots with a moved quantity above zero count, one id per distinct product,
                 // e.g. lots of products 4, 4 and 7 give "4,7".
-                var resultaodcolheita = await _produtoResultadoColheita.GetFullByProdutoAsync(string.Join<int>(",", AtividadeLancamento.AtividadeLancamentoLotes.Where(x => x.QuantidadeMovimento > 0).GroupBy(x => x.IdProduto).Select(x => x.Key)));
+                var resultadoColheita = await _produtoResultadoColheita.GetFullByProdutoAsync(string.Join<int>(",", AtividadeLancamento.AtividadeLancamentoLotes.Where(x => x.QuantidadeMovimento > 0).GroupBy(x => x.IdProduto).Select(x => x.Key)));
                 var colheitaUnica = true;
                 var listresultados = new List<int>();
                 var quantidadeColhida = 0.0M;
@@ -81,7 +81,7 @@ namespace FENLEVIA.App.Views
 
                 // No harvest result is set up for the lot products, so the lot product itself
                 // becomes the output. That only works when the moved lots share one product.
-                if (!resultaodcolheita.Any())
+                if (!resultadoColheita.Any())
                 {
                     if (AtividadeLancamento.AtividadeLancamentoLotes.Where(x => x.QuantidadeMovimento > 0).GroupBy(x => x.IdProduto).Count() > 1)
                     {
@@ -103,24 +103,27 @@ namespace FENLEVIA.App.Views
                         return;
                     }
 
-                    var temp = new AtividadeLancamentoProdutoViewModel
+                    if (AtividadeLancamento.AtividadeLancamentoLotes.Any(x => x.QuantidadeMovimento > 0))
                     {
-                        Produto = await _produtoService.GetByIdAsync(AtividadeLancamento.AtividadeLancamentoLotes.First(x => x.QuantidadeMovimento > 0).IdProduto),
-                        Fator = 1,
-                        Quantidade = quantidadeColhida,
-                        IsSelected = selected,
-                        IdLote = null
-                    };
+                        var temp = new AtividadeLancamentoProdutoViewModel
+                        {
+                            Produto = await _produtoService.GetByIdAsync(AtividadeLancamento.AtividadeLancamentoLotes.First(x => x.QuantidadeMovimento > 0).IdProduto),
+                            Fator = 1,
+                            Quantidade = quantidadeColhida,
+                            IsSelected = selected,
+                            IdLote = null
+                        };
 
-                    AtividadeLancamento.AtividadeLancamentoProdutos.Add(temp);
+                        AtividadeLancamento.AtividadeLancamentoProdutos.Add(temp);
+                    }
                 }
                 else
                 {
                     // Allows several output products only within the first lot group. From the
                     // second group on, any result product not already seen aborts the whole load.
-                    foreach (var item in resultaodcolheita.GroupBy(x => x.IdLote))
+                    foreach (var item in resultadoColheita.GroupBy(x => x.IdLote))
                     {
-                        foreach (var res in resultaodcolheita.Where(x => x.IdLote == item.Key))
+                        foreach (var res in resultadoColheita.Where(x => x.IdLote == item.Key))
                         {
                             if (!colheitaUnica && !listresultados.Any(x => x == res.IdProdutoResultadoColheita))
                             {
@@ -137,25 +140,26 @@ namespace FENLEVIA.App.Views
                             listresultados.Add(res.IdProdutoResultadoColheita);
                         }
                         var tempList = new ExtendedList<AtividadeLancamentoProdutoViewModel>();
-                        foreach (var i in resultaodcolheita.Where(x => x.IdLote == item.Key))
+                        foreach (var i in resultadoColheita.Where(x => x.IdLote == item.Key))
                         {
                             tempList.Add(new AtividadeLancamentoProdutoViewModel
                             {
                                 Produto = await _produtoService.GetByIdAsync(i.IdProdutoResultadoColheita),
                                 Fator = 1,
-                                Quantidade = System.Math.Floor(quantidadeColhida / resultaodcolheita.Count()),
+                                Quantidade = System.Math.Floor(quantidadeColhida / resultadoColheita.Count()),
                                 IsSelected = selected,
                                 IdLote = null
                             });
                         }
 
-                        if (tempList.Any() && quantidadeColhida > 0)
+                        if (tempList.Any() && quantidadeColhida > 0 && Equals(item.Key, resultadoColheita.GroupBy(x => x.IdLote).Last().Key))
                         {
-                            // Puts the rounding remainder on the last item of this lot, so 3, 3, 3
-                            // becomes 3, 3, 4 for a total of 10.
-                            if (tempList.Sum(x => x.Quantidade) < quantidadeColhida)
+                            // Puts the rounding remainder on the last item of the last lot group, so
+                            // 3, 3, 3 becomes 3, 3, 4 for a total of 10.
+                            var restante = quantidadeColhida - AtividadeLancamento.AtividadeLancamentoProdutos.Sum(x => x.Quantidade) - tempList.Sum(x => x.Quantidade);
+                            if (restante > 0)
                             {
-                                tempList.LastOrDefault().Quantidade += quantidadeColhida - tempList.Sum(x => x.Quantidade);
+                                tempList.LastOrDefault().Quantidade += restante;
                             }
                         }
                         AtividadeLancamento.AtividadeLancamentoProdutos.AddRange(tempList);
@@ -347,16 +351,16 @@ namespace FENLEVIA.App.Views
                         /*Nesse caso adiciona os caldas e substratos compostos que envolvem o produto principal*/
                         if (AtividadeLancamento.Atividade.Tipo == TipoAtividade.AcresceEstoqueDoInsumo)
                         {
-                            // Every component of the main product is added here with no duplicate
-                            // check. Calling this again without clearing the list repeats those
-                            // entries.
+                            // Every component of the main product is added here, unless the list
+                            // already holds it for that main product, so a reload without clearing
+                            // the list does not repeat it.
                             foreach (var c in produtosAtividade.Where(x => x.IdProdutoPrincipal == p.Id))
                             {
                                 // Reuses a product already loaded and only fetches it by id when
                                 // it is not in the list. A null result is skipped.
                                 var temp = produtos.Any(x => x.Id == c.IdProduto) ? produtos.First(x => x.Id == c.IdProduto) : await _produtoService.GetByIdAsync(c.IdProduto);
 
-                                if (temp != null)
+                                if (temp != null && !AtividadeLancamento.AtividadeLancamentoProdutos.Any(x => x.IdProdutoPrincipal == p.Id && x.IdProdutoCompoe == temp.Id))
                                 {
                                     AtividadeLancamento.AtividadeLancamentoProdutos.Add(new AtividadeLancamentoProdutoViewModel
                                     {
@@ -379,15 +383,15 @@ namespace FENLEVIA.App.Views
             if (produtosAnteriores.Any())
             {
                 // Removes regenerated entries, including their components, for each main product
-                // the user had selected, then adds back the whole previous snapshot.
+                // the user had selected, then adds back the previous entries no longer in the list.
                 foreach (var pa in produtosAnteriores.Where(x => x.IsSelected))
                 {
                     AtividadeLancamento.AtividadeLancamentoProdutos.RemoveAll(x => x.IdProdutoPrincipal == pa.IdProdutoPrincipal);
                     AtividadeLancamento.AtividadeLancamentoProdutos.RemoveAll(x => x.IdProdutoCompoe == pa.IdProdutoPrincipal);
                 }
-                // Every previous entry is appended, selected or not. Unselected ones can therefore
-                // sit next to fresh copies of the same product.
-                AtividadeLancamento.AtividadeLancamentoProdutos.AddRange(produtosAnteriores);
+                // Previous entries no longer in the list are appended, selected or not. Unselected
+                // ones that stayed in the list can still sit next to fresh copies of the same product.
+                AtividadeLancamento.AtividadeLancamentoProdutos.AddRange(produtosAnteriores.Where(x => !AtividadeLancamento.AtividadeLancamentoProdutos.Any(y => ReferenceEquals(y, x))).ToList());
             }
 
             _produto_Tapped = false;
