@@ -215,33 +215,19 @@ namespace FENLEVIA.App.Views
             {
                 JobStateName? estado = null;
                 string mensagem = null;
+                // The callback of each job state records that state and the server's text.
+                Action<string> Estado(JobStateName e) => s =>
+                {
+                    estado = e;
+                    mensagem = s;
+                };
 
                 await SyncOnline.CheckStatus(atividadeLancamento.IdJob.Value,
-                    s =>
-                    {
-                        estado = JobStateName.Enqueued;
-                        mensagem = s;
-                    },
-                    s =>
-                    {
-                        estado = JobStateName.Failed;
-                        mensagem = s;
-                    },
-                    s =>
-                    {
-                        estado = JobStateName.Processing;
-                        mensagem = s;
-                    },
-                    s =>
-                    {
-                        estado = JobStateName.Scheduled;
-                        mensagem = s;
-                    },
-                    s =>
-                    {
-                        estado = JobStateName.Succeeded;
-                        mensagem = s;
-                    },
+                    Estado(JobStateName.Enqueued),
+                    Estado(JobStateName.Failed),
+                    Estado(JobStateName.Processing),
+                    Estado(JobStateName.Scheduled),
+                    Estado(JobStateName.Succeeded),
                     s =>
                     {
                         mensagem = s ?? AppResources.SyncFailed;
