@@ -165,23 +165,24 @@ namespace FENLEVIA.App.Services
             _atividadeGrupoRepository.CreateTable();
             _atividadeGrupoFuncionarioRepository.CreateTable();
             _atividadeGrupoMefRepository.CreateTable();
-            _loteHistoricoRepository.CreateTable();
             _planejamentoRepository.CreateTable();
-            _imageRepository.CreateTable();
             _colunasPersonalizadasRepository.CreateTable();
-            _atividadeLancamentoColunasPersonalizadasRepository.CreateTable();
 
             // This group has the same membership as the one guarded in DropTables. Keep the two in
             // step, or a partial reset will drop tables it never recreates, or recreate tables it
             // never dropped.
             if (lancamentos)
             {
+                _loteHistoricoRepository.CreateTable();
+                _imageRepository.CreateTable();
+                _atividadeLancamentoColunasPersonalizadasRepository.CreateTable();
                 _atividadeLancamentoRepository.CreateTable();
                 _atividadeLancamentoLocalizacaoRepository.CreateTable();
                 _atividadeLancamentoFuncionarioRepository.CreateTable();
                 _atividadeLancamentoLoteRepository.CreateTable();
                 _atividadeLancamentoMefRepository.CreateTable();
                 _atividadeLancamentoProdutoRepository.CreateTable();
+                _atividadeLancamentoQrCodeRepository.CreateTable();
             }
 
             // The reference tables below are always created, whatever the flag says.
@@ -205,7 +206,6 @@ namespace FENLEVIA.App.Services
             _statusRepository.CreateTable();
             _requisicaoRepository.CreateTable();
             _permissaoRepository.CreateTable();
-            _atividadeLancamentoQrCodeRepository.CreateTable();
             _ordemProducaoRepository.CreateTable();
             _produtoComercialRepository.CreateTable();
 
@@ -216,8 +216,9 @@ namespace FENLEVIA.App.Services
 
         /// <summary>
         /// Mirror of CreateTables: drops every local table synchronously and returns a completed
-        /// task. With false, the activity-entry tables and their rows are kept while everything
-        /// else is removed.
+        /// task. With false, the tables of what the device records (the entries with their QR
+        /// codes and custom-column values, the photos, the lot notes) and their rows are kept
+        /// while everything else is removed.
         /// </summary>
         public Task DropTables(bool lancamentos = true)
         {
@@ -229,23 +230,23 @@ namespace FENLEVIA.App.Services
             _atividadeGrupoRepository.DropTable();
             _atividadeGrupoFuncionarioRepository.DropTable();
             _atividadeGrupoMefRepository.DropTable();
-            _loteHistoricoRepository.DropTable();
             _planejamentoRepository.DropTable();
-            _imageRepository.DropTable();
             _colunasPersonalizadasRepository.DropTable();
-            _atividadeLancamentoColunasPersonalizadasRepository.DropTable();
 
-            // Only the entry tables sit under this guard. Their children in other repositories,
-            // such as the QR code and custom-column entry tables, are dropped even when the flag
-            // is false.
+            // What the device records sits under this guard: the entry tables, their QR code and
+            // custom-column values, the photos and the lot notes.
             if (lancamentos)
             {
+                _loteHistoricoRepository.DropTable();
+                _imageRepository.DropTable();
+                _atividadeLancamentoColunasPersonalizadasRepository.DropTable();
                 _atividadeLancamentoRepository.DropTable();
                 _atividadeLancamentoLocalizacaoRepository.DropTable();
                 _atividadeLancamentoFuncionarioRepository.DropTable();
                 _atividadeLancamentoLoteRepository.DropTable();
                 _atividadeLancamentoMefRepository.DropTable();
                 _atividadeLancamentoProdutoRepository.DropTable();
+                _atividadeLancamentoQrCodeRepository.DropTable();
             }
 
             // These reference tables are dropped in every case, so callers must repopulate them
@@ -270,7 +271,6 @@ namespace FENLEVIA.App.Services
             _statusRepository.DropTable();
             _requisicaoRepository.DropTable();
             _permissaoRepository.DropTable();
-            _atividadeLancamentoQrCodeRepository.DropTable();
             _ordemProducaoRepository.DropTable();
             _produtoComercialRepository.DropTable();
             return Task.FromResult(0);

@@ -61,8 +61,14 @@ namespace FENLEVIA.App.Tests
                 await container.Resolve<IEmpresaService>().Populate( new[] { new Empresa { Id = 1, Codigo = 1, Nome = "Viveiro Boa Muda" } } );
                 var atividade = Validacao.Atividade( AtividadePadrao.Normal );
                 await container.Resolve<IAtividadeService>().Populate( new[] { atividade } );
-                var lancamento = Validacao.Lancamento( atividade, Validacao.Lote( 100 ) );
-                await container.Resolve<IAtividadeLancamentoService>().SaveAtividadeLancamento( Mapper.Map<AtividadeLancamentoViewModel, AtividadeLancamentoDTO>( lancamento ) );
+                var lancamento = Mapper.Map<AtividadeLancamentoViewModel, AtividadeLancamentoDTO>( Validacao.Lancamento( atividade, Validacao.Lote( 100 ) ) );
+                lancamento.AtividadeLancamentoQrCodes.Add( new AtividadeLancamentoQrCode { QrCode = "#LOTE#100" } );
+                lancamento.AtividadeLancamentoColunasPersonalizadas.Add( new AtividadeLancamentoColunasPersonalizadasDTO { IdColuna = 1, Valor = "12" } );
+                await container.Resolve<IAtividadeLancamentoService>().SaveAtividadeLancamento( lancamento );
+                await container.Resolve<IImageService>().UpsertAsync( new MPImage { IdVinculo = lancamento.Id, Path = "foto.png" } );
+                await container.Resolve<ILoteHistoricoService>().UpsertAsync( new LoteHistorico { Id = "nota", IdLote = 100, Historico = "Folhas amareladas" } );
+                // What the device recorded beside its entries: QR codes, custom-column values, photos and lot notes.
+                string[] gravados = { "atividade_lancamento_qrcode", "atividade_lancamento_colunas_personalizadas", "images", "historicos_lotes" };
 
                 // The same build again: nothing is renewed.
                 General.PerformUpdateTasks( settings, container.Resolve<IAppInfoService>(), container.Resolve<IDatabaseService>() );
@@ -72,6 +78,7 @@ namespace FENLEVIA.App.Tests
                 General.PerformUpdateTasks( settings, container.Resolve<IAppInfoService>(), container.Resolve<IDatabaseService>() );
 
                 Assert.Equal( ( 0, 0, 1, 1, 1 ), Banco.Linhas( app ) );
+                Assert.All( gravados, tabela => Assert.Equal( 1, Listas.Contar( app, tabela ) ) );
                 Assert.Equal( container.Resolve<IAppInfoService>().Build, settings.GetValueOrDefault( Constants.LastBuildKey, string.Empty ) );
                 Assert.Equal( Tabelas.OrderBy( t => t ), Banco.Tabelas( app ).Except( new[] { "sqlite_sequence" } ).OrderBy( t => t ) );
             }
