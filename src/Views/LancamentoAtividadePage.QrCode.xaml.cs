@@ -249,12 +249,12 @@ namespace FENLEVIA.App.Views
                             // stage of the batch's latest location record by DataInicial. For
                             // example, if that record's stage has Ordem 2 and the cycle holds
                             // Ordem 1, 2, 3 and 4, the stage with Ordem 3 is chosen. When the
-                            // current stage is already the last one, estagio is null, and the next
-                            // line throws into the catch below.
+                            // current stage is already the last one, estagio is null: no stage is
+                            // suggested and the section asks for one.
                             Estagio estagio = estagios.OrderBy(i => i.Ordem).Where(i => i.Ordem > estagios.FirstOrDefault(j => j.Id == localizacaoLote.OrderByDescending(k => k.DataInicial).FirstOrDefault().IdEstagio).Ordem).FirstOrDefault();
 
-                            AtividadeLancamento.AtividadeLancamentoLocalizacao.IdEstagio = estagio.Id;
-                            AtividadeLancamento.AtividadeLancamentoLocalizacao.Estagio = estagio.Descricao;
+                            AtividadeLancamento.AtividadeLancamentoLocalizacao.IdEstagio = estagio?.Id;
+                            AtividadeLancamento.AtividadeLancamentoLocalizacao.Estagio = estagio?.Descricao;
                             await ShowAsync(ETableSection.Estagio, true);
                         }
                         else if (atividade.AtividadePadrao == AtividadePadrao.CicloProdutivo || atividade.AtividadePadrao == AtividadePadrao.TransplanteDeMudas)

@@ -203,8 +203,10 @@ namespace FENLEVIA.App.Tests
             }
         }
 
-        [Fact]
-        public async Task MudancaDeEstagioSugereOEstagioQueSegueOAtualDoLote()
+        [Theory]
+        [InlineData( "Expedição" )]
+        [InlineData( null )]
+        public async Task MudancaDeEstagioSugereOEstagioQueSegueOAtualDoLote( string estagioSeguinte )
         {
             using( var app = new Aplicativo().ComServidor().Configurado() )
             {
@@ -212,7 +214,8 @@ namespace FENLEVIA.App.Tests
                 atividades.Add( Newtonsoft.Json.Linq.JObject.FromObject( new { Id = 6, Descricao = "Mudança de estágio", AtividadePadrao = 5, Tipo = 1, Padrao = "Produção", InformarLotes = true } ) );
                 app.NoServidor( "atividades", atividades );
                 var estagios = app.DoServidor( "ciclosprodutivos/estagios" );
-                estagios.Add( Newtonsoft.Json.Linq.JObject.FromObject( new { Id = 3, IdCicloProdutivo = 1, Descricao = "Expedição", Ordem = 3 } ) );
+                if( estagioSeguinte != null )
+                    estagios.Add( Newtonsoft.Json.Linq.JObject.FromObject( new { Id = 3, IdCicloProdutivo = 1, Descricao = estagioSeguinte, Ordem = 3 } ) );
                 app.NoServidor( "ciclosprodutivos/estagios", estagios );
                 // Lot 100 went from Germinação to Rustificação.
                 var localizacoes = app.DoServidor( "lotes/localizacoes" );
@@ -222,9 +225,12 @@ namespace FENLEVIA.App.Tests
 
                 var formulario = await AbrirFormulario( AppResources.MenuLancamentoAtividade );
                 await LerNoFormulario( "#ATV#6" );
+                var inicio = app.Saida.Count;
                 await LerNoFormulario( "#LOTE#100" );
-                await Ui.Esperar( () => formulario.AtividadeLancamento.AtividadeLancamentoLocalizacao.Estagio != null );
-                Assert.Equal( "Expedição", formulario.AtividadeLancamento.AtividadeLancamentoLocalizacao.Estagio );
+                // At the cycle's last stage none follows: the stage's section asks for one.
+                await Ui.Esperar( () => Secoes().Any( s => s.Title == AppResources.TitleEstagio ) );
+                Assert.Equal( estagioSeguinte ?? AppResources.SelecioneEstagio, formulario.AtividadeLancamento.AtividadeLancamentoLocalizacao.Estagio );
+                Assert.DoesNotContain( app.Saida.Skip( inicio ), l => l.StartsWith( "toast:" ) );
             }
         }
 
