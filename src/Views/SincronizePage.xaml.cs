@@ -135,10 +135,12 @@ namespace FENLEVIA.App.Views
             if (_autoStart)
             {
                 // Setting the flag before an automatic start makes manual clicks return early
-                // until SyncEnded resets it.
+                // until that sync has ended, also when it stops before it runs.
                 _buttonSyncClicked = true;
 
                 await ButtonSync();
+
+                _buttonSyncClicked = false;
             }
 
         }
@@ -213,7 +215,7 @@ namespace FENLEVIA.App.Views
                     catch (Exception ex)
                     {
                         LogCrash(ex, MethodBase.GetCurrentMethod().Name);
-                        await DisplayAlert(AppResources.Atencao, AppResources.MensagemAtividadeCancelada, AppResources.Ok);
+                        await DisplayAlert(AppResources.Atencao, AppResources.MensagemFalhaInesperada, AppResources.Ok);
                     }
                     return;
                 }

@@ -9,6 +9,7 @@ using FENLEVIA.App.Controls;
 using FENLEVIA.App.Models.Data;
 using FENLEVIA.App.Models.Data.DTO;
 using FENLEVIA.App.Models.ViewModel;
+using FENLEVIA.App.Plugins;
 using FENLEVIA.App.Resources;
 using FENLEVIA.App.Tests.Apoio;
 using FENLEVIA.App.Utilities;
@@ -182,6 +183,23 @@ namespace FENLEVIA.App.Tests
                 Assert.True( Resolver.Resolve<ISyncService>().LastSyncFailed );
                 // The sync page, opened again, names the failed step.
                 Assert.True( Ui.Mostra( AppResources.SyncProduto, new SincronizePage() ) );
+            }
+        }
+
+        [Fact]
+        public async Task SincronizacaoQueComecaSozinhaEParaAntesDeRodarDeixaTocarDeNovo()
+        {
+            // The server is out of reach.
+            using( var app = new Aplicativo().Configurado() )
+            {
+                app.Iniciar();
+                await Ui.Esperar( () => Ui.Visivel is SincronizePage );
+                // The sync page that the configuration opens once the contract check has passed.
+                await App.NavigatePushAsync( new SincronizePage( true ) );
+                await app.EsperarAlerta( AppResources.SemConexao );
+
+                Ui.Tocar( AppResources.ButtonSincronizar );
+                await Ui.Esperar( () => FormsPlatform.Alerts.Count( a => a.EndsWith( ": " + AppResources.SemConexao ) ) == 2 );
             }
         }
 
