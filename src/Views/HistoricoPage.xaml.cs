@@ -245,10 +245,16 @@ namespace FENLEVIA.App.Views
 
             await _deviceActionService.ShowLoadingAsync(AppResources.Deleting);
             var idHistorico = ((LoteHistorico)SelectedItem).Id;
-            // The stored record is fetched by Id and that instance is passed to the delete.
+            // The stored record is fetched by Id and that instance is passed to the delete. The
+            // empty page of a new note has no stored record and stays.
             var loteHistorico = await _loteHistoricoService.GetByIdAsync(idHistorico);
 
-            await this._loteHistoricoService.DeleteAsync(loteHistorico);
+            if (loteHistorico != null)
+            {
+                await this._loteHistoricoService.DeleteAsync(loteHistorico);
+                // The deleted note leaves the carousel too, so it cannot be edited or saved again.
+                Items.Remove((LoteHistorico)SelectedItem);
+            }
 
             await _deviceActionService.HideLoadingAsync();
             _deviceActionService.Toast(AppResources.DeletedRegistro);

@@ -342,6 +342,15 @@ namespace FENLEVIA.App.Tests
                 Ui.Tocar( AppResources.Deletar, historico );
                 await app.EsperarToast( AppResources.DeletedRegistro );
                 Assert.Equal( 0, Listas.Contar( app, "historicos_lotes" ) );
+                // The deleted note leaves the carousel; the empty page for a new note stays.
+                var pagina = Assert.Single( historico.Children );
+                Assert.True( string.IsNullOrEmpty( ( (LoteHistorico)pagina.BindingContext ).Id ) );
+
+                // The empty page has nothing stored to delete, and stays.
+                FormsPlatform.AlertAnswers.Enqueue( true );
+                Ui.Tocar( AppResources.Deletar, historico );
+                await Ui.Esperar( () => app.Saida.Count( l => l == "toast: " + AppResources.DeletedRegistro ) == 2 );
+                Assert.Same( pagina, Assert.Single( historico.Children ) );
 
                 await app.Sincronizar();
                 Assert.Empty( app.DoServidor( "historicos/post" ) );
