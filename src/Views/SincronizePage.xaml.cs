@@ -313,8 +313,8 @@ namespace FENLEVIA.App.Views
             {
                 try
                 {
-                    // Re-enables the button for the auto-started case, where the click handler
-                    // never resets the flag.
+                    // Re-enables the button as soon as the sync ends; the click handler and the
+                    // automatic start reset it again once the sync's task has returned.
                     _buttonSyncClicked = false;
 
                     if (e.Success)
